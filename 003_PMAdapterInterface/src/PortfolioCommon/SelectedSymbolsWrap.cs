@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using PMAdapterInterface;
 using PMAdapterInterface.environment;
 using PMAdapterInterface.portfolio;
 
