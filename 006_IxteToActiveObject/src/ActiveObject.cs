@@ -86,9 +86,7 @@ namespace IxteTo.ActiveObject
 		/// <exception cref="TimeoutException">Executed function (_func) isn't started or haven't finished during timeout.</exception>
 		public void DoSync( TVoidFunc _func, Int32 ms )
 		{
-			// A SyncTaskVoid rethrows a failure of _func inside Do, so process_task only sees it
-			// when the failure is an ApplicationException; it is recorded either way and rethrown
-			// to this caller by CheckException.
+			// A SyncTaskVoid keeps a failure of _func, and CheckException rethrows it to this caller.
 			SyncTaskVoid task = new SyncTaskVoid( _func );
 			_DoSync( task, ms );
 		}
@@ -135,8 +133,9 @@ namespace IxteTo.ActiveObject
 		/// <param name="_func">Executed function (TVoidFunc).</param>
 		public void DoAsync( TVoidFunc _func )
 		{
-			// A TaskVoid keeps its exception and does not rethrow it, because IsSync is false, so
-			// the caller of DoAsync never sees a failure of _func.
+			// An exception thrown by an async task is rethrown inside the worker; only an
+			// ApplicationException is caught by process_task, and nothing reports it back to this
+			// caller.
 			_Do( new TaskVoid( _func ) );
 		}
 		#endregion
@@ -342,10 +341,9 @@ namespace IxteTo.ActiveObject
 				catch( Exception e )
 				{
 					m_exception = e;
-					// Here the condition is the opposite of TaskResult: a sync void task rethrows
-					// into process_task and also keeps the exception, while an async void task
-					// only keeps it.
-					if( IsSync )
+					// As in TaskResult: an async failure is rethrown so process_task can see it; a
+					// sync failure is only kept, and CheckException hands it to the caller.
+					if( !IsSync )
 						throw;
 				}
 			}

@@ -97,8 +97,8 @@ namespace DormeMex
 
 		private void LoadData()
 		{
-			radioButtonBack.Checked = Data.IntervalType == IntervalType.BackInterval;
-			radioButtonDateRange.Checked = Data.IntervalType == IntervalType.DateInterval;
+			radioButtonBack.Checked = Data.IntervalType == IntervalType.Back;
+			radioButtonDateRange.Checked = Data.IntervalType == IntervalType.Date;
 			textBoxBackNumber.Load();
 
 			// Items are appended, not replaced, so LoadData must run once per window or the lists
@@ -114,7 +114,7 @@ namespace DormeMex
 			comboBoxTimeZone.Items.AddRange(timeZoneModes);
 			comboBoxTimeZone.SelectedIndex = timeZoneModes.GetIndex(Data.TimeZone);
 
-			checkBoxServerMode.Checked = (Data.ServerMode == DataServerMode.Server);
+			checkBoxServerMode.Checked = (Data.ServerMode == DataServerMode.OnLine);
 
 			buttonAnchor1.Checked = Data.AnchorBackInterval;
 			buttonAnchor2.Checked = Data.AnchorDateInterval;
@@ -138,14 +138,14 @@ namespace DormeMex
 
 		public void SaveData()
 		{
-			Data.IntervalType = radioButtonBack.Checked ? IntervalType.BackInterval : IntervalType.DateInterval;
+			Data.IntervalType = radioButtonBack.Checked ? IntervalType.Back : IntervalType.Date;
 			textBoxBackNumber.Save();
 			// Count is not read from a control; it is taken from Data.BackInterval as it stands
 			// after textBoxBackNumber.Save().
 			Data.BackInterval = new SBackInterval((SBackInterval.BackType)backTypeNames.GetValueByIndex(comboBoxBackType.SelectedIndex), dateTimePickerBack.Value, Data.BackInterval.Count);
 			Data.DateInterval = new SDateInterval(dateTimePickerDateFrom.Value, dateTimePickerDateTo.Value);
 			Data.TimeZone = (TimeZoneMode)(timeZoneModes.GetValueByIndex(comboBoxTimeZone.SelectedIndex));
-			Data.ServerMode = checkBoxServerMode.Checked ? DataServerMode.Server : DataServerMode.Local;
+			Data.ServerMode = checkBoxServerMode.Checked ? DataServerMode.OnLine : DataServerMode.Offline;
 			Data.AnchorBackInterval = buttonAnchor1.Checked;
 			Data.AnchorDateInterval = buttonAnchor2.Checked;
 		}

@@ -252,8 +252,8 @@ namespace DormeMex {
 				BindCommandsToMenus();
 				BindCommandsToToolbar();
 				
-				environment.ChangesNotifier.Subscribe( ChangesCategory.MainSymbol, DefaultSymbolInfoChangeHandler );
-				environment.ChangesNotifier.Subscribe( ChangesCategory.PortfolioName, WorkspaceNameChangeHandler );
+				environment.ChangesNotifier.Subscribe( ChangesCategory.DefaultSymbolInfoChange, DefaultSymbolInfoChangeHandler );
+				environment.ChangesNotifier.Subscribe( ChangesCategory.WorkspaceNameChange, WorkspaceNameChangeHandler );
 				
 				LoadLayout();
 				UpdateStatusLine();
@@ -350,8 +350,8 @@ namespace DormeMex {
 				// grid columns and the dock panel.
 				SaveLayout();
 
-				environment.ChangesNotifier.UnSubscribe( ChangesCategory.PortfolioName, WorkspaceNameChangeHandler );
-				environment.ChangesNotifier.UnSubscribe( ChangesCategory.MainSymbol, DefaultSymbolInfoChangeHandler );
+				environment.ChangesNotifier.UnSubscribe( ChangesCategory.WorkspaceNameChange, WorkspaceNameChangeHandler );
+				environment.ChangesNotifier.UnSubscribe( ChangesCategory.DefaultSymbolInfoChange, DefaultSymbolInfoChangeHandler );
 			}
 			
 			ResetWorkspace();

@@ -25,7 +25,8 @@ namespace PMAdapterInterface
     }
 
     /// <summary>
-    /// Move is the only kind of change that uses Second and LowerMoveBound.
+    /// Move is the only kind of change that uses Second and LowerMoveBound. Reset means the
+    /// whole range changed and is redrawn.
     /// </summary>
-    public enum ChangeType { Insert, Delete, Change, Move };
+    public enum ChangeType { Insert, Delete, Change, Move, Reset };
 }

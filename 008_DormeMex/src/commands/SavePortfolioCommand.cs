@@ -15,7 +15,7 @@ namespace DormeMex.commands
 			context = _context;
 			// Starts disabled. Any PortfolioSettings change enables it.
 			m_enabled = false;
-			AddChangeCategory( ChangesCategory.PortfolioSettings );
+			AddChangeCategory( ChangesCategory.WorkspaceChange );
 		}
 
 		public override void Do()

@@ -40,11 +40,11 @@ namespace DormeMex.views
             // constructor, so shared state keeps no reference to this view after disposal.
             grid.Controller.RemoveController(cellsController);
             grid.Selection.SelectionChanged -= OnSelectionChangeUIForSubscribe<RangeRegionChangedEventArgs>;
-            enviroment.DataMediator.UnSubscribe(ChangesCategory.SelectionGrid, OnSelectionChangeHandlerForSubscribe);
-            enviroment.DataMediator.UnSubscribe(ChangesCategory.GridContent, GridContentChangeHandler);
-            enviroment.DataMediator.UnSubscribe(ChangesCategory.Strategies, StrategiesCollectionChangeHandler);
+            enviroment.DataMediator.UnSubscribe(ChangesCategory.CurrentSelectionChange, OnSelectionChangeHandlerForSubscribe);
+            enviroment.DataMediator.UnSubscribe(ChangesCategory.GridContentChange, GridContentChangeHandler);
+            enviroment.DataMediator.UnSubscribe(ChangesCategory.StrategiesCollectionChange, StrategiesCollectionChangeHandler);
             enviroment.DataMediator.UnSubscribe(ChangesCategory.GridErroneousRows, GridErroneousRowsHandler);
-            enviroment.DataMediator.UnSubscribe(ChangesCategory.StrategyProperties, StrategyNameChangedHandler);
+            enviroment.DataMediator.UnSubscribe(ChangesCategory.StrategyNameChanged, StrategyNameChangedHandler);
             mainForm.Verifying -= OnVerifying;
             grid.Dispose();
         }
@@ -98,11 +98,11 @@ namespace DormeMex.views
             GridRangeOwnedChanging change = new GridRangeOwnedChanging(0, GridRange.Full, ChangeType.Reset);
             RefreshStrategiesViews();
             FillStrategiesViews(change);
-            enviroment.DataMediator.Subscribe(ChangesCategory.SelectionGrid, OnSelectionChangeHandlerForSubscribe);
-            enviroment.DataMediator.Subscribe(ChangesCategory.GridContent, GridContentChangeHandler);
-            enviroment.DataMediator.Subscribe(ChangesCategory.Strategies, StrategiesCollectionChangeHandler);
+            enviroment.DataMediator.Subscribe(ChangesCategory.CurrentSelectionChange, OnSelectionChangeHandlerForSubscribe);
+            enviroment.DataMediator.Subscribe(ChangesCategory.GridContentChange, GridContentChangeHandler);
+            enviroment.DataMediator.Subscribe(ChangesCategory.StrategiesCollectionChange, StrategiesCollectionChangeHandler);
             enviroment.DataMediator.Subscribe(ChangesCategory.GridErroneousRows, GridErroneousRowsHandler);
-            enviroment.DataMediator.Subscribe(ChangesCategory.StrategyProperties, StrategyNameChangedHandler);
+            enviroment.DataMediator.Subscribe(ChangesCategory.StrategyNameChanged, StrategyNameChangedHandler);
             symbolCellType = new Cell().GetType();
             mainForm.Verifying += OnVerifying;
 
@@ -252,16 +252,16 @@ namespace DormeMex.views
             StrategyChangeInfo info = (StrategyChangeInfo)data;
             switch (info.ChangeType)
             {
-                case ChangeType.SetSingle:
+                case ChangeType.Change:
                     RefreshStrategiesViews();
-                    UpdateRange(new GridRangeOwnedChanging(info.First, GridRange.Full, ChangeType.SetSingle));
+                    UpdateRange(new GridRangeOwnedChanging(info.First, GridRange.Full, ChangeType.Change));
                     break;
-                case ChangeType.AddSingle:
+                case ChangeType.Insert:
                     RefreshStrategiesViews();
-                    UpdateRange(new GridRangeOwnedChanging(info.First, GridRange.Full, ChangeType.AddSingle));
+                    UpdateRange(new GridRangeOwnedChanging(info.First, GridRange.Full, ChangeType.Insert));
                     break;
-                case ChangeType.RemoveSingle:
-                    UpdateRange(new GridRangeOwnedChanging(info.LowerMoveBound, GridRange.Full, ChangeType.RemoveSingle));
+                case ChangeType.Delete:
+                    UpdateRange(new GridRangeOwnedChanging(info.LowerMoveBound, GridRange.Full, ChangeType.Delete));
                     break;
             }
         }

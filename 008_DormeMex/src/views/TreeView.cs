@@ -103,19 +103,19 @@ namespace DormeMex.views
 			tree.Actors = actors;
 
 			this.enviroment.DataMediator.Subscribe(
-				PMAdapterInterface.environment.ChangesCategory.Content,
+				PMAdapterInterface.environment.ChangesCategory.GridContentChange,
 				this.GridContentChangeHandler);
 
             this.enviroment.DataMediator.Subscribe(
-                PMAdapterInterface.environment.ChangesCategory.Selection,
+                PMAdapterInterface.environment.ChangesCategory.CurrentSelectionChange,
                 this.OnSelectionChangeHandlerForSubscribe);
 
 			this.enviroment.DataMediator.Subscribe( 
-				PMAdapterInterface.environment.ChangesCategory.StrategiesCollection,
+				PMAdapterInterface.environment.ChangesCategory.StrategiesCollectionChange,
 				this.StrategiesCollectionChangeHandler );
 
 			this.enviroment.DataMediator.Subscribe( 
-				PMAdapterInterface.environment.ChangesCategory.SignalsCollection,
+				PMAdapterInterface.environment.ChangesCategory.SignalsCollectionChange,
 				this.SignalsCollectionChangeHandler);
 
 			// Hovering over a collapsed node during a drag for 1300 ms expands it; the tick only
@@ -181,19 +181,19 @@ namespace DormeMex.views
 		public void Dispose()
 		{
 			this.enviroment.DataMediator.UnSubscribe(
-				PMAdapterInterface.environment.ChangesCategory.Content,
+				PMAdapterInterface.environment.ChangesCategory.GridContentChange,
 				this.GridContentChangeHandler);
 
 			this.enviroment.DataMediator.UnSubscribe(
-				PMAdapterInterface.environment.ChangesCategory.Selection,
+				PMAdapterInterface.environment.ChangesCategory.CurrentSelectionChange,
 				this.OnSelectionChangeHandlerForSubscribe);
 
 		    this.enviroment.DataMediator.UnSubscribe( 
-				PMAdapterInterface.environment.ChangesCategory.StrategiesCollection,
+				PMAdapterInterface.environment.ChangesCategory.StrategiesCollectionChange,
 				this.StrategiesCollectionChangeHandler );
 
 			this.enviroment.DataMediator.UnSubscribe( 
-				PMAdapterInterface.environment.ChangesCategory.SignalsCollection,
+				PMAdapterInterface.environment.ChangesCategory.SignalsCollectionChange,
 				this.SignalsCollectionChangeHandler);
 		}
 
@@ -411,15 +411,15 @@ namespace DormeMex.views
 				// re-inserts the strategy at Second.
 				switch( info.ChangeType )
 				{
-					case ChangeType.Add:
+					case ChangeType.Insert:
 						strategiesViews[info.First].OnInsert( info.First );
 						strategiesViews[info.First].Draw( new GridRangeOwned( info.First, GridRange.Full) );
 
 						break;
-					case ChangeType.Remove:
+					case ChangeType.Delete:
 						this._model.Nodes.RemoveAt( info.First );
 						break;
-					case ChangeType.Exchange:
+					case ChangeType.Move:
 						this._model.Nodes.RemoveAt( info.First );
 						this.strategiesViews[info.Second].OnInsert( info.Second);
 						this.strategiesViews[info.Second].Draw( new GridRangeOwned( info.Second, GridRange.Full) );

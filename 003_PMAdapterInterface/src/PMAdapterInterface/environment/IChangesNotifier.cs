@@ -20,8 +20,13 @@ namespace PMAdapterInterface.environment
         WorkspaceChange,
         WorkspaceNameChange,
         ClipBoardContentChange,
-        SignalsCollectionChange
-         
+        SignalsCollectionChange,
+        WorkspacePortfolioManager,
+        WorkspaceSettingsChanged,
+        StringsRange,
+        ExpandCollapseTree,
+        Portfolio_editing,
+        VerifyRequest
     }
 
 

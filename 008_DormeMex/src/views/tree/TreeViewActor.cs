@@ -107,12 +107,12 @@ namespace DormeMex.views.tree {
 		/// it. For example, Inside with an allowed Before|After gives None.
 		/// </summary>
 		public DropDirection CalcDropDirection(NodePosition _pos, DropDirection _dirCan) {
-			if (_pos == NodePosition.Before && (_dirCan & DropDirection.Before) != 0)
-				return _dirCan & DropDirection.Before;
-			if (_pos == NodePosition.After && (_dirCan & DropDirection.After) != 0)
-				return _dirCan & DropDirection.After;
-			if (_pos == NodePosition.Inside && (_dirCan & DropDirection.Inside) != 0)
-				return _dirCan & DropDirection.Inside;
+			if (_pos == NodePosition.Before && (_dirCan & DropDirection.Up) != 0)
+				return _dirCan & DropDirection.Up;
+			if (_pos == NodePosition.After && (_dirCan & DropDirection.Down) != 0)
+				return _dirCan & DropDirection.Down;
+			if (_pos == NodePosition.Inside && (_dirCan & DropDirection.Into) != 0)
+				return _dirCan & DropDirection.Into;
 			return DropDirection.None;
 		}
 

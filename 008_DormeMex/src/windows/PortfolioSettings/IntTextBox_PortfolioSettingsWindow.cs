@@ -4,7 +4,7 @@ using PortfolioCommon;
 using DormeMex.Controls;
 using PMAdapterInterface.portfolio;
 using PMAdapterInterface.environment;
-using PMAdapterInterface.portfolio.PotentialLossRules;
+using static PMAdapterInterface.portfolio.PotentialLossRules;
 
 namespace DormeMex.windows.PortfolioSettings
 {
@@ -28,12 +28,12 @@ namespace DormeMex.windows.PortfolioSettings
 
         public override void Save()
         {
-            data.MarginPerCtrct.SetValue(EPotLossPerCntrctMode.pmpPercentOfMargin, double.Parse(Text));
+            data.MarginPerCtrct.SetValue(EPotLossPerCntrctMode.Relative, double.Parse(Text));
         }
 
         public override void Load()
         {
-            Text = data.MarginPerCtrct.GetValue(EPotLossPerCntrctMode.pmpPercentOfMargin).ToString();
+            Text = data.MarginPerCtrct.GetValue(EPotLossPerCntrctMode.Relative).ToString();
         }
 
         public override void Validate()
@@ -60,12 +60,12 @@ namespace DormeMex.windows.PortfolioSettings
     {        
         public override void Save()
         {
-            data.PotentialLossPerCtrct.SetValue(EPotLossPerCntrctMode.pmpMoney, double.Parse(Text));
+            data.PotentialLossPerCtrct.SetValue(EPotLossPerCntrctMode.Absolute, double.Parse(Text));
         }
 
         public override void Load()
         {
-            Text = data.PotentialLossPerCtrct.GetValue(EPotLossPerCntrctMode.pmpMoney).ToString();
+            Text = data.PotentialLossPerCtrct.GetValue(EPotLossPerCntrctMode.Absolute).ToString();
         }
 
         public override void Validate()
@@ -87,12 +87,12 @@ namespace DormeMex.windows.PortfolioSettings
     {        
         public override void Save()
         {
-            data.PotentialLossPerCtrct.SetValue(EPotLossPerCntrctMode.pmpPercentOfMargin, double.Parse(Text));
+            data.PotentialLossPerCtrct.SetValue(EPotLossPerCntrctMode.Relative, double.Parse(Text));
         }
 
         public override void Load()
         {
-            Text = data.PotentialLossPerCtrct.GetValue(EPotLossPerCntrctMode.pmpPercentOfMargin).ToString();
+            Text = data.PotentialLossPerCtrct.GetValue(EPotLossPerCntrctMode.Relative).ToString();
         }
 
         public override void Validate()
