@@ -22,11 +22,11 @@ namespace PowerLanguage
 			static string[] s_dtformats = new string[]
 			{
 				@"yyyyMMdd", 
-				@"hh:mm:ss", 
-				@"hhmmss", 
-				@"hhmm", 
-				@"yyyyMMdd hh:mm:ss",
-				@"yyyy.MM.dd hh:mm:ss",
+				@"HH:mm:ss", 
+				@"HHmmss", 
+				@"HHmm", 
+				@"yyyyMMdd HH:mm:ss",
+				@"yyyy.MM.dd HH:mm:ss",
 			};
 
 			#region ctor. reflection

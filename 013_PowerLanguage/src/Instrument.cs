@@ -122,7 +122,7 @@ namespace PowerLanguage
                         BigPointValue  =  BigPointValue,
                         MinMove        =  Convert.ToInt32(MinMove),
                         PriceScale     =  PriceScale,
-                        SymbolCategory =  Category,
+                        SymbolCategory =  (MTPA_MCSymbolCategories)Category,
                         SymbolDescription =  Description,
                         SymbolExchange =  Exchange,
                         SymbolName     =  Name,

@@ -154,7 +154,7 @@ namespace PowerLanguage
     }
 
     public InstrumentDataRequest(string dataFeed, MTPA_MCSymbolInfo2 symbol, Resolution resolution, DateTime from, DateTime to)
-      : this(symbol.SymbolName, dataFeed, symbol.SymbolExchange, symbol.SymbolCategory, resolution, from, to) { }
+      : this(symbol.SymbolName, dataFeed, symbol.SymbolExchange, (ESymbolCategory)symbol.SymbolCategory, resolution, from, to) { }
     /// <summary>
     /// Time zone, quote field, session and volume basis come from the settings, while resolution
     /// and range come from the arguments.
