@@ -16,7 +16,6 @@ using I4Framework;
 using System.Windows.Controls.Primitives;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using APPManager.Common;
 
 using Newtonsoft.Json.Linq;
 namespace APPManager

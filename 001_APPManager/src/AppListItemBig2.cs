@@ -1,6 +1,6 @@
 using APPManager.Download;
 using I4Framework;
-using I4Framework.Define;
+using static I4Framework.Define;
 using I4Framework.Serializable;
 using System;
 using System.Collections.Generic;

@@ -8,7 +8,7 @@ using Gma.QrCodeNet.Encoding;
 using Gma.QrCodeNet.Encoding.Windows.Render;
 
 using I4Framework;
-using I4Framework.Define;
+using static I4Framework.Define;
 
 namespace APPManager
 {

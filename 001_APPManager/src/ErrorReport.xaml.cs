@@ -1,7 +1,7 @@
 using APPManager.Download;
 using Gma.QrCodeNet.Encoding.Windows.Render;
 using I4Framework;
-using I4Framework.Define;
+using static I4Framework.Define;
 using System;
 using System.IO;
 using System.Windows;

@@ -16,15 +16,9 @@ using Newtonsoft.Json.Linq;
 using System.Security.Cryptography;
 using System.Windows.Interop;
 using Microsoft.Win32;
-using CefSharp.Wpf;
-using APPManager.Console;
-using APPManager.Console.Softles;
-using APPManager.Console.AppPortal;
 using APPManager.Download;
-using APPManager.Utility;
 using I4Framework;
-using I4Framework.Define;
-using ALMsprWin32;
+using static I4Framework.Define;
 using System.Windows.Controls.Primitives;
 
 namespace APPManager

@@ -1,13 +1,10 @@
 namespace APPManager
 {
-    using CefSharp;
-    using CefSharp.Wpf;
     using I4Framework;
-    using I4Framework.Define;
+    using static I4Framework.Define;
     using Microsoft.Win32;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
-    using ReadINI;
     using System;
     using System.Windows;
     using System.Windows.Markup;

@@ -13,10 +13,9 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using APPManager.Download;
 using APPManager.SystemManager;
-using APPManager.UserControls;
 using Gma.QrCodeNet.Encoding.Windows.Render;
 using I4Framework;
-using I4Framework.Define;
+using static I4Framework.Define;
 using I4Framework.Serializable;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -28,7 +27,6 @@ using UserControl = System.Windows.Controls.UserControl;
 using MenuItem = System.Windows.Controls.MenuItem;
 using Application = System.Windows.Application;
 using Timer = System.Threading.Timer;
-using BarcodeQrCode;
 
 namespace APPManager
 {

@@ -1,5 +1,4 @@
 using I4Framework;
-using I4Framework.WebAPI;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

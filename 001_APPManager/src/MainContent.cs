@@ -19,8 +19,6 @@ using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-using CefSharp;
-using CefSharp.Wpf;
 
 using I4Framework.Serializable;
 using APPManager;

@@ -1,5 +1,4 @@
 using I4Framework;
-using ReadINI;
 using System;
 using System.Diagnostics;
 using System.IO;

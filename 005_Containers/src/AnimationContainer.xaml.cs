@@ -35,6 +35,7 @@ namespace Containers
         public AnimationContainer()
         {
             InitializeComponent();
+            Func.LoadResourceDictionary("pack://application:,,,/Containers;component/Styles.xaml");
 
             this.SizeChanged += new SizeChangedEventHandler(PageContainer_SizeChanged);
         }
@@ -109,6 +110,8 @@ namespace Containers
                     t.Y = 0;
                     newPage.RenderTransform = t;
                 }
+                else
+                    newPage.RenderTransform = new TranslateTransform();
 
                 bottomGrid.Children.Add(frame);
 

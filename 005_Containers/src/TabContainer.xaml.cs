@@ -19,6 +19,7 @@ namespace Containers
         public TabContainer()
         {
             InitializeComponent();
+            Func.LoadResourceDictionary("pack://application:,,,/Containers;component/Styles.xaml");
             mainTab = this.MainTab;
         }
 

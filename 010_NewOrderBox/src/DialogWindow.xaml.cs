@@ -14,6 +14,12 @@ namespace NewOrderBox {
             btn_ok.Click += btn_ok_Click;
             btn_no.Click += btn_no_Click;
         }
+        /// <summary>
+        /// The same dialog with the "don't show again" box shown (true) or collapsed (false).
+        /// </summary>
+        public DialogWindow(bool showCheckBox) : this() {
+            checkBox.Visibility = showCheckBox ? Visibility.Visible : Visibility.Collapsed;
+        }
         private void btn_no_Click(object sender, RoutedEventArgs e) {
             this.DialogResult = false;
         }

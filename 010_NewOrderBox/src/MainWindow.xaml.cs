@@ -5,19 +5,11 @@ using System.Windows.Automation;
 using System.Windows.Controls;
 
 using Xceed.Wpf.Toolkit;
-using Xceed.Wpf.Toolkit.Converters;
-using Xceed.Wpf.Toolkit.Core;
-using Xceed.Wpf.Toolkit.Core.Converters;
-using Xceed.Wpf.Toolkit.Panels;
-using Xceed.Wpf.Toolkit.Primitives;
-using Xceed.Wpf.Toolkit.Zoombox;
 
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Microsoft.Windows.Controls;
-using Microsoft.Windows.Controls.Primitives;
 using TCoreAPI;
 using System.Windows.Threading;
 

@@ -12,10 +12,7 @@ using TCQuoteWrapperAPILib;
 using TCTradeWrapperAPILib;
 
 using I4Framework;
-using I4Framework.Define;
-using TCoreAPI.Define;
-using TCoreAPI.DefineEx;
-using TCoreAPI.Quote;
+using static I4Framework.Define;
 
 using System.Diagnostics;
 
@@ -482,9 +479,15 @@ namespace NewOrderBox
             {
                 if (QuoteAPI == null)
                 {
-                    // When QuoteAPI is null it is created on a background thread and subsymbol is
-                    // not called, so no subscription happens on this call.
-                    new Thread(() => { QuoteAPI = new TCQuoteAPIEx(); }).Start();
+                    // QuoteAPI is created on a background thread; that thread then attaches the
+                    // quote handlers and subscribes the current symbol.
+                    new Thread(() =>
+                    {
+                        QuoteAPI = new TCQuoteAPIEx();
+                        QuoteAPI.OnCommandMsg += new _ITCQuoteAPIExEvents_OnCommandMsgEventHandler(QuoteAPI_OnCommandMsg);
+                        QuoteAPI.OnQuoteData += new _ITCQuoteAPIExEvents_OnQuoteDataEventHandler(QuoteAPI_OnQuoteData);
+                        subsymbol();
+                    }).Start();
                 }
                 else
                 {
@@ -493,9 +496,21 @@ namespace NewOrderBox
 
                 if (TradeAPI == null)
                 {
-                    // TradeAPI is taken from the current DataContext through IReload. While it is
-                    // null, GetOrderTypeMatrix returns without building the list.
-                    new Thread(() => { TradeAPI = (CTCTradeAPIEx)((IReload)this.DataContext).GetTradeAPI(); }).Start();
+                    // TradeAPI is taken from the current DataContext through IReload, read here on
+                    // the UI thread. While it is null, GetOrderTypeMatrix returns without building
+                    // the list, so the thread builds it once the API is there and attaches the
+                    // account handler.
+                    IReload reload = (IReload)this.DataContext;
+                    new Thread(() =>
+                    {
+                        TradeAPI = (CTCTradeAPIEx)reload.GetTradeAPI();
+                        TradeAPI.OnAccountUpdate += new _ITCTradeAPIExEvents_OnAccountUpdateEventHandler(TradeAPI_OnAccountUpdate);
+                        this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
+                        {
+                            GetOrderTypeMatrix();
+                            RestoreOrderTypeOption();
+                        }));
+                    }).Start();
                 }
                 else
                 {
@@ -657,12 +672,17 @@ namespace NewOrderBox
                     Int32.TryParse(data[1], out side);
                     if (orderData.Symbol != symbol)
                     {
+                        // UnSubProduct clears orderData, so the account, broker and quantity are
+                        // taken from the data as it was before.
+                        OrderBoxData previous = orderData;
                         UnSubProduct();
                         UnSubAll(); 
 						// Changing the symbol keeps account, broker and quantity and replaces only
 						// the symbol-dependent data. The old quotes are unsubscribed first.
-						orderData = new OrderBoxData(orderData.Account, orderData.AccountName, orderData.BrokerID, symbol, side, orderData.Qty);
+						orderData = new OrderBoxData(previous.Account, previous.AccountName, previous.BrokerID, symbol, side, previous.Qty);
                         this.DataContext = orderData;
+                        m_symbol = symbol;
+                        Decimal.TryParse(TCoreAPI.Util.GetInstrumentInfo(symbol).TickSize, out m_priceInterval);
                         subsymbol();
                     }
                     m_side = side;

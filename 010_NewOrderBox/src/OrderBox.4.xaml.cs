@@ -601,7 +601,7 @@ namespace NewOrderBox
 
                                 // CallPut 0 maps to "Put" and 1 to "Call". Any other value is
                                 // shown as its number.
-                                string callput = (option.CallPut == 0) ? "Put" : (option.CallPut == 1) ? "Call" : "" + option.CallPut.ToString();
+                                string callput = (option.CallPut == "0") ? "Put" : (option.CallPut == "1") ? "Call" : "" + option.CallPut;
                                 string strikeprice = (option.StrikePrice == long.MinValue) ? "" : Util.ConvertToDisplay(option.Symbol, option.StrikePrice);
 
                                 string ask = (option.Ask == long.MinValue) ? "" : Util.ConvertToDisplay(option.Symbol, option.Ask);

@@ -1,6 +1,5 @@
 using I4Framework;
-using I4Framework.Controls;
-using I4Framework.Define;
+using static I4Framework.Define;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -198,16 +197,16 @@ namespace NewOrderBox
 
                             // A nonzero price takes priority over market data and is written with
                             // price.ToString(). Only when price is 0 is the box pre-filled from
-                            // the quote. For example, price 0 on a buy order shows orderData.Bid,
+                            // the quote. For example, price 0 on a buy order shows orderData.Ask,
                             // while any nonzero price shows that value whatever the side.
                             if (price == 0)
                             {
-                                // A buy fills the bid and a sell fills the ask. Any other side
+                                // A buy fills the ask and a sell fills the bid. Any other side
                                 // value falls back to TradingPrice.
                                 if (m_side == Define.ORDER_BUYSELL.BUY)
-                                    textBox_price.Text = orderData.Bid;
-                                else if (m_side == Define.ORDER_BUYSELL.SELL)
                                     textBox_price.Text = orderData.Ask;
+                                else if (m_side == Define.ORDER_BUYSELL.SELL)
+                                    textBox_price.Text = orderData.Bid;
                                 else
                                     textBox_price.Text = orderData.TradingPrice;
                             }
@@ -271,12 +270,12 @@ namespace NewOrderBox
                             grid_marketPrice.Visibility = Visibility.Visible;
                             grid_limitPrice.Visibility = Visibility.Hidden;
 
-                            // Same side rule as Limit: bid for buy, ask for sell, TradingPrice for
+                            // Same side rule as Limit: ask for buy, bid for sell, TradingPrice for
                             // anything else.
                             if (m_side == Define.ORDER_BUYSELL.BUY)
-                                textBox_stopPrice.Text = orderData.Bid;
-                            else if (m_side == Define.ORDER_BUYSELL.SELL)
                                 textBox_stopPrice.Text = orderData.Ask;
+                            else if (m_side == Define.ORDER_BUYSELL.SELL)
+                                textBox_stopPrice.Text = orderData.Bid;
                             else
                                 textBox_stopPrice.Text = orderData.TradingPrice;
                             break;
@@ -334,16 +333,16 @@ namespace NewOrderBox
                             grid_limitPrice.Visibility = Visibility.Visible;
 
                             // Stop and limit both start from the same quote. For example, a buy
-                            // with a bid of 100 puts 100 in both fields.
+                            // with an ask of 100 puts 100 in both fields.
                             if (m_side == Define.ORDER_BUYSELL.BUY)
-                            {
-                                textBox_stopPrice.Text = orderData.Bid;
-                                textBox_limitPrice.Text = orderData.Bid;
-                            }
-                            else if (m_side == Define.ORDER_BUYSELL.SELL)
                             {
                                 textBox_stopPrice.Text = orderData.Ask;
                                 textBox_limitPrice.Text = orderData.Ask;
+                            }
+                            else if (m_side == Define.ORDER_BUYSELL.SELL)
+                            {
+                                textBox_stopPrice.Text = orderData.Bid;
+                                textBox_limitPrice.Text = orderData.Bid;
                             }
                             else
                             {
@@ -672,9 +671,9 @@ namespace NewOrderBox
                             grid_marketPrice.Visibility = Visibility.Visible;
                             grid_limitPrice.Visibility = Visibility.Hidden;
                             if (m_side == Define.ORDER_BUYSELL.BUY)
-                                textBox_stopPrice.Text = orderData.Bid;
-                            else if (m_side == Define.ORDER_BUYSELL.SELL)
                                 textBox_stopPrice.Text = orderData.Ask;
+                            else if (m_side == Define.ORDER_BUYSELL.SELL)
+                                textBox_stopPrice.Text = orderData.Bid;
                             else
                                 textBox_stopPrice.Text = orderData.TradingPrice;
                             break;
@@ -696,13 +695,13 @@ namespace NewOrderBox
                             // same side rule as the stop types.
                             if (m_side == Define.ORDER_BUYSELL.BUY)
                             {
-                                textBox_stopPrice.Text = orderData.Bid;
-                                textBox_limitPrice.Text = orderData.Bid;
+                                textBox_stopPrice.Text = orderData.Ask;
+                                textBox_limitPrice.Text = orderData.Ask;
                             }
                             else if (m_side == Define.ORDER_BUYSELL.SELL)
                             {
-                                textBox_stopPrice.Text = orderData.Ask;
-                                textBox_limitPrice.Text = orderData.Ask;
+                                textBox_stopPrice.Text = orderData.Bid;
+                                textBox_limitPrice.Text = orderData.Bid;
                             }
                             else
                             {
@@ -846,9 +845,9 @@ namespace NewOrderBox
                             grid_marketPrice.Visibility = Visibility.Visible;
                             grid_limitPrice.Visibility = Visibility.Hidden;
                             if (m_side == Define.ORDER_BUYSELL.BUY)
-                                textBox_stopPrice.Text = orderData.Bid;
-                            else if (m_side == Define.ORDER_BUYSELL.SELL)
                                 textBox_stopPrice.Text = orderData.Ask;
+                            else if (m_side == Define.ORDER_BUYSELL.SELL)
+                                textBox_stopPrice.Text = orderData.Bid;
                             else
                                 textBox_stopPrice.Text = orderData.TradingPrice;
                             break;
@@ -863,13 +862,13 @@ namespace NewOrderBox
                             grid_limitPrice.Visibility = Visibility.Visible;
                             if (m_side == Define.ORDER_BUYSELL.BUY)
                             {
-                                textBox_stopPrice.Text = orderData.Bid;
-                                textBox_limitPrice.Text = orderData.Bid;
+                                textBox_stopPrice.Text = orderData.Ask;
+                                textBox_limitPrice.Text = orderData.Ask;
                             }
                             else if (m_side == Define.ORDER_BUYSELL.SELL)
                             {
-                                textBox_stopPrice.Text = orderData.Ask;
-                                textBox_limitPrice.Text = orderData.Ask;
+                                textBox_stopPrice.Text = orderData.Bid;
+                                textBox_limitPrice.Text = orderData.Bid;
                             }
                             else
                             {

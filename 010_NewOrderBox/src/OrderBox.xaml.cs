@@ -11,6 +11,7 @@ using TCQuoteWrapperAPILib;
 using TCTradeWrapperAPILib;
 using TCoreAPI;
 using I4Framework;
+using Xceed.Wpf.Toolkit;
 
 namespace NewOrderBox
 {
@@ -67,6 +68,7 @@ namespace NewOrderBox
             }
 
             symbolList = new ObservableCollection<SymbolLookupData>();
+            textBox_contract.ItemsSource = symbolList;
 
             brush_up = (Func.GetResource("NewOrderBox_FG_Up", null) as SolidColorBrush);
             brush_down = (Func.GetResource("NewOrderBox_FG_Down", null) as SolidColorBrush);
@@ -228,7 +230,7 @@ namespace NewOrderBox
                 // becomes 100, so at least one lot is always kept.
                 if (num <= increment.GetValueOrDefault() && increment != null)
                 {
-                    Xceed.Wpf.Toolkit.NumericUpDown<int?> numericUpDown = this.intUpDown_qty;
+                    Xceed.Wpf.Toolkit.IntegerUpDown numericUpDown = this.intUpDown_qty;
                     increment = this.intUpDown_qty.Increment;
                     int? nullable = increment;
                     int? nullable2 = nullable.HasValue ? nullable.GetValueOrDefault() : new int?();

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 
@@ -117,7 +118,7 @@ namespace NewOrderBox
 
             // OrderType must hold an integer string here; this handler has no try block, so a
             // conversion failure is not logged.
-            SetData(1, m_account, m_brokerid, item.ID, 1, Convert.ToInt32(OrderType), "", m_list_account, 0, 0d);
+            SetData(1, m_account, m_brokerid, item.ID, 1, m_side, "", m_list_account, Convert.ToInt32(OrderType), 0d);
         }
 
         private void textBox_contract_Populating(object sender, PopulatingEventArgs e)
@@ -152,7 +153,7 @@ namespace NewOrderBox
                     if (symbolList.Count > 0)
                     {
                         SymbolLookupData item = symbolList[0];
-                        SetData(1, m_account, m_brokerid, item.ID, 1, Convert.ToInt32(OrderType), "", m_list_account, 0, 0d);
+                        SetData(1, m_account, m_brokerid, item.ID, 1, m_side, "", m_list_account, Convert.ToInt32(OrderType), 0d);
                     }
 
                 }
@@ -182,65 +183,80 @@ namespace NewOrderBox
             StackPanel root = new StackPanel();
 
             //帳號
-            textBox_accountname = new TextBox();
+            textBox_accountname = new TextBox { IsReadOnly = true };
+            textBox_accountname.SetBinding(TextBox.TextProperty, new Binding("Account"));
             combobox_account = new ComboBox();
             lockimage = new Image();
             StackPanel panel_account = new StackPanel { Orientation = Orientation.Horizontal };
             panel_account.Children.Add(textBox_accountname);
             panel_account.Children.Add(combobox_account);
             panel_account.Children.Add(lockimage);
+            panel_account.Children.Add(NewText("TQty"));
+            panel_account.Children.Add(NewText("YQty"));
             root.Children.Add(panel_account);
 
             //商品
-            textBox_contract = new AutoCompleteBox();
+            textBox_contract = new AutoCompleteBox { FilterMode = AutoCompleteFilterMode.None, ValueMemberPath = "Name" };
             border = new Border { Child = textBox_contract };
             root.Children.Add(border);
 
             //報價
             grid_quote = new Grid();
-            AddCell(grid_quote, NewQuoteBorder(border_volume_MouseLeftButtonDown), 0, 0);
-            AddCell(grid_quote, NewQuoteBorder(border_price_MouseLeftButtonDown), 0, 1);
-            AddCell(grid_quote, NewQuoteBorder(border_price_MouseLeftButtonDown), 0, 2);
-            AddCell(grid_quote, NewQuoteBorder(border_volume_MouseLeftButtonDown), 0, 3);
-            btn_buyMarket = new Button();
+            AddCell(grid_quote, NewQuoteBorder(border_volume_MouseLeftButtonDown, "BidVolume"), 0, 0);
+            AddCell(grid_quote, NewQuoteBorder(border_price_MouseLeftButtonDown, "Bid"), 0, 1);
+            AddCell(grid_quote, NewQuoteBorder(border_price_MouseLeftButtonDown, "Ask"), 0, 2);
+            AddCell(grid_quote, NewQuoteBorder(border_volume_MouseLeftButtonDown, "AskVolume"), 0, 3);
+            btn_buyMarket = new Button { Content = "Buy MKT" };
             AddCell(grid_quote, btn_buyMarket, 1, 0);
-            AddCell(grid_quote, NewQuoteBorder(border_price_MouseLeftButtonDown), 1, 1);
-            btn_sellMarket = new Button();
+            AddCell(grid_quote, NewQuoteBorder(border_price_MouseLeftButtonDown, "Mid"), 1, 1);
+            btn_sellMarket = new Button { Content = "Sell MKT" };
             AddCell(grid_quote, btn_sellMarket, 1, 3);
+            AddCell(grid_quote, new TextBlock { Text = "Open" }, 2, 0);
+            AddCell(grid_quote, NewText("Open"), 2, 1);
+            AddCell(grid_quote, new TextBlock { Text = "High" }, 2, 2);
+            AddCell(grid_quote, NewText("High"), 2, 3);
+            AddCell(grid_quote, new TextBlock { Text = "Low" }, 3, 0);
+            AddCell(grid_quote, NewText("Low"), 3, 1);
+            AddCell(grid_quote, new TextBlock { Text = "Volume" }, 3, 2);
+            AddCell(grid_quote, NewText("Volume"), 3, 3);
+            TextBlock text_change = NewText("Change");
+            text_change.SetBinding(TextBlock.ForegroundProperty, new Binding("Color_Change"));
+            AddCell(grid_quote, text_change, 4, 1);
+            AddCell(grid_quote, NewText("ChangePercent"), 4, 2);
 
-            border_bidVolume1 = NewQuoteBorder(border_volume_MouseLeftButtonDown);
-            border_bid1 = NewQuoteBorder(border_price_MouseLeftButtonDown);
-            border_ask1 = NewQuoteBorder(border_price_MouseLeftButtonDown);
-            border_askVolume1 = NewQuoteBorder(border_volume_MouseLeftButtonDown);
-            border_bidVolume2 = NewQuoteBorder(border_volume_MouseLeftButtonDown);
-            border_bid2 = NewQuoteBorder(border_price_MouseLeftButtonDown);
-            border_ask2 = NewQuoteBorder(border_price_MouseLeftButtonDown);
-            border_askVolume2 = NewQuoteBorder(border_volume_MouseLeftButtonDown);
-            border_bidVolume3 = NewQuoteBorder(border_volume_MouseLeftButtonDown);
-            border_bid3 = NewQuoteBorder(border_price_MouseLeftButtonDown);
-            border_ask3 = NewQuoteBorder(border_price_MouseLeftButtonDown);
-            border_askVolume3 = NewQuoteBorder(border_volume_MouseLeftButtonDown);
-            border_bidVolume4 = NewQuoteBorder(border_volume_MouseLeftButtonDown);
-            border_bid4 = NewQuoteBorder(border_price_MouseLeftButtonDown);
-            border_ask4 = NewQuoteBorder(border_price_MouseLeftButtonDown);
-            border_askVolume4 = NewQuoteBorder(border_volume_MouseLeftButtonDown);
+            border_bidVolume1 = NewQuoteBorder(border_volume_MouseLeftButtonDown, "BidVolume1");
+            border_bid1 = NewQuoteBorder(border_price_MouseLeftButtonDown, "Bid1");
+            border_ask1 = NewQuoteBorder(border_price_MouseLeftButtonDown, "Ask1");
+            border_askVolume1 = NewQuoteBorder(border_volume_MouseLeftButtonDown, "AskVolume1");
+            border_bidVolume2 = NewQuoteBorder(border_volume_MouseLeftButtonDown, "BidVolume2");
+            border_bid2 = NewQuoteBorder(border_price_MouseLeftButtonDown, "Bid2");
+            border_ask2 = NewQuoteBorder(border_price_MouseLeftButtonDown, "Ask2");
+            border_askVolume2 = NewQuoteBorder(border_volume_MouseLeftButtonDown, "AskVolume2");
+            border_bidVolume3 = NewQuoteBorder(border_volume_MouseLeftButtonDown, "BidVolume3");
+            border_bid3 = NewQuoteBorder(border_price_MouseLeftButtonDown, "Bid3");
+            border_ask3 = NewQuoteBorder(border_price_MouseLeftButtonDown, "Ask3");
+            border_askVolume3 = NewQuoteBorder(border_volume_MouseLeftButtonDown, "AskVolume3");
+            border_bidVolume4 = NewQuoteBorder(border_volume_MouseLeftButtonDown, "BidVolume4");
+            border_bid4 = NewQuoteBorder(border_price_MouseLeftButtonDown, "Bid4");
+            border_ask4 = NewQuoteBorder(border_price_MouseLeftButtonDown, "Ask4");
+            border_askVolume4 = NewQuoteBorder(border_volume_MouseLeftButtonDown, "AskVolume4");
 
-            AddCell(grid_quote, border_bidVolume1, 2, 0);
-            AddCell(grid_quote, border_bid1, 2, 1);
-            AddCell(grid_quote, border_ask1, 2, 2);
-            AddCell(grid_quote, border_askVolume1, 2, 3);
-            AddCell(grid_quote, border_bidVolume2, 3, 0);
-            AddCell(grid_quote, border_bid2, 3, 1);
-            AddCell(grid_quote, border_ask2, 3, 2);
-            AddCell(grid_quote, border_askVolume2, 3, 3);
-            AddCell(grid_quote, border_bidVolume3, 4, 0);
-            AddCell(grid_quote, border_bid3, 4, 1);
-            AddCell(grid_quote, border_ask3, 4, 2);
-            AddCell(grid_quote, border_askVolume3, 4, 3);
-            AddCell(grid_quote, border_bidVolume4, 5, 0);
-            AddCell(grid_quote, border_bid4, 5, 1);
-            AddCell(grid_quote, border_ask4, 5, 2);
-            AddCell(grid_quote, border_askVolume4, 5, 3);
+            AddCell(grid_quote, border_bidVolume1, 5, 0);
+            AddCell(grid_quote, border_bid1, 5, 1);
+            AddCell(grid_quote, border_ask1, 5, 2);
+            AddCell(grid_quote, border_askVolume1, 5, 3);
+            AddCell(grid_quote, border_bidVolume2, 6, 0);
+            AddCell(grid_quote, border_bid2, 6, 1);
+            AddCell(grid_quote, border_ask2, 6, 2);
+            AddCell(grid_quote, border_askVolume2, 6, 3);
+            AddCell(grid_quote, border_bidVolume3, 7, 0);
+            AddCell(grid_quote, border_bid3, 7, 1);
+            AddCell(grid_quote, border_ask3, 7, 2);
+            AddCell(grid_quote, border_askVolume3, 7, 3);
+            AddCell(grid_quote, border_bidVolume4, 8, 0);
+            AddCell(grid_quote, border_bid4, 8, 1);
+            AddCell(grid_quote, border_ask4, 8, 2);
+            AddCell(grid_quote, border_askVolume4, 8, 3);
             root.Children.Add(grid_quote);
 
             //最後五筆成交
@@ -250,6 +266,12 @@ namespace NewOrderBox
             //開平倉
             text_PositionEffect = new TextBlock();
             combobox_PositionEffect = new ComboBox();
+            combobox_PositionEffect.Items.Add(new ComboBoxItem { Content = "Auto", Tag = ((int)TCTradeWrapperAPILib.PositionEffect.Auto).ToString() });
+            combobox_PositionEffect.Items.Add(new ComboBoxItem { Content = "Open", Tag = ((int)TCTradeWrapperAPILib.PositionEffect.Open).ToString() });
+            combobox_PositionEffect.Items.Add(new ComboBoxItem { Content = "Close", Tag = ((int)TCTradeWrapperAPILib.PositionEffect.Close).ToString() });
+            combobox_PositionEffect.Items.Add(new ComboBoxItem { Content = "Covered close", Tag = "11" });
+            combobox_PositionEffect.Items.Add(new ComboBoxItem { Content = "Covered open", Tag = "10" });
+            combobox_PositionEffect.SelectedIndex = 0;
             StackPanel panel_positionEffect = new StackPanel { Orientation = Orientation.Horizontal };
             panel_positionEffect.Children.Add(text_PositionEffect);
             panel_positionEffect.Children.Add(combobox_PositionEffect);
@@ -261,13 +283,26 @@ namespace NewOrderBox
             combobox_OrderType.PreviewMouseWheel += new MouseWheelEventHandler(combobox_OrderType_PreviewMouseWheel);
             combobox_TimeInForce = new ComboBox();
             combobox_TimeInForce.PreviewMouseWheel += new MouseWheelEventHandler(combobox_TimeInForce_PreviewMouseWheel);
+            combobox_TimeInForce.Items.Add(NewTimeInForceItem("ROD", "ROD", "RODVisibility"));
+            combobox_TimeInForce.Items.Add(NewTimeInForceItem("IOC", "IOC", "IOCVisibility"));
+            combobox_TimeInForce.Items.Add(NewTimeInForceItem("FOK", "FOK", "FOKVisibility"));
+            combobox_TimeInForce.Items.Add(NewTimeInForceItem("GTC", "GTC", "GTCVisibility"));
+            combobox_TimeInForce.Items.Add(NewTimeInForceItem("GTD", "GTD", "GTDVisibility"));
+            combobox_TimeInForce.Items.Add(NewTimeInForceItem("OPG", "OPG", "OPGVisibility"));
+            combobox_TimeInForce.Items.Add(NewTimeInForceItem("TFXQ", "TFXQ", null));
+            combobox_TimeInForce.Items.Add(NewTimeInForceItem("Iceberg", "Iceberg", null));
+            combobox_TimeInForce.Items.Add(NewTimeInForceItem("Iceberg", Func.GetResource("NewOrderBox.k64", "拆单").ToString(), null));
+            combobox_TimeInForce.SelectedIndex = 0;
+            Button btn_moreOrderType = new Button { Content = "+" };
+            btn_moreOrderType.Click += new RoutedEventHandler(Button_Click);
             AddCell(grid_position, combobox_OrderType, 0, 0);
             AddCell(grid_position, combobox_TimeInForce, 0, 1);
+            AddCell(grid_position, btn_moreOrderType, 0, 2);
             root.Children.Add(grid_position);
 
             //價格
             grid_price = new Grid();
-            btn_priceList1 = new Button();
+            btn_priceList1 = new Button { Content = "..." };
             textBox_price_market = new TextBox();
             textBox_price = new TextBox();
             Grid grid_priceContent = new Grid();
@@ -287,7 +322,7 @@ namespace NewOrderBox
             //停損價
             grid_stopPrice = new Grid();
             text_stopPrice = new TextBlock();
-            btn_priceList2 = new Button();
+            btn_priceList2 = new Button { Content = "..." };
             textBox_stopPrice = new TextBox();
             Grid grid_stopPriceContent = new Grid();
             AddCell(grid_stopPriceContent, textBox_stopPrice, 0, 0);
@@ -299,14 +334,14 @@ namespace NewOrderBox
 
             //市價
             grid_marketPrice = new Grid();
-            textBox_marketPrice = new TextBox();
+            textBox_marketPrice = new TextBox { IsReadOnly = true, Text = Func.GetResource("NewOrderBox.k09", "Market").ToString() };
             buttonSpinner_marketPrice = new Xceed.Wpf.Toolkit.ButtonSpinner { Content = textBox_marketPrice };
             AddCell(grid_marketPrice, buttonSpinner_marketPrice, 0, 0);
             root.Children.Add(grid_marketPrice);
 
             //限價
             grid_limitPrice = new Grid();
-            btn_priceList3 = new Button();
+            btn_priceList3 = new Button { Content = "..." };
             textBox_limitPrice = new TextBox();
             Grid grid_limitPriceContent = new Grid();
             AddCell(grid_limitPriceContent, textBox_limitPrice, 0, 0);
@@ -324,16 +359,16 @@ namespace NewOrderBox
             root.Children.Add(panel_qty);
 
             //冰山單
-            stackPanel_iceberg = new StackPanel { Orientation = Orientation.Horizontal };
+            stackPanel_iceberg = new StackPanel { Orientation = Orientation.Horizontal, Visibility = Visibility.Collapsed };
             intUpDown_disclose = new Xceed.Wpf.Toolkit.IntegerUpDown();
             stackPanel_iceberg.Children.Add(intUpDown_disclose);
             root.Children.Add(stackPanel_iceberg);
 
             //停損停利
             grid_stopLossProfit = new Grid();
-            checkBox_stopLoss = new CheckBox();
+            checkBox_stopLoss = new CheckBox { Content = "Stop loss (ticks)" };
             intUpDown_stopLoss = new Xceed.Wpf.Toolkit.IntegerUpDown();
-            checkBox_stopProfit = new CheckBox();
+            checkBox_stopProfit = new CheckBox { Content = "Take profit (ticks)" };
             intUpDown_stopProfit = new Xceed.Wpf.Toolkit.IntegerUpDown();
             AddCell(grid_stopLossProfit, checkBox_stopLoss, 0, 0);
             AddCell(grid_stopLossProfit, intUpDown_stopLoss, 0, 1);
@@ -342,11 +377,14 @@ namespace NewOrderBox
             root.Children.Add(grid_stopLossProfit);
 
             //買賣按鈕
-            btn_buy = new Button();
-            btn_sell = new Button();
+            btn_buy = new Button { Content = "Buy" };
+            btn_sell = new Button { Content = "Sell" };
+            Button btn_cancel = new Button { Content = "Cancel" };
+            btn_cancel.Click += new RoutedEventHandler(btn_cancel_Click);
             StackPanel panel_buySell = new StackPanel { Orientation = Orientation.Horizontal };
             panel_buySell.Children.Add(btn_buy);
             panel_buySell.Children.Add(btn_sell);
+            panel_buySell.Children.Add(btn_cancel);
             root.Children.Add(panel_buySell);
 
             //到期日,剩餘天數,Max Delta
@@ -364,16 +402,16 @@ namespace NewOrderBox
             root.Children.Add(grid_msg);
 
             //價格清單
-            text_price1 = new TextBlock();
-            text_price2 = new TextBlock();
-            text_price3 = new TextBlock();
-            text_price4 = new TextBlock();
-            text_price5 = new TextBlock();
-            border_price1 = NewPriceListBorder(text_price1);
-            border_price2 = NewPriceListBorder(text_price2);
-            border_price3 = NewPriceListBorder(text_price3);
-            border_price4 = NewPriceListBorder(text_price4);
-            border_price5 = NewPriceListBorder(text_price5);
+            text_price1 = NewPriceText("UpperLimitPrice", "ColorUpper");
+            text_price2 = NewPriceText("Ask", "ColorAsk");
+            text_price3 = NewPriceText("TradingPrice", "ColorTrade");
+            text_price4 = NewPriceText("Bid", "ColorBid");
+            text_price5 = NewPriceText("LowerLimitPrice", "ColorLower");
+            border_price1 = NewPriceListBorder(text_price1, "1");
+            border_price2 = NewPriceListBorder(text_price2, "2");
+            border_price3 = NewPriceListBorder(text_price3, "3");
+            border_price4 = NewPriceListBorder(text_price4, "4");
+            border_price5 = NewPriceListBorder(text_price5, "5");
             StackPanel panel_priceList = new StackPanel();
             panel_priceList.Children.Add(border_price1);
             panel_priceList.Children.Add(border_price2);
@@ -386,21 +424,57 @@ namespace NewOrderBox
             Content = root;
         }
 
-        private static Border NewQuoteBorder(MouseButtonEventHandler handler)
+        /// <summary>
+        /// A quote cell showing the symbolData property at path; its Tag carries the same value,
+        /// which the click handlers copy into the price box or the quantity.
+        /// </summary>
+        private static Border NewQuoteBorder(MouseButtonEventHandler handler, string path)
         {
             // A transparent background makes the whole cell respond to clicks; with no background
             // only the child content would be hit-tested.
-            Border item = new Border { Background = Brushes.Transparent };
+            Border item = new Border { Background = Brushes.Transparent, Child = NewText(path) };
+            item.SetBinding(FrameworkElement.TagProperty, new Binding(path));
             item.MouseLeftButtonDown += handler;
+            return item;
+        }
+
+        private static TextBlock NewText(string path)
+        {
+            TextBlock text = new TextBlock();
+            text.SetBinding(TextBlock.TextProperty, new Binding(path));
+            return text;
+        }
+
+        /// <summary>
+        /// A quick-price entry: the price text in the colour its code gives (view "1").
+        /// </summary>
+        private static TextBlock NewPriceText(string path, string colorPath)
+        {
+            TextBlock text = NewText(path);
+            text.SetBinding(TextBlock.ForegroundProperty, new Binding(colorPath) { Converter = new Converter.ForegroundColorConverter(), ConverterParameter = "1" });
+            return text;
+        }
+
+        /// <summary>
+        /// A time-in-force entry; its Tag is what NewOrder switches on, and when a visibility
+        /// path is given the entry shows or hides with that orderData flag.
+        /// </summary>
+        private static ComboBoxItem NewTimeInForceItem(string tag, string content, string visibilityPath)
+        {
+            ComboBoxItem item = new ComboBoxItem { Tag = tag, Content = content };
+            if (visibilityPath != null)
+            {
+                item.SetBinding(UIElement.VisibilityProperty, new Binding(visibilityPath));
+            }
             return item;
         }
 
         /// <summary>
         /// Price list entries react on button up, unlike quote cells, which react on button down.
         /// </summary>
-        private Border NewPriceListBorder(TextBlock text)
+        private Border NewPriceListBorder(TextBlock text, string tag)
         {
-            Border item = new Border { Background = Brushes.Transparent, Child = text };
+            Border item = new Border { Background = Brushes.Transparent, Child = text, Tag = tag };
             item.MouseLeftButtonUp += new MouseButtonEventHandler(border_price_MouseLeftButtonUp);
             return item;
         }
@@ -438,7 +512,7 @@ namespace NewOrderBox
         /// Shows the expiry date and days-left line. The message grid is then visible even when the
         /// delta line is hidden.
         /// </summary>
-        private void j()
+        private void set_colorRiskZone()
         {
             grid_msg.Visibility = Visibility.Visible;
             stackPanel_msg1.Visibility = Visibility.Visible;
@@ -454,7 +528,7 @@ namespace NewOrderBox
         /// The message grid collapses only when the delta line is hidden as well, so the grid stays
         /// visible while either line is showing.
         /// </summary>
-        private void k()
+        private void set_colorNormalZone()
         {
             if (stackPanel_msg2.Visibility == Visibility.Collapsed) //1.0.0.139
             {
@@ -468,7 +542,7 @@ namespace NewOrderBox
 
         #region 單-Kospi式
 
-        private void l()
+        private void clearTheDateCtrl()
         {
             if (stackPanel_msg2.Visibility == Visibility.Collapsed) //1.0.0.139
             {
@@ -523,7 +597,7 @@ namespace NewOrderBox
         /// other value the last traded price. Order types other than 2, 3 and 4 leave every box
         /// unchanged.
         /// </summary>
-        private void w()
+        private void setOptionPrice()
         {
             switch (OrderType)
             {
@@ -578,7 +652,7 @@ namespace NewOrderBox
             }
         }
 
-        private void x()
+        private void setDefPrice()
         {
             switch (OrderType)
             {

@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Documents;
 
 using I4Framework;
-using I4Framework.Define;
+using static I4Framework.Define;
 
 using System.Windows.Controls;
 using TCoreAPI;

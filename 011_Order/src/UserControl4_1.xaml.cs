@@ -20,7 +20,7 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Threading;
 using I4Framework;
-using I4Framework.Define;
+using static I4Framework.Define;
 using NewOrderBox;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

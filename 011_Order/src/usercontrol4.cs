@@ -2921,7 +2921,7 @@ namespace Order
                 }
                 else
                 {
-                    var box = orderBoxWin.Content as OrderBox;
+                    var box = orderBoxWin.Content as NewOrderBox.OrderBox;
                     if(box != null)
                     {
                         if (type == 0)

@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using TCoreAPI;
 using I4Framework;
-using I4Framework.Define;
+using static I4Framework.Define;
 using System.Windows.Threading;
 using TCQuoteWrapperAPILib;
 using TCTradeWrapperAPILib;
@@ -126,6 +126,10 @@ namespace OrderBox
         //最小刻度單位
         public decimal m_priceInterval;
 
+        //是否已掛上報價/交易事件
+        private bool m_quoteJoined = false;
+        private bool m_tradeJoined = false;
+
 
         #endregion
 
@@ -189,16 +193,14 @@ namespace OrderBox
                 combobox_account.SelectionChanged += new SelectionChangedEventHandler(combobox_account_SelectionChanged);
                 btn_findSymbol.Click += new RoutedEventHandler(btn_findSymbol_Click);
 
-                //註冊事件，順便取得當前訊息
-                Func.RegisterMessage(this, "ChangeAccount");
-                Func.RegisterMessage(this, "ChangeSymbol");
-                Func.RegisterMessage(this, "OrderBox_FindSymbol");
-
-
                 // A stored "1" means the AlertWindow prompt was already accepted, so it is not
                 // shown again.
                 if (Func.GetAppProperty("AlreadyAgreeOrderBoxAlert", "0").ToString() == "1")
                     this.m_agree = true;
+
+                // "1" turns on the wash-price (local limit/stop) mode that SetUCType and NewOrder
+                // test.
+                this.m_washPrice = Func.GetAppProperty("OrderBoxWashPrice", "0").ToString() == "1";
 
 
                 this.Unloaded += Box_Unloaded;
@@ -226,6 +228,38 @@ namespace OrderBox
         #endregion
 
         #region ButtonClickEvent
+        /// <summary>
+        /// 彈出下單視窗: shows the shared PopWindow with its box preset from this box's symbol,
+        /// account, side, quantity and price. A pop-up box, or a box with no symbol yet, has
+        /// nothing to pop out.
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void btn_pop_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                if (this.m_isPopBox || this.m_symbol == "")
+                    return;
+
+                PopWindow pop = PopWindow.self;
+                pop.m_exchange = this.m_exchange;
+                pop.m_symbol = this.m_symbol;
+                pop.m_name = this.m_name;
+                ComboBoxItem cbi = combobox_account.SelectedItem as ComboBoxItem;
+                pop.m_account = (cbi != null) ? (cbi.Tag as ADIAccount).Account : this.m_account;
+                pop.m_side = (this.radio_buy.IsChecked == true) ? "1" : "2";
+                pop.m_qty = this.decimalUpDown_qty.Text;
+                pop.m_price = this.m_price;
+                pop.m_open_by_message = false;
+                pop.ShowBox(this.m_month, this.m_strikeprice, this.m_callput);
+            }
+            catch (Exception error)
+            {
+                Func.SystemLogger(LogStatus.ERROR, this, error.Message + Environment.NewLine + error.StackTrace);
+            }
+        }
+
         /// <summary>
         /// 自動倉位按鈕
         /// </summary>
@@ -331,15 +365,15 @@ namespace OrderBox
         /// <param name="e"></param>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            // Both APIs are static and shared by every Box. A Box that loads while either is null
-            // starts that connection on a background thread, so loading is not blocked.
+            // Both APIs are static and shared by every Box. Each Box joins them once, on a
+            // background thread, so loading is not blocked.
             try
             {
                 //連接API
-                if (Box.QuoteAPI == null)
+                if (!m_quoteJoined)
                     new System.Threading.Thread(delegate() { ConnectQuoteAPI(); }).Start();
 
-                if (Box.TradeAPI == null)
+                if (!m_tradeJoined)
                     new System.Threading.Thread(delegate() { ConnectTradeAPI(); }).Start();
 
                 //註冊
@@ -394,10 +428,6 @@ namespace OrderBox
                             }
                         }
                     }
-
-                    Func.RegisterMessage(this, "ChangeAccount");
-                    Func.RegisterMessage(this, "ChangeSymbol");
-                    Func.RegisterMessage(this, "OrderBox_FindSymbol");
                 }
 
                 // m_side "1" selects buy and "2" sell; any other value leaves the side as it is.
@@ -425,6 +455,45 @@ namespace OrderBox
         #endregion
    
         #region API
+        /// <summary>
+        /// 連接報價API: takes the shell's shared quote connection and attaches this box's quote
+        /// handlers; a symbol chosen before the connection was there is subscribed now.
+        /// </summary>
+        private void ConnectQuoteAPI()
+        {
+            try
+            {
+                Box.QuoteAPI = Prop.QuoteAPI;
+                this.m_quoteJoined = true;
+                Box.QuoteAPI.OnCommandMsg += new _ITCQuoteAPIExEvents_OnCommandMsgEventHandler(QuoteAPI_OnCommandMsg);
+                Box.QuoteAPI.OnQuoteData += new _ITCQuoteAPIExEvents_OnQuoteDataEventHandler(QuoteAPI_OnQuoteData);
+                if (this.m_symbol != "")
+                    SubQuote();
+            }
+            catch (Exception error)
+            {
+                Func.SystemLogger(LogStatus.ERROR, this, error.Message + Environment.NewLine + error.StackTrace);
+            }
+        }
+
+        /// <summary>
+        /// 連接交易API: takes the shell's shared trade connection and attaches this box's account
+        /// and position handler.
+        /// </summary>
+        private void ConnectTradeAPI()
+        {
+            try
+            {
+                Box.TradeAPI = Prop.TradeAPI;
+                this.m_tradeJoined = true;
+                Box.TradeAPI.OnAccountUpdate += new _ITCTradeAPIExEvents_OnAccountUpdateEventHandler(TradeAPI_OnAccountUpdate);
+            }
+            catch (Exception error)
+            {
+                Func.SystemLogger(LogStatus.ERROR, this, error.Message + Environment.NewLine + error.StackTrace);
+            }
+        }
+
         /// <summary>
         /// 根據模式選擇倉位
         /// </summary>
@@ -1276,8 +1345,7 @@ namespace OrderBox
                         return;
                     }
 
-                    m_washPrice = false;//吃價
-                    if (m_washPrice)
+                    if (m_washPrice)//吃價
                     {
                         if (m_agree)
                         {

@@ -90,10 +90,15 @@ namespace OrderBox
             string AlreadyAgreeOrderBoxAlert = Func.GetAppProperty("AlreadyAgreeOrderBoxAlert", "0").ToString();
             if (AlreadyAgreeOrderBoxAlert == "1")
                 m_agree = true;
+            // "1" turns on the wash-price (local limit/stop) mode, as in Box.
+            m_washPrice = Func.GetAppProperty("OrderBoxWashPrice", "0").ToString() == "1";
 
+            // Joins the shell's shared trade connection once the box is idle.
             if(TradeAPI == null)
                 this.Dispatcher.BeginInvoke(DispatcherPriority.ContextIdle, new ThreadStart(delegate()
                 {
+                    TradeAPI = Prop.TradeAPI;
+                    TradeAPI.OnAccountUpdate += new _ITCTradeAPIExEvents_OnAccountUpdateEventHandler(TradeAPI_OnAccountUpdate);
                 }));
         }
 
@@ -533,7 +538,6 @@ namespace OrderBox
                 // With no symbol yet, the panel is shown and the alert state is not touched.
                 if (m_symbol == "")
                     return;
-                m_washPrice = false;
                 if (m_washPrice)
                 {
                     if (m_agree)
@@ -635,7 +639,7 @@ namespace OrderBox
                         string account = data.Account;
                         string symbol = data.Security;
                         string month = data.Month;
-                        string side = data.Side;
+                        string side = data.Side.ToString();
                         // One entry per account, security, month and side, e.g. "ACC,XYZ,M,1".
                         // Long and short holdings of the same contract stay apart, and a repeated
                         // key keeps the last record.
@@ -715,7 +719,8 @@ namespace OrderBox
                 if (m_symbol.StartsWith("TC.S."))
                 {
                     NOPStock order = new NOPStock();
-                    string account = "";
+                    // The account shown in text_account (set by ChangeAccount) picks the record.
+                    string account = text_account.Text;
                     ADIAccount real = m_accountDict[account];
 
                     order.BrokerID = real.BrokerID;
@@ -823,7 +828,8 @@ namespace OrderBox
                 else if (m_symbol.StartsWith("TC.F.") || m_symbol.StartsWith("TC.O."))
                 {
                     NOPFutOpt order = new NOPFutOpt();
-                    string account = "";
+                    // The account shown in text_account (set by ChangeAccount) picks the record.
+                    string account = text_account.Text;
                     ADIAccount real = m_accountDict[account];
 
                     order.BrokerID = real.BrokerID;

@@ -1,7 +1,9 @@
 using System;
 using System.Windows;
 using I4Framework;
+using static I4Framework.Define;
 using TCoreAPI;
+using DataObject = TCoreAPI.DataObject;
 using System.Windows.Controls;
 using System.Windows.Input;
 
@@ -40,8 +42,76 @@ namespace OrderBox
         public bool m_open_by_message = false;
 
         Box box;
+
+        /// <summary>
+        /// OrderBox_PlaceOrder carries a TCoreAPI.DataObject (symbol, name, price, quantity,
+        /// side, and for options month, strike and call/put) and opens the pop-up ticket with it.
+        /// ChangeAccount (a string array, account first) sets the account the next ticket
+        /// preselects.
+        /// </summary>
+        public void OnFrameworkMessageEx(object sender, MessageType MsgType, object MsgData, object GroupID)
+        {
+            try
+            {
+                switch (GroupID as string)
+                {
+                    case "OrderBox_PlaceOrder":
+                        DataObject dataObj = MsgData as DataObject;
+                        if (dataObj == null || String.IsNullOrEmpty(dataObj.Symbol))
+                            return;
+                        SetOrderData(dataObj);
+                        // The exchange is field 2 of the dot-separated symbol, as in Box.
+                        m_exchange = m_symbol.Split('.')[2];
+                        m_open_by_message = true;
+                        ShowBox(dataObj.Month, dataObj.StrikePrice, dataObj.CallPut);
+                        break;
+                    case "ChangeAccount":
+                        m_account = ((string[])MsgData)[0];
+                        break;
+                }
+            }
+            catch (Exception error)
+            {
+                Func.SystemLogger(LogStatus.ERROR, this, error.Message + Environment.NewLine + error.StackTrace);
+            }
+        }
+
+        /// <summary>
+        /// Presets the window's box from the m_* fields (month, strike and call/put complete an
+        /// option's display id), puts it in myGrid and shows the window. The box's Loaded then
+        /// subscribes the symbol and builds its panels. A box already on show is taken out first
+        /// and put back after its Unloaded has run, so that Loaded runs again.
+        /// </summary>
+        public void ShowBox(string month, string strikeprice, string callput)
+        {
+            bool onShow = myGrid.Children.Count > 0;
+            if (onShow)
+            {
+                (myGrid.Children[0] as Box).UnSubQuote();
+                myGrid.Children.Clear();
+            }
+            box.m_isPopBox = true;
+            box.m_exchange = m_exchange;
+            box.m_symbol = m_symbol;
+            box.m_name = m_name ?? "";
+            box.m_account = m_account ?? "";
+            box.m_side = m_side ?? "";
+            box.m_price = m_price ?? "";
+            box.m_qty = m_qty ?? "";
+            box.m_month = month ?? "";
+            box.m_strikeprice = strikeprice ?? "";
+            box.m_callput = callput ?? "";
+            if (onShow)
+                this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() => myGrid.Children.Add(box)));
+            else
+                myGrid.Children.Add(box);
+            this.Show();
+            this.Activate();
+        }
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
+            // The base raises Closing, which runs Window_Closing.
+            base.OnClosing(e);
             // Closing is cancelled unless bClosing is set, so a normal close only hides the window
             // and keeps the instance.
             e.Cancel = !bClosing;

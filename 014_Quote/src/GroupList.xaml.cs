@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using TCoreAPI;
 using TCQuoteWrapperAPILib;
 using I4Framework;
-using I4Framework.Define;
+using static I4Framework.Define;
 
 namespace Quote
 {
@@ -194,6 +194,29 @@ namespace Quote
             }
             Func.SendMessage(this, Define.MessageType.Action, "", "QuoteMoniterMessage");
                 new System.Threading.Thread(GetInitSymbolClassification).Start();
+        }
+
+        /// <summary>
+        /// The Loaded thread's body: joins the quote API the way TQuoteUC does (connection status
+        /// and, here, classification updates), then fills the class combo. If the classifications
+        /// are not there yet, the first OnSymbolClassificationsUpdate fills it instead.
+        /// </summary>
+        private void GetInitSymbolClassification()
+        {
+            try
+            {
+                if (QuoteAPI == null)
+                {
+                    QuoteAPI = TCoreAPI.Quote.Conn();
+                    QuoteAPI.OnCommandMsg += new _ITCQuoteAPIExEvents_OnCommandMsgEventHandler(QuoteAPI_OnCommandMsg);
+                    QuoteAPI.OnSymbolClassificationsUpdate += QuoteAPI_OnSymbolClassificationsUpdate;
+                }
+                GetSymbolClassification(null, false);
+            }
+            catch (Exception ex)
+            {
+                Func.SystemLogger(Define.LogStatus.Error, this, ex.Message + Environment.NewLine + ex.StackTrace);
+            }
         }
 
         private void borderGrid_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)

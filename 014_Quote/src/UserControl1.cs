@@ -6,7 +6,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using Xceed.Wpf.Toolkit;
-using Xceed.Wpf.Toolkit.Core.Converters;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Diagnostics;
@@ -319,6 +318,11 @@ namespace Quote
             {
                 new Thread(new ThreadStart(() =>
                 {
+                    // Same join as TQuoteUC: connect, then take the connection status and the quotes.
+                    QuoteAPI = TCoreAPI.Quote.Conn();
+                    QuoteAPI.OnCommandMsg += new _ITCQuoteAPIExEvents_OnCommandMsgEventHandler(QuoteAPI_OnCommandMsg);
+                    QuoteAPI.OnQuoteData += new _ITCQuoteAPIExEvents_OnQuoteDataEventHandler(QuoteAPI_OnQuoteData);
+                    QuoteAPI.OnSymbolLookupUpdate += QuoteAPI_OnSymbolLookupUpdate;
                 })).Start();
                 if (isLoaded)
                     return;
@@ -483,17 +487,17 @@ namespace Quote
         }
 
         /// <summary>
-        /// Works in two passes. First, visible columns other than 0, 11 and 12 are auto-sized, with
-        /// a layout pass each so ActualWidth is current, and their widths are summed. Then most
+        /// Works in two passes. First, visible columns other than 0, 10, 11 and 12 are auto-sized,
+        /// with a layout pass each so ActualWidth is current, and their widths are summed. Then most
         /// columns get a star width proportional to their share of that sum; widths of 60 and 40
-        /// give 0.6* and 0.4*. Columns 3, 4 and 10 count toward the sum but are not converted.
+        /// give 0.6* and 0.4*. Columns 3 and 4 count toward the sum but are not converted.
         /// </summary>
         private void ResizeDataGridColumn(DataGrid dataGrid)
         {
             double sum = 0;
             for (int i = 0; i < dataGrid.Columns.Count; i++)
             {
-                if (i == 0/*商品代號*/|| i == 11 /*報價時間*/|| i == 12/*叫買量*/|| i == 12)
+                if (i == 0/*商品代號*/|| i == 11 /*報價時間*/|| i == 12/*叫買量*/|| i == 10 /*警示*/)
                 {
                     continue;
                 }
@@ -916,7 +920,7 @@ namespace Quote
                                 obj2.Visibility = colInfo.Check ? Visibility.Visible : Visibility.Collapsed;
                                 break;
                             }
-                            else if (obj2.Header.ToString() == "" && colInfo.Name != I4Framework.Func.GetResource("Quote.k19", "K-Bar").ToString())
+                            else if (obj2.Header.ToString() == "" && colInfo.Name == I4Framework.Func.GetResource("Quote.k19", "K-Bar").ToString())
                             {
                                 obj2.Visibility = colInfo.Check ? Visibility.Visible : Visibility.Collapsed;
                                 break;

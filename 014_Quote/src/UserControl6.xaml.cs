@@ -9,7 +9,7 @@ using System.Threading;
 using System.Windows.Threading;
 
 using I4Framework;
-using I4Framework.Define;
+using static I4Framework.Define;
 using I4Framework.Utilities;
 
 using System.Collections.ObjectModel;
@@ -123,6 +123,10 @@ namespace Quote
                 {
                     try
                     {
+                        // Same join as TQuoteUC: connect, then take the connection status and the quotes.
+                        QuoteAPI = TCoreAPI.Quote.Conn();
+                        QuoteAPI.OnCommandMsg += new _ITCQuoteAPIExEvents_OnCommandMsgEventHandler(QuoteAPI_OnCommandMsg);
+                        QuoteAPI.OnQuoteData += new _ITCQuoteAPIExEvents_OnQuoteDataEventHandler(QuoteAPI_OnQuoteData);
                     }
                     catch (Exception ex)
                     {
@@ -142,6 +146,16 @@ namespace Quote
         public void OnFrameworkMessageEx(object sender, MessageType MsgType, object MsgData, object Group)
         {
             string sGroup = Group as string;
+
+            // The quote list (UserControl1) sends ChangeSymbol as a TCoreAPI.DataObject; it is read
+            // here in the string[] layout below.
+            TCoreAPI.DataObject changed = MsgData as TCoreAPI.DataObject;
+            if (sGroup == "ChangeSymbol" && changed != null)
+            {
+                MsgData = new string[] { changed.SecurityType, changed.Exchange, changed.Security, changed.SecurityName,
+                    changed.Month, changed.CallPut, changed.StrikePrice, changed.Symbol };
+                MsgType = MessageType.ReturnObject;
+            }
 
             if (sGroup == "ChangeSymbol" && MsgType == MessageType.ReturnObject)
             {
@@ -271,11 +285,11 @@ namespace Quote
                 // matches the one built for ChangeSymbol.
                 if (nSecurityType == 1) //stock
                 {
-                    ID = string.Format("{0}.{1}", data.Exchange, data.C0);
+                    ID = string.Format("{0}.{1}", data.Exchange, data.Security);
                 }
                 else if (nSecurityType == 2) // future
                 {
-                    ID = string.Format("{0}.{1}.{2}", data.Exchange, data.C0, data.Month);
+                    ID = string.Format("{0}.{1}.{2}", data.Exchange, data.Security, data.Month);
                 }
                 else
                 {
@@ -746,6 +760,21 @@ namespace Quote
                 Func.SendMessage(this, MessageType.RequestObject, lpAlertStatus, "RequestAlertStatus");
 
                 #endregion
+
+                // Leaves the previous symbol, clears the ladder and subscribes the new one. The
+                // quote symbol is the ID under "TC.S.", "TC.F." or "TC.O.": "TWSE.2330" is
+                // "TC.S.TWSE.2330". The first quote after this sets the name (bUpdateName).
+                if (!string.IsNullOrEmpty(strLastSubSymbol))
+                {
+                    TCoreAPI.Quote.UnSubSymbol(QuoteAPI, 1, QuoteSymbol(nLastSymbolType, strLastSubSymbol));
+                }
+                ClearData();
+                strLastSubSymbol = strSymbol;
+                strLastSymbolName = strName;
+                nLastSymbolType = nType;
+                bUpdateName = true;
+                strID = string.Join(" ", lpSymbol1.Skip(1));
+                TCoreAPI.Quote.SubSymbol(QuoteAPI, 1, QuoteSymbol(nType, strSymbol));
             }
             catch (Exception ex)
             {
@@ -761,6 +790,11 @@ namespace Quote
                 idLabel.Content = strID;
 
             })); //new
+        }
+
+        private static string QuoteSymbol(int nType, string strSymbol)
+        {
+            return (nType == 1 ? "TC.S." : nType == 2 ? "TC.F." : "TC.O.") + strSymbol;
         }
 
         /// <summary>

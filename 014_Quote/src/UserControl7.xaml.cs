@@ -12,7 +12,7 @@ namespace Quote
     using System.Windows.Input;
     using System.Windows.Threading;
     using I4Framework;
-    using I4Framework.Define;
+    using static I4Framework.Define;
     using I4Framework.Utilities;
     using TCoreAPI;
     using TQuote;
@@ -64,8 +64,9 @@ namespace Quote
             this.buyButton.Click += this.buyButton_Click;
             this.sellButton.Click += this.sellButton_Click;
 
-            int show_name = Convert.ToInt16(Func.GetAppProperty("ShowName", ""));
-            int show_id = Convert.ToInt16(Func.GetAppProperty("ShowID", ""));
+            // Unset, these default to "1" (Convert.ToInt16 of "" throws and no tile could be made).
+            int show_name = Convert.ToInt16(Func.GetAppProperty("ShowName", "1"));
+            int show_id = Convert.ToInt16(Func.GetAppProperty("ShowID", "1"));
 
             this.MouseLeftButtonDown += this.UserControl7_MouseLeftButtonDown;
             this.MouseMove += this.UserControl7_MouseMove;
@@ -482,6 +483,25 @@ namespace Quote
             }
 
             new Thread(bj).Start();
+        }
+
+        /// <summary>
+        /// Connect's thread body: the same join as TQuoteUC (connection status and quotes), plus the
+        /// symbol-lookup updates that turn on SymbolCheck. The connected message subscribes m_symbol.
+        /// </summary>
+        private void bj()
+        {
+            try
+            {
+                QuoteAPI = Quote.Conn();
+                QuoteAPI.OnCommandMsg += new _ITCQuoteAPIExEvents_OnCommandMsgEventHandler(QuoteAPI_OnCommandMsg);
+                QuoteAPI.OnQuoteData += new _ITCQuoteAPIExEvents_OnQuoteDataEventHandler(QuoteAPI_OnQuoteData);
+                QuoteAPI.OnSymbolLookupUpdate += QuoteAPI_OnSymbolLookupUpdate;
+            }
+            catch (Exception ex)
+            {
+                Func.SystemLogger(LogStatus.Error, this, ex.Message + Environment.NewLine + ex.StackTrace);
+            }
         }
 
         private void UserControl7_DragOver(object sender, DragEventArgs e)

@@ -4,7 +4,6 @@ using System.IO;
 using System.Net;
 using System.Drawing;
 
-using I4MCoreAPI;
 using I4Framework;
 
 namespace APPManager.Download

@@ -1,10 +1,7 @@
-using CefSharp;
-using forall;
 using Gma.QrCodeNet.Encoding;
 using Gma.QrCodeNet.Encoding.Windows.Render;
 using I4Framework;
-using I4Framework.Collections;
-using I4Framework.Define;
+using static I4Framework.Define;
 using I4Framework.Serializable;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

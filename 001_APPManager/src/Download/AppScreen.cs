@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
-using I4Framework.Define;
+using static I4Framework.Define;
 using System.IO;
 using System.Net;
 

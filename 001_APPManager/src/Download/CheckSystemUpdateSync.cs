@@ -12,7 +12,7 @@ using Microsoft.Win32;
 using SevenZip;
 
 using I4Framework;
-using I4Framework.Define;
+using static I4Framework.Define;
 using I4Framework.Serializable;
 using System.Collections.Generic;
 

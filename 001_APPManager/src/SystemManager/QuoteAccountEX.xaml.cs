@@ -8,7 +8,7 @@ using System.Threading;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.TextFormatting;
 using I4Framework;
-using I4Framework.Define;
+using static I4Framework.Define;
 using Microsoft.Win32;
 
 

@@ -2,10 +2,9 @@
 
 namespace APPManager.SystemManager
 {
-    using Define;
     using I4Framework;
-    using I4Framework.Define;
-    using Class;
+    using TCTradeAccountAPILib;
+    using static I4Framework.Define;
     using System;
     using System.Windows;
     using System.Windows.Controls;

@@ -385,13 +385,13 @@ namespace TQuote
         }
 
         /// <summary>
-        /// Neither BarValue nor MaxBarValue raises a change of its own name; bound views learn of a
-        /// change only through BarValueRatio.
+        /// BarValue and MaxBarValue raise their own names (the bars bind them) and refresh
+        /// BarValueRatio.
         /// </summary>
         public double BarValue
         {
             get { return _BarValue; }
-            set { if (_BarValue == value) return; _BarValue = value;
+            set { if (_BarValue == value) return; _BarValue = value; Notify("BarValue");
             // Ratio is BarValue / MaxBarValue, forced to 0 while the maximum is 0 to avoid a
             // division by zero. For example, 30 over 120 gives 0.25. It is not clamped, so a bar
             // above the maximum gives more than 1.
@@ -407,6 +407,7 @@ namespace TQuote
                 // first.
                 if (_MaxBarValue == value) return;
                 _MaxBarValue = value;
+                Notify("MaxBarValue");
                 if (_MaxBarValue == 0) BarValueRatio = 0; else BarValueRatio = (double)_BarValue / (double)_MaxBarValue;
             }
         }

@@ -613,7 +613,7 @@ namespace TQuote
         private void SetColumnOrderFromPut()
         {
             string strOrder = "";
-            foreach (DataGridTextColumn col in dataGrid_Put.Columns)
+            foreach (DataGridColumn col in dataGrid_Put.Columns)
             {
                 if (strOrder.Length > 0)
                     strOrder += ",";
@@ -653,7 +653,7 @@ namespace TQuote
         private void SetColumnOrderFromCall()
         {
             string strOrder = "";
-            foreach (DataGridTextColumn col in dataGrid_Call.Columns)
+            foreach (DataGridColumn col in dataGrid_Call.Columns)
             {
                 if (strOrder.Length > 0)
                     strOrder += ",";
@@ -1017,14 +1017,14 @@ namespace TQuote
             {
                 List<int> visible_call = new List<int>();
                 List<int> order_call = new List<int>();
-                foreach (DataGridTextColumn col in dataGrid_Call.Columns)
+                foreach (DataGridColumn col in dataGrid_Call.Columns)
                 {
                     visible_call.Add((col.Visibility == Visibility.Visible ? 1 : 0));
                     order_call.Add(col.DisplayIndex);
                 }
                 List<int> visible_put = new List<int>();
                 List<int> order_put = new List<int>();
-                foreach (DataGridTextColumn col in dataGrid_Put.Columns)
+                foreach (DataGridColumn col in dataGrid_Put.Columns)
                 {
                     visible_put.Add((col.Visibility == Visibility.Visible ? 1 : 0));
                     order_put.Add(col.DisplayIndex);
@@ -1077,7 +1077,7 @@ namespace TQuote
                             strColumnOrderCall = strColumnOrderCall + "," + (VisibleCallArr.Length - 1 + i);
                         }
                     }
-                    foreach (DataGridTextColumn col in dataGrid_Call.Columns)
+                    foreach (DataGridColumn col in dataGrid_Call.Columns)
                     {
                         int index = dataGrid_Call.Columns.IndexOf(col);
                         if (ColumnVisibleCall.Count > index)
@@ -1099,7 +1099,7 @@ namespace TQuote
                             strColumnOrderPut = (VisiblePutArr.Length - 1 + i) + "," + strColumnOrderPut;
                         }
                     }
-                    foreach (DataGridTextColumn col in dataGrid_Put.Columns)
+                    foreach (DataGridColumn col in dataGrid_Put.Columns)
                     {
                         int index = dataGrid_Put.Columns.IndexOf(col);
                         if (ColumnVisiblePut.Count > index)
@@ -1580,7 +1580,7 @@ namespace TQuote
                                         option.ColorSettlement = colorSettlement;
                                         option.ColorOpeningPrice = colorOpeningPrice;
                                         option.ColorHighPrice = colorHighPrice;
-                                        option.ColorLowerLimitPrice = colorLowerLimitPrice;
+                                        option.ColorLowPrice = colorLowPrice;
                                         option.ColorYClosedPrice = colorYPrice;
                                         option.ColorUpperLimitPrice = colorUpperLimitPrice;
                                         option.ColorLowerLimitPrice = colorLowerLimitPrice;
@@ -1786,7 +1786,7 @@ namespace TQuote
                         // Visibility is matched by header text against
                         // ColumnSettingWindow.colDatas. The first match wins, and columns with no
                         // match keep their visibility.
-                        foreach (DataGridTextColumn col in dataGrid_Call.Columns)
+                        foreach (DataGridColumn col in dataGrid_Call.Columns)
                         {
                             foreach (ColumnData colData in ColumnSettingWindow.colDatas)
                             {
@@ -1798,7 +1798,7 @@ namespace TQuote
                             }
                         }
 
-                        foreach (DataGridTextColumn col in dataGrid_Put.Columns)
+                        foreach (DataGridColumn col in dataGrid_Put.Columns)
                         {
                             foreach (ColumnData colData in ColumnSettingWindow.colDatas)
                             {

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using I4Framework;
-using I4Framework.Define;
+using static I4Framework.Define;
 
 namespace TQuote
 {
@@ -11,7 +11,7 @@ namespace TQuote
     /// future the _Future members. Every setter returns early when the value is unchanged, so views
     /// only hear of real changes.
     /// </summary>
-    public class TargetData : INotifyPropertyChanged
+    public partial class TargetData : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
         /// <summary>

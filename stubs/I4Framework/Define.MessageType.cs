@@ -1,0 +1,49 @@
+// Stand-in for I4Framework.Define.MessageType (the shell library's enum): every member spelling the parts use.
+namespace I4Framework
+{
+    public static partial class Define
+    {
+        public enum MessageType
+        {
+            ASYNC,
+            Action,
+            BindingTradeAccountResult,
+            Broadcast,
+            Callback,
+            Command,
+            Data,
+            DataObject,
+            DebugMessage,
+            Default,
+            Group,
+            Info,
+            MESSAGE_ALL,
+            MailComp,
+            NotifyChanged,
+            OnFrameworkMessageEx,
+            ProductManager,
+            Publish,
+            Request,
+            RequestObject,
+            Response,
+            ReturnObject,
+            SYSTEM,
+            Send,
+            SendMessageToApp,
+            SendObject,
+            SendToPage,
+            ShowForm,
+            ShowMessage,
+            ShowOrderBox,
+            ShowSelectedValue,
+            System,
+            SystemMessage,
+            TO_ALL,
+            TRADE_REQUEST,
+            TYPE_INT_MANAGER,
+            UESR,
+            UI,
+            UPDATE,
+        }
+    }
+}

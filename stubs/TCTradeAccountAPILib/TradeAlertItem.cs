@@ -1,0 +1,7 @@
+// Stand-in for TCTradeAccountAPILib.TradeAlertItem (a COM type of the platform's server; the server is not rebuilt here).
+namespace TCTradeAccountAPILib
+{
+    public partial class TradeAlertItem
+    {
+    }
+}

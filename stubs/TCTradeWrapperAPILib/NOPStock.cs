@@ -1,0 +1,7 @@
+// Stand-in for TCTradeWrapperAPILib.NOPStock (a COM type of the platform's server; the server is not rebuilt here).
+namespace TCTradeWrapperAPILib
+{
+    public partial class NOPStock
+    {
+    }
+}
