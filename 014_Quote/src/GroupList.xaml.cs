@@ -640,12 +640,14 @@ namespace Quote
                                     }
                                 }
                                 // Setting SelectedIndex raises comboBox_SelectionChanged, which
-                                // starts GetGroupList for the chosen class.
+                                // starts GetGroupList for the chosen class; the tree is loaded here
+                                // as well, whatever the selection handler does.
                                 comboBox.SelectedIndex = selectIndex;
                                 System.Threading.Thread thread = new System.Threading.Thread(() => 
                                 { 
                                     GetGroupList(); 
                                 });
+                                thread.Start();
                             }
                     }
                     catch (Exception ex)
