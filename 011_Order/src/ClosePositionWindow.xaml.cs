@@ -38,8 +38,9 @@ namespace Order
 
             // The API handles are read from Prop on separate threads, so they can still be null
             // for a short time after the window opens. CloseStockPosition checks TradeAPI for null
-            // for this reason.
-            if(QuoteAPI == null) { new Thread(delegate () { QuoteAPI = Prop.QuoteAPI; }).Start(); } 
+            // for this reason. The quote connection's status message (connected) runs SetData,
+            // which fills the window.
+            if(QuoteAPI == null) { new Thread(delegate () { QuoteAPI = Prop.QuoteAPI; QuoteAPI.OnCommandMsg += QuoteAPI_OnCommandMsg; }).Start(); } 
             if (TradeAPI == null) { new Thread(delegate () { TradeAPI = Prop.TradeAPI; }).Start(); } 
             
             pdata = data;
@@ -1202,6 +1203,17 @@ namespace Order
         private void btn_close_Click(object sender, RoutedEventArgs e)
         {
             this.Close();
+        }
+
+        /// <summary>
+        /// Detaches the status handler the constructor attached to the shared quote connection.
+        /// </summary>
+        private void ClosePositionWindow_Closed(object sender, EventArgs e)
+        {
+            if (QuoteAPI != null)
+            {
+                QuoteAPI.OnCommandMsg -= QuoteAPI_OnCommandMsg;
+            }
         }
     }
 }

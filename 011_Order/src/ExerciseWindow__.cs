@@ -379,6 +379,7 @@ namespace Order
                             return;
                     }
 
+                    // A ticked auto-exercise box marks the request with AUTOEXERCISE=1.
                     if (checkBox_autoExercise.IsChecked == true)
                     {
                         if (ToggleButtons.TradeAPI != null)
@@ -387,7 +388,8 @@ namespace Order
                                 "SYMBOL=" + data.Symbol +
                                 "&VOLUME=" + longQty +
                                 "&ACTIONTYPE=" + 1 +
-                                "&LONGQTY=" + data.SumLongQty;
+                                "&LONGQTY=" + data.SumLongQty +
+                                "&AUTOEXERCISE=1";
 
                             var aid = data.BrokerID + "-" + data.Account;
                             ToggleButtons.TradeAPI.GeneralQuery(0, "ExecEtfOptExercise", qstr, subType: 1, aid: aid);

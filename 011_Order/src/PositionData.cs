@@ -1532,6 +1532,20 @@ namespace Order
                 Notify("Sort_Mid");
             }
         }
+        public decimal Sort_Mid
+        {
+            get
+            {
+                decimal qty = new decimal(0);
+                decimal.TryParse(this.Mid, out qty);
+                return qty;
+            }
+            set
+            {
+
+            }
+
+        }
 
         private string _Theory;
         public string Theory
@@ -1592,6 +1606,20 @@ namespace Order
                 Notify("Liquidation");
                 Notify("Sort_Liquidation");
             }
+        }
+        public decimal Sort_Liquidation
+        {
+            get
+            {
+                decimal qty = new decimal(0);
+                decimal.TryParse(this.Liquidation, out qty);
+                return qty;
+            }
+            set
+            {
+
+            }
+
         }
 
         private string _RealValue;
@@ -2491,7 +2519,7 @@ namespace Order
 
                 Notify("Gamma");
                 Notify("Sort_Gamma");
-                Notify("QtyGammma");
+                Notify("QtyGamma");
             }
         }
 

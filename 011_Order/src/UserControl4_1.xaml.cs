@@ -29,6 +29,9 @@ using Order.Converter;
 using TCoreAPI;
 using TCQuoteWrapperAPILib;
 using TCTradeWrapperAPILib;
+using ColumnSettingWindow = TQuote.ColumnSettingWindow;
+using ColumnData = TQuote.ColumnData;
+using DialogWindow = TCoreAPI.DialogWindow;
 
 namespace Order
 {
@@ -1036,6 +1039,7 @@ namespace Order
                             {
                                 if (data.OrderQty > 0)
                                 {
+                                    int nRetCode = ToggleButtons.TradeAPI.NewOrder2(9, data);
                                     Func.SystemLogger(LogStatus.DEBUG, this, "[New Order]" +
                                                         " ●[Symbol]" + data.Symbol.ToString() +
                                                         " ●[BrokerID]" + data.BrokerID.ToString() +
@@ -1059,6 +1063,15 @@ namespace Order
                                                         " ●[ExtCommands]" + data.ExtCommands.ToString() +
                                                         " ●[Synthetic]" + data.Synthetic.ToString() +
                                                         "");
+                                    if (nRetCode < 0)
+                                    {
+                                        string symbol_name = Util.GetSymbolName(data.Symbol);
+                                        string msg = Util.GetNewOrderErrorMsg(nRetCode);
+                                        Func.SystemLogger(LogStatus.DEBUG, this, "[New Order] error message = " + msg + " symbol = " + data.Symbol);
+                                        DialogWindow dw = new DialogWindow(6) { Owner = Prop.MainWindow };
+                                        dw.text1.Text = msg + Environment.NewLine + "(" + symbol_name + ")";
+                                        dw.ShowDialog();
+                                    }
                                 }
                             }
                             data.PositionEffect = 11;
@@ -1090,6 +1103,7 @@ namespace Order
                             {
                                 if (data.OrderQty > 0)
                                 {
+                                    int nRetCode = ToggleButtons.TradeAPI.NewOrder2(9, data);
                                     Func.SystemLogger(LogStatus.DEBUG, this, "[New Order]" +
                                                         " ●[Symbol]" + data.Symbol.ToString() +
                                                         " ●[BrokerID]" + data.BrokerID.ToString() +
@@ -1113,6 +1127,15 @@ namespace Order
                                                         " ●[ExtCommands]" + data.ExtCommands.ToString() +
                                                         " ●[Synthetic]" + data.Synthetic.ToString() +
                                                         "");
+                                    if (nRetCode < 0)
+                                    {
+                                        string symbol_name = Util.GetSymbolName(data.Symbol);
+                                        string msg = Util.GetNewOrderErrorMsg(nRetCode);
+                                        Func.SystemLogger(LogStatus.DEBUG, this, "[New Order] error message = " + msg + " symbol = " + data.Symbol);
+                                        DialogWindow dw = new DialogWindow(6) { Owner = Prop.MainWindow };
+                                        dw.text1.Text = msg + Environment.NewLine + "(" + symbol_name + ")";
+                                        dw.ShowDialog();
+                                    }
                                 }
                             }
                         }
@@ -1145,6 +1168,7 @@ namespace Order
                             {
                                 if (data.OrderQty > 0)
                                 {
+                                    int nRetCode = ToggleButtons.TradeAPI.NewOrder2(9, data);
                                     Func.SystemLogger(LogStatus.DEBUG, this, "[New Order]" +
                                                         " ●[Symbol]" + data.Symbol.ToString() +
                                                         " ●[BrokerID]" + data.BrokerID.ToString() +
@@ -1168,6 +1192,15 @@ namespace Order
                                                         " ●[ExtCommands]" + data.ExtCommands.ToString() +
                                                         " ●[Synthetic]" + data.Synthetic.ToString() +
                                                         "");
+                                    if (nRetCode < 0)
+                                    {
+                                        string symbol_name = Util.GetSymbolName(data.Symbol);
+                                        string msg = Util.GetNewOrderErrorMsg(nRetCode);
+                                        Func.SystemLogger(LogStatus.DEBUG, this, "[New Order] error message = " + msg + " symbol = " + data.Symbol);
+                                        DialogWindow dw = new DialogWindow(6) { Owner = Prop.MainWindow };
+                                        dw.text1.Text = msg + Environment.NewLine + "(" + symbol_name + ")";
+                                        dw.ShowDialog();
+                                    }
                                 }
                             }
                         }
@@ -1248,6 +1281,13 @@ namespace Order
 
         private void SetFilter(List<string> list_symbol = null)
         {
+            // A symbol list given (TargetSymbolList, OrderManager_SetFilter) becomes the product
+            // filter's selection; null keeps the current one.
+            if (list_symbol != null)
+            {
+                list_filter_symbol.Clear();
+                list_filter_symbol.AddRange(list_symbol.Where(symbol => symbol != "").Distinct());
+            }
             if (view != null)
             {
                 // The Filter is set through the dispatcher because a CollectionView may only be
@@ -1728,6 +1768,17 @@ namespace Order
                 MenuItem item = sender as MenuItem;
                 switch (int.Parse(item.Tag.ToString()))
                 {
+                    case 1://凍結\解凍欄位
+                        // The same toggle as UserControl4: unfreeze when columns are frozen, else
+                        // freeze up to the right-clicked column.
+                        if (myDataGrid.FrozenColumnCount > 0)
+                        {
+                            frozenColumnIndex = -1;
+                        }
+                        myDataGrid.FrozenColumnCount = frozenColumnIndex + 1;
+                        Func.SetAppCommonProperty("OrderManager_PositionFrozenColumn", myDataGrid.FrozenColumnCount.ToString());
+                        Func.SendMessage(this, MessageType.Command, myDataGrid.FrozenColumnCount, "OrderManager_PositionFrozenColumn");
+                        break;
                     case 2://Column Setting
                         System.Windows.Point p1 = Mouse.GetPosition(item);
                         System.Windows.Point point = item.PointToScreen(p1);

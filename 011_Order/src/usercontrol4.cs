@@ -24,6 +24,8 @@ using System.Threading;
 using Microsoft.Win32;
 using System.Windows.Threading;
 using NewOrderBox;
+using ColumnSettingWindow = TQuote.ColumnSettingWindow;
+using DialogWindow = TCoreAPI.DialogWindow;
 
 namespace Order
 {
@@ -131,6 +133,8 @@ namespace Order
             // The grid binds directly to the shared Common.positionDatas, the same list
             // OnQuoteGreeks walks to update rows.
             this.myDataGrid.ItemsSource = Common.positionDatas;
+            // The grouping view is the grid's default view over that list.
+            view = (ListCollectionView)CollectionViewSource.GetDefaultView(Common.positionDatas);
 
             I4Framework.Func.RegisterMessage(this, "OrderManager_EnableAnalysisAll", false);
             I4Framework.Func.RegisterMessage(this, "OrderManager_RefreshPositionData", false);
@@ -150,6 +154,9 @@ namespace Order
             {
                 new Thread(() =>
                 {
+                    QuoteAPI = TCoreAPI.Quote.Conn();
+                    QuoteAPI.OnCommandMsg += new _ITCQuoteAPIExEvents_OnCommandMsgEventHandler(QuoteAPI_OnCommandMsg);
+                    QuoteAPI.OnQuoteData += new _ITCQuoteAPIExEvents_OnQuoteDataEventHandler(QuoteAPI_OnQuoteData);
                 }).Start();
             }
 

@@ -12,7 +12,30 @@ namespace TCQuoteWrapperAPILib
 
     public partial class TCQuoteAPIEx
     {
-        public event _ITCQuoteAPIExEvents_OnCommandMsgEventHandler OnCommandMsg;
+        _ITCQuoteAPIExEvents_OnCommandMsgEventHandler commandMsg;
+
+        /// <summary>A handler attached here is first told the connection status, type 2 code 1
+        /// (connected), as a client that has just advised the server is: the stand-in's in-process
+        /// connection is always up. It arrives on a pool thread, as the server's events do; as with
+        /// a server's event call, an exception of the handler goes back to the caller (here: is
+        /// dropped) and does not end the program.</summary>
+        public event _ITCQuoteAPIExEvents_OnCommandMsgEventHandler OnCommandMsg
+        {
+            add
+            {
+                lock (gate) commandMsg += value;
+                System.Threading.ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    try { value(2, 1, ""); }
+                    catch (Exception) { }
+                });
+            }
+            remove
+            {
+                lock (gate) commandMsg -= value;
+            }
+        }
+
         public event _ITCQuoteAPIExEvents_OnQuoteDataEventHandler OnQuoteData;
 
         /// <summary>"symbol,name|symbol,name|…" answers keyed by the five classification levels joined with '/'.</summary>
@@ -92,6 +115,6 @@ namespace TCQuoteWrapperAPILib
         }
 
         /// <summary>Server side of the stand-in: connection and command messages.</summary>
-        public void PublishCommand(int msgType, int msgCode, string msgString) => OnCommandMsg?.Invoke(msgType, msgCode, msgString);
+        public void PublishCommand(int msgType, int msgCode, string msgString) => commandMsg?.Invoke(msgType, msgCode, msgString);
     }
 }

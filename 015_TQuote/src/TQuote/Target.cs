@@ -11,7 +11,8 @@ namespace TQuote
     /// (named by the option quotes, see TQuoteUC.QuoteAPI_OnQuoteData) on the board's quote
     /// connection, fills the header rows of target from their quotes and greeks, and keeps
     /// Common.target_price_underlying, the price the at-the-money strike is taken from
-    /// (the underlying's, or the future's when Common.ATMPriceType is 1).
+    /// (the underlying's, or the future's when Common.ATMPriceType is 1), re-marking the board's
+    /// at-the-money strikes (TQuoteUC.SetATM) when it changes.
     /// </summary>
     public class Target
     {
@@ -207,8 +208,15 @@ namespace TQuote
                 // The at-the-money price: the trade, or the reference before the first trade.
                 long atm = trade != long.MinValue && trade > 0 ? trade : reference;
                 if (atm != long.MinValue && atm > 0 &&
-                    ((Common.ATMPriceType == 0 && isUnderlying) || (Common.ATMPriceType == 1 && isQuote)))
+                    ((Common.ATMPriceType == 0 && isUnderlying) || (Common.ATMPriceType == 1 && isQuote)) &&
+                    Common.target_price_underlying != atm / Util.PriceScale)
+                {
+                    // A new price marks the at-the-money strikes again (SetATM runs on the UI thread).
                     Common.target_price_underlying = atm / Util.PriceScale;
+                    TQuoteUC board = TQuoteUC.self;
+                    if (board != null)
+                        board.Dispatcher.BeginInvoke(new Action(board.SetATM));
+                }
             }
             catch (Exception ex)
             {
