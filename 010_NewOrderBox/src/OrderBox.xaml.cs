@@ -61,6 +61,7 @@ namespace NewOrderBox
         public OrderBox(int type, string account, string brokerid, string symbol, int qty, int side, String underlying = "", List<String> list_account = null, int OrderTypes = 0, double Price = 0)
         {
             this.InitializeComponent();
+            Func.LoadResourceDictionary("pack://application:,,,/NewOrderBox;component/Styles.xaml");
 
             if (list_account != null)
             {

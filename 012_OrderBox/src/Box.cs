@@ -140,6 +140,7 @@ namespace OrderBox
             try
             {
                 InitializeComponent();
+                Func.LoadResourceDictionary("pack://application:,,,/OrderBox;component/Styles.xaml");
 
                 //初始化報價欄位
                 PD = new PriceData();

@@ -60,6 +60,7 @@ namespace OrderBox
         public Box2()
         {
             InitializeComponent();
+            Func.LoadResourceDictionary("pack://application:,,,/OrderBox;component/Styles.xaml");
 
             // One PopWindow is shared by every Box2. The first box to be built creates it.
             if (PopWindow.self == null)

@@ -95,6 +95,7 @@ namespace Quote
         public GroupList()
         {
             InitializeComponent();
+            Func.LoadResourceDictionary("pack://application:,,,/Quote;component/Styles.xaml");
             self = this;
             this.AllowDrop = false;
             // DefaultClassID is a comma-separated tree path whose first part is a combo key. For
@@ -692,7 +693,10 @@ namespace Quote
             {
                 this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (System.Threading.ThreadStart)(() =>
                     {
-                        LoadingIndicator = GenerateGif();
+                        // Two loads can overlap (the selection handler's and GetSymbolClassification's);
+                        // they share one indicator, so none is left behind over the tree.
+                        if (LoadingIndicator == null)
+                            LoadingIndicator = GenerateGif();
                         LoadingIndicator.Visibility = System.Windows.Visibility.Visible;
                         comboBox.IsEnabled = false;
                     }));

@@ -51,6 +51,7 @@ namespace Quote
         public UserControl6()
         {
             InitializeComponent();
+            Func.LoadResourceDictionary("pack://application:,,,/Quote;component/Styles.xaml");
 
             // A non-numeric resource value throws here. Numbers outside 1..10 keep the default of
             // 1. Ten is the number of levels each quote callback supplies.

@@ -51,6 +51,7 @@ namespace Quote
         public UserControl7(bool isDragImage = false)
         {
             this.InitializeComponent();
+            Func.LoadResourceDictionary("pack://application:,,,/Quote;component/Styles.xaml");
             this.AllowDrop = true;
             this.DataContext = CD;
 
