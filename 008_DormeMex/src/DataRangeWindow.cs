@@ -8,7 +8,6 @@ using System.Threading;
 using DormeMex.commands;
 using DormeMex.table;
 using PMAdapterInterface;
-using PMAdapterInterface.action;
 using DormeMex.Common;
 using DormeMex.Strings;
 using DormeMex.windows;

@@ -1,6 +1,5 @@
 using DormeMex.views;
 
-using PMAdapterInterface.backtester;
 
 namespace DormeMex
 {

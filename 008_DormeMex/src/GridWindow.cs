@@ -16,8 +16,7 @@ using SourceGrid.Cells.Views;
 using Aga.Controls.Tree;
 using Aga.Controls.Tree.NodeControls;
 using PMAdapterInterface.environment;
-using DormeMex.models;
-using BugSlayerNETClient;
+using BugSlayerClientNET;
 
 namespace DormeMex
 {
@@ -58,10 +57,11 @@ namespace DormeMex
 			} );
 
 			InitGlobalHotKeys( _mainForm );
-			// Copy is registered as a plain item. Paste, select-all and the two go-to rows are
+			// Copy and delete are registered as plain items. Paste, select-all and the two go-to rows are
 			// registered as conditional command items.
 			hotkeysMenuUpdatable.RegisterItem( copyToolStripMenuItem, UICommandID.CopyByHotkey );
 			hotkeysMenuUpdatable.RegisterConditionalCommandItem( pasteToolStripMenuItem, UICommandID.PasteByHotkey );
+			hotkeysMenuUpdatable.RegisterItem( deleteToolStripMenuItem, UICommandID.DeleteByHotkey );
 			hotkeysMenuUpdatable.RegisterConditionalCommandItem( selectAllStToolStripMenuItem, UICommandID.GridSelectAllStrategySymbols );
 			hotkeysMenuUpdatable.RegisterConditionalCommandItem( goToFirstStrategyRowToolStripMenuItem, UICommandID.GoToFirstStrategyRow );
 			hotkeysMenuUpdatable.RegisterConditionalCommandItem( goToLastStrategyRowToolStripMenuItem, UICommandID.GoToEndStrategyRow );

@@ -231,7 +231,7 @@ namespace DormeMex {
 				// The delegate must exist before LoadLayout, because LoadFromXml calls it to
 				// resolve each saved panel.
 				m_deserializeDockContent = new DeserializeDockContent(GetContentFromPersistString);
-				environment = new PortfolioCommon.Environment( this );
+				environment = new DormeMex.Environment( this );
 				wsp= ( _createType == WspCreateType.New ) ? new Workspace( environment, this ) : new Workspace( environment , this, path );
 				this.WorkspaceNameChangeHandler( null );
 				environment.PortfolioManager = this.Wsp.PortfolioManager;
@@ -503,6 +503,7 @@ namespace DormeMex {
 			portfolioMenu.RegisterItem( runOptimizationToolStripMenuItem, UICommandID.Optimize );
 			portfolioMenu.RegisterItem( copyToolStripMenuItem, UICommandID.CopyByHotkey );
 			portfolioMenu.RegisterConditionalCommandItem( pasteToolStripMenuItem, UICommandID.PasteByHotkey );
+			portfolioMenu.RegisterItem( removeSymbolToolStripMenuItem, UICommandID.DeleteByHotkey );
 			portfolioMenu.RegisterConditionalCommandItem( selectAllStToolStripMenuItem, UICommandID.GridSelectAllStrategySymbols );
 			portfolioMenu.RegisterConditionalCommandItem( goToFirstStrategyRowToolStripMenuItem, UICommandID.GoToFirstStrategyRow );
 			portfolioMenu.RegisterConditionalCommandItem( goToLastStrategyRowToolStripMenuItem, UICommandID.GoToEndStrategyRow );

@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using DormeMex.commands;
 using PMAdapterInterface.commands;
+using ICommandsCollection = DormeMex.commands.ICommandsCollection;
 
 namespace DormeMex.Controls
 {

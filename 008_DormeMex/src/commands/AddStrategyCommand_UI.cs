@@ -1,8 +1,6 @@
 namespace DormeMex.commands
 {
 	using PMAdapterInterface.portfolio;
-	using PMAdapterInterface.strategy;
-	using PMAdapterInterface.symbols;
 	using DormeMex.Strings;
 
 	internal class AddStrategyCommand_UI : UIBaseWrapCommand

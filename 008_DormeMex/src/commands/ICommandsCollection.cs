@@ -1,6 +1,4 @@
 using PMAdapterInterface.portfolio;
-using PMAdapterInterface.symbol;
-using PMAdapterInterface.plugin;
 using PMAdapterInterface.commands;
 using PMAdapterInterface.environment;
 

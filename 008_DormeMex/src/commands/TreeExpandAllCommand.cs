@@ -1,4 +1,3 @@
-using PMAdapterInterface.strategy;
 using Aga.Controls.Tree;
 namespace DormeMex.commands
 {

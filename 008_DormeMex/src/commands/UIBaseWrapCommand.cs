@@ -6,7 +6,6 @@ namespace DormeMex.commands
 	using PMAdapterInterface.commands;
 	using PMAdapterInterface.environment;
 	using PMAdapterInterface.portfolio;
-	using PMAdapterInterface.views;
 
     /// <summary>
     /// Forwards Do and Enabled to the business-layer command with the same id.
@@ -19,7 +18,7 @@ namespace DormeMex.commands
 		public UIBaseWrapCommand( UICommandID _id, UICommandContext _context ) : base( _id, _context )
 		{
 			uIEnvironment = _context.UIEnvironment;
-			blCommand = _context.PortfolioManager.Commands.GetCommand( id );
+			blCommand = _context.PortfolioManager.Commands.GetCommand( (CommandID)id );
 			// Changes to the wrapped command reach this one through OnChangeEvent.
 			blCommand.Changed += new ChangesHandler( OnChangeEvent );
 			UpdateState();

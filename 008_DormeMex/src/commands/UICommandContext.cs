@@ -1,9 +1,7 @@
 namespace DormeMex.commands
 {
-	using PMAdapterInterface.symbols;
 	using DormeMex.Common;
 	using DormeMex.windows;
-	using DormeMex.symbols;
 	using PMAdapterInterface.portfolio;
 	using PortfolioCommon;
 

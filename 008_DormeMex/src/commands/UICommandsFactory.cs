@@ -52,6 +52,7 @@ namespace DormeMex.commands {
 			new GoToEndStrategyRowCommand(context);
 			new CopyByHotkeyCommand(context);
 			new PasteByHotkeyCommand(context);
+			new DeleteByHotkeyCommand(context);
 
 			//Дополненные UI command
 			FillRowDirectedCommands(
@@ -137,7 +138,7 @@ namespace DormeMex.commands {
 		public IDynamicCommand CreateDynamicCommand(UICommandID id, ICurrentContext _context) { 
 			// Each call builds a new command that is not stored here. The caller owns it, and
 			// TreeViewActorBase disposes it when a drag ends.
-			return context.PortfolioManager.Commands.CreateDynamicCommand(id, _context);}
+			return context.PortfolioManager.Commands.CreateDynamicCommand((CommandID)id, _context);}
 		#endregion
 
 		/// <summary>

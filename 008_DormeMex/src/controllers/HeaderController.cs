@@ -4,11 +4,9 @@ using SourceGrid.Cells;
 using SourceGrid.Cells.Controllers;
 using SourceGrid;
 
-using DormeMex.models;
 using DormeMex.views;
 using DormeMex.commands;
 using PMAdapterInterface.environment;
-using PMAdapterInterface.symbols;
 
 namespace DormeMex.controllers
 {

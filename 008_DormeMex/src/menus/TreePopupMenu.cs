@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Aga.Controls.Tree;
 using Aga.Controls.Tree.NodeControls;
 using DormeMex.commands;
-using PMAdapterInterface.action;
 using PMAdapterInterface.environment;
 using DormeMex.Strings;
 

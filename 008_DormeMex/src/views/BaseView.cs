@@ -7,7 +7,6 @@ namespace DormeMex.views
 	using DormeMex.Common;
 	using DormeMex.windows;
 	using PMAdapterInterface.portfolio;
-	using DormeMex.models;
 	using PortfolioCommon;
 	
 	/// <summary>

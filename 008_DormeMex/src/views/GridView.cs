@@ -70,7 +70,7 @@ namespace DormeMex.views
             grid.ColumnsCount = ColumnsCount;
             strategiesViews = new List<StrategyGridView>();
             strategiesViewsIndex = new List<int>();
-            grid.BorderStyle = BorderStyle.FixedSingle;
+            grid.BorderStyle = DevAge.Drawing.BorderStyle.FixedSingle;
             InitCellViews();
             AdditioanalInitCommands();
 
@@ -116,6 +116,7 @@ namespace DormeMex.views
             ((GoToEndStrategyRowCommand)mainController.Commands.GetCommand(UICommandID.GoToEndStrategyRow)).GridView = this;
             ((CopyByHotkeyCommand)mainController.Commands.GetCommand(UICommandID.CopyByHotkey)).GridView = this;
             ((PasteByHotkeyCommand)mainController.Commands.GetCommand(UICommandID.PasteByHotkey)).GridView = this;
+            ((DeleteByHotkeyCommand)mainController.Commands.GetCommand(UICommandID.DeleteByHotkey)).GridView = this;
             grid.Commands = mainController.Commands;
         }
 

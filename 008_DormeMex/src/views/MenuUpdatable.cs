@@ -9,10 +9,9 @@ using PMAdapterInterface.environment;
 using PMAdapterInterface.portfolio;
 
 
-using DormeMex.interfaces;
-using DormeMex.controllers.mediator;
 using DormeMex.menus;
 using DormeMex.commands;
+using ICommandsCollection = DormeMex.commands.ICommandsCollection;
 
 namespace DormeMex.views
 {

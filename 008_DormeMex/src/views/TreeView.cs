@@ -11,11 +11,9 @@ using Aga.Controls.Tree.NodeControls;
 using System.ComponentModel;
 using DormeMex;
 using DormeMex.Controls;
-using DormeMex.controllers.mediator;
 using DormeMex.commands;
 using DormeMex.views.tree;
 using PMAdapterInterface;
-using DormeMex.views.datarange;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 
@@ -174,7 +172,7 @@ namespace DormeMex.views
 		{
 			// Only strategy nodes can be renamed in place; showing the editor on any other node
 			// type is cancelled.
-			if(((PortfolioNode)tree.CurrentNode.Tag).ModelNodeType!=eNodeType.Strategy)
+			if(((PortfolioNode)tree.CurrentNode.Tag).ModelNodeType!=PortfolioNode.ModelType.Strategy)
 				e.Cancel = true;
 		}
 
@@ -204,6 +202,9 @@ namespace DormeMex.views
 			
 			PasteByHotkeyCommand pasteByHotkeyCommand = (PasteByHotkeyCommand)mainController.Commands.GetCommand( UICommandID.PasteByHotkey );
 			pasteByHotkeyCommand.TreeView = this;
+
+			DeleteByHotkeyCommand deleteByHotkeyCommand = (DeleteByHotkeyCommand)mainController.Commands.GetCommand( UICommandID.DeleteByHotkey );
+			deleteByHotkeyCommand.TreeView = this;
 
 			var beginRenameCommand = (BeginRenameStrategyCommand)mainController.Commands.GetCommand( UICommandID.BeginRenameStrategy );
 			beginRenameCommand.Editor = mainForm.TreeWindow.NodeTextBox;

@@ -1,0 +1,123 @@
+// Tests of the rules 008_DormeMex's jobs rest on: the bounds of the settings and data-range boxes, and the
+// layout's persistence through the base64 form and the registry settings provider.
+using System;
+using System.Configuration;
+using System.Drawing;
+using System.Globalization;
+using System.Threading;
+using System.Windows.Forms;
+using DormeMex.Common;
+using DormeMex.Persist;
+using DormeMex.windows.DataRange;
+using DormeMex.windows.PortfolioSettings;
+using Xunit;
+
+namespace DormeMex.Tests
+{
+	public class RulesTests
+	{
+		public RulesTests()
+		{
+			Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+		}
+
+		static bool Passes(TextBox box, string text)
+		{
+			box.Text = text;
+			try
+			{
+				box.GetType().GetMethod("Validate", Type.EmptyTypes).Invoke(box, null);
+				return true;
+			}
+			catch (System.Reflection.TargetInvocationException e) when (e.InnerException is VerifyingException)
+			{
+				return false;
+			}
+		}
+
+		[Fact]
+		public void ValidatingBoxes_AcceptOnlyTheirBounds()
+		{
+			var total = new TotalPositionSize();
+			Assert.False(Passes(total, ""));
+			Assert.False(Passes(total, "0"));
+			Assert.True(Passes(total, "0.5"));
+			Assert.True(Passes(total, "100"));
+			Assert.False(Passes(total, "100.5"));
+
+			var position = new PositionSize();
+			position.SetContextControl(new TextBox { Text = "40" });
+			Assert.True(Passes(position, "40"));
+			Assert.False(Passes(position, "40.5"));
+
+			var capital = new InitialPortfolioCapital();
+			Assert.True(Passes(capital, "1000000000000"));
+			Assert.False(Passes(capital, "1000000000001"));
+			Assert.False(Passes(capital, "0"));
+
+			var margin = new MarginValue();
+			Assert.True(Passes(margin, "0"));
+			Assert.False(Passes(margin, "101"));
+			margin.Enabled = false;
+			Assert.True(Passes(margin, ""));
+
+			var absolute = new AbsoluteMaxPotentialLoss();
+			Assert.True(Passes(absolute, "0.001"));
+			Assert.False(Passes(absolute, "0.0009"));
+
+			var relative = new MaxPotentialLoss();
+			Assert.False(Passes(relative, "0"));
+			Assert.True(Passes(relative, "100"));
+
+			var back = new TextBoxBackNumber();
+			Assert.False(Passes(back, "0"));
+			Assert.True(Passes(back, "100000"));
+			Assert.False(Passes(back, "100001"));
+		}
+
+		[Fact]
+		public void GuiSettings_RoundTripThroughBase64()
+		{
+			var data = new PortfolioGUISettingsData
+			{
+				mainFormRect = new Rectangle(10, 20, 900, 600),
+				windowState = FormWindowState.Maximized,
+				dockLayout = new byte[] { 1, 2, 3 },
+				gridControlWidth = 640
+			};
+			var back = (PortfolioGUISettingsData)PortfolioGUISettings.FromBase64String(PortfolioGUISettings.ToBase64String(data));
+			Assert.Equal(data.mainFormRect, back.mainFormRect);
+			Assert.Equal(FormWindowState.Maximized, back.windowState);
+			Assert.Equal(new byte[] { 1, 2, 3 }, back.dockLayout);
+			Assert.Equal(640, back.gridControlWidth);
+		}
+
+		[SettingsProvider(typeof(RegistrySettingsProvider))]
+		public class ProbeSettings : ApplicationSettingsBase
+		{
+			[UserScopedSetting]
+			public string Value
+			{
+				get { return (string)this["Value"]; }
+				set { this["Value"] = value; }
+			}
+		}
+
+		[Fact]
+		public void RegistrySettingsProvider_KeepsAValueForTheNextInstance()
+		{
+			string value = Guid.NewGuid().ToString();
+			try
+			{
+				var first = new ProbeSettings();
+				first.Value = value;
+				first.Save();
+				Assert.Equal(value, new ProbeSettings().Value);
+			}
+			finally
+			{
+				Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\AlviZo\" + typeof(ProbeSettings).FullName, false);
+			}
+		}
+	}
+}
