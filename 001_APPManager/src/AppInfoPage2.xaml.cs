@@ -16,6 +16,7 @@ using I4Framework;
 using System.Windows.Controls.Primitives;
 using Microsoft.Win32;
 using Newtonsoft.Json;
+using static APPManager.Common;
 
 using Newtonsoft.Json.Linq;
 namespace APPManager

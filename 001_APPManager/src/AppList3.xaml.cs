@@ -7,6 +7,7 @@ using System.IO;
 using System.Net;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using ReadINI;
 using System.Windows.Media;
 using System.Collections.Specialized;
 using System.Windows.Input;
@@ -15,7 +16,9 @@ using System.Diagnostics;
 using System.Windows.Media.Effects;
 using System.Windows.Forms.Integration;
 using System.Drawing.Imaging;
+using APPManager.Login;
 using I4Framework;
+using I4Framework.Extension;
 using System.Text;
 
 

@@ -84,7 +84,7 @@ namespace APPManager
                 try
                 {
                     Func.SystemLogger(Define.LogStatus.LOG_INFO, this, "[AppListItem] GetAppInfoMap 1 " + appId);
-                    Serializable.Property<string, string> appInfo = Download.AppInfo.GetAppInfoMap(appnewfile, this);
+                    I4Framework.Serializable.Property<string, string> appInfo = Download.AppInfo.GetAppInfoMap(appnewfile, this);
                     if (appInfo != null)
                     {
                         appVersion = appInfo["APPVER"];
@@ -486,7 +486,7 @@ namespace APPManager
                             Func.SystemLogger(Define.LogStatus.LOG_INFO, this, "[AppListItem] GetAppInfoMap 2 " + appId);
                             // The info file is read again after install to confirm it is valid and
                             // to refresh TSR. A null map sends the app back for another download.
-                            Serializable.Property<string, string> appInfo = Download.AppInfo.GetAppInfoMap(MainContent.AppFilesPath + appId + @"\AppInfo.xml", this);
+                            I4Framework.Serializable.Property<string, string> appInfo = Download.AppInfo.GetAppInfoMap(MainContent.AppFilesPath + appId + @"\AppInfo.xml", this);
                             if (appInfo != null)
                             {
                                 // An app queued to run after its update is launched now. Otherwise
@@ -567,7 +567,7 @@ namespace APPManager
                 }
             }
 
-            Serializable.Property<string, string> appInfo = Download.AppInfo.GetAppInfoMap(path + "AppInfo.xml", this);
+            I4Framework.Serializable.Property<string, string> appInfo = Download.AppInfo.GetAppInfoMap(path + "AppInfo.xml", this);
 
             if (appInfo == null)
             {
@@ -579,7 +579,7 @@ namespace APPManager
             string cate = appInfo.ContainsKey("CATE") ? appInfo["CATE"] : "";
             string isForceUpdate = appInfo.ContainsKey("FORCE") ? appInfo["FORCE"] : "0";
             
-            MainContent.self.ExecuteApp(exeFile, appId, cate, "", appname, false, isForceUpdate, check_region: true);
+            MainContent.self.ExecuteApp(exeFile, appId, cate, "", appname, false, isForceUpdate);
 
             // Mouse-up bubbles from the icon to the grid, and the grid handler opens the info
             // page. Marking the event handled stops a launch click from also opening that page.

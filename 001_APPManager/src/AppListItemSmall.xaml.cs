@@ -19,9 +19,11 @@ using System.Net.Sockets;
 using System.IO;
 
 
+using CefSharp.Wpf;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xceed.Wpf.Toolkit;
+using APPManager.Properties;
 using I4Framework;
 using I4Framework.Serializable;
 using APPManager.Download;

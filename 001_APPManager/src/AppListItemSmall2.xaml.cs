@@ -11,6 +11,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using CefSharp;
+using CefSharp.Wpf;
 using I4Framework;
 using static I4Framework.Define;
 using I4Framework.Serializable;

@@ -159,7 +159,7 @@ namespace APPManager
                         m_appid = appid_name[0];
 
                         //讀取該appid的AppInfo.xml，檢查是否有包含FEEDBACK_PATH與FEEDBACK_FILE的資料
-                        Serializable.Property<string, string> property = null;
+                        I4Framework.Serializable.Property<string, string> property = null;
                         // The id is compared case-insensitively. For appmanager, property stays
                         // null, so the feedback files below are skipped.
                         if (m_appid.ToLower() != "appmanager")
@@ -567,7 +567,7 @@ namespace APPManager
 
                     if (System.IO.File.Exists(filePath))
                     {
-                        Serializable.Property<string, string> data = new Serializable.Property<string, string>();
+                        I4Framework.Serializable.Property<string, string> data = new I4Framework.Serializable.Property<string, string>();
 
                         System.Xml.XmlTextReader readerXml = new System.Xml.XmlTextReader(filePath);
                         data.ReadXml(readerXml);
@@ -580,7 +580,7 @@ namespace APPManager
                 {
                     if (File.Exists(Prop.AppRootPath + "AppFiles\\" + appid + "\\AppInfo.xml"))
                     {
-                        Serializable.Property<string, string> data = AppInfo.GetAppInfoMap(MainContent.AppFilesPath + appid + @"\AppInfo.xml", this, true);
+                        I4Framework.Serializable.Property<string, string> data = AppInfo.GetAppInfoMap(MainContent.AppFilesPath + appid + @"\AppInfo.xml", this, true);
 
                         if (data != null)
                             appver = data["APPVER"];

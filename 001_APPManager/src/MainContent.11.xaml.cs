@@ -16,8 +16,14 @@ using Newtonsoft.Json.Linq;
 using System.Security.Cryptography;
 using System.Windows.Interop;
 using Microsoft.Win32;
+using CefSharp.Wpf;
+using APPManager.Console;
+using APPManager.Console.Softles;
+using APPManager.Console.AppPortal;
 using APPManager.Download;
+using APPManager.Utility;
 using I4Framework;
+using ALMsprWin32;
 using static I4Framework.Define;
 using System.Windows.Controls.Primitives;
 
@@ -617,7 +623,7 @@ namespace APPManager
             }
         }
 
-        public void ShowSystemTrayMessage(String title, string info, string appid, string appver, bool newOnSale = false,
+        public void ShowSystemTrayMessage(String title, string info, string appid = "", string appver = "", bool newOnSale = false,
                                          int type = 0, int code = 0, String brokerName = "", String account = "", String msgDate = "", String msgTime = "", bool showPopMessage = true)
         {
             try

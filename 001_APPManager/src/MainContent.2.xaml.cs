@@ -15,9 +15,34 @@ using System.Windows.Threading;
 
 using Newtonsoft.Json;
 using Microsoft.Win32;
+using TCAdvPriceChartLib;
+using TCAlertLib;
+using TCAPLUSLib;
+using TCCHARTLib;
+using TCChart2Lib;
+using TCCOMAPILib;
+using TCCryptoLib;
+using TCFileLib;
+using TCFormulaParserLib;
+using TCLoggerAPILib;
+using TCLoginLib;
+using TCMDDailyLib;
+using TCMDMinuteLib;
+using TCMDOneDayMinuteLib;
 using TCMemberLoginAPILib;
+using TCPackAPILib;
+using TCQuoteLib;
+using TCReportLib;
+using TCSONLib;
+using TCTradeLib;
+using TCUIOPLIB;
+using TCPUBINFOLib;
+using TCSESSIONLib;
+using TCIOPLib;
 
 using I4Framework;
+using LoadParameter;
+using StrategyDesigner;
 using static I4Framework.Define;
 
 

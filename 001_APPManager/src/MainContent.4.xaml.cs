@@ -1,10 +1,13 @@
 namespace APPManager
 {
+    using CefSharp;
+    using CefSharp.Wpf;
     using I4Framework;
     using static I4Framework.Define;
     using Microsoft.Win32;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
+    using ReadINI;
     using System;
     using System.Windows;
     using System.Windows.Markup;

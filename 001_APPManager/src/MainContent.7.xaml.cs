@@ -13,6 +13,7 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using APPManager.Download;
 using APPManager.SystemManager;
+using APPManager.UserControls;
 using Gma.QrCodeNet.Encoding.Windows.Render;
 using I4Framework;
 using static I4Framework.Define;
@@ -27,6 +28,7 @@ using UserControl = System.Windows.Controls.UserControl;
 using MenuItem = System.Windows.Controls.MenuItem;
 using Application = System.Windows.Application;
 using Timer = System.Threading.Timer;
+using BarcodeQrCode;
 
 namespace APPManager
 {

@@ -1,4 +1,5 @@
 using I4Framework;
+using I4Framework.WebAPI;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

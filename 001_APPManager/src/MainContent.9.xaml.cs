@@ -1,3 +1,4 @@
+using APPManager.LoginSecurity;
 using I4Framework;
 using Microsoft.Win32;
 using Newtonsoft.Json;
@@ -14,6 +15,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Threading;
+using WebModules;
 using Xceed.Wpf.Toolkit;
 
 namespace APPManager

@@ -19,6 +19,8 @@ using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
+using CefSharp;
+using CefSharp.Wpf;
 
 using I4Framework.Serializable;
 using APPManager;
@@ -645,7 +647,7 @@ namespace APPManager
                                         {
                                             //開啟視窗
                                             DownloadingApp window = new DownloadingApp(appid, appname, local_ver, time, status, category, false, isFirstDownload);
-                                            window.Owner = App.Current.MainWindow;
+                                            window.Owner = Prop.MainWindow;
                                             window.OnFailedEvent += new DownloadingApp.DownloadFailedDelegate(downloadingWindow_OnFailedEvent);
                                             window.OnDownloadCompletedEvent += new DownloadingApp.DownloadCompletedDelegate(downloadingWindow_OnDownloadCompletedEvent);
                                             window.OnInstalledCompletedEvent += new DownloadingApp.InstalledCompletedDelegate(downloadingWindow_OnInstalledCompletedEvent);

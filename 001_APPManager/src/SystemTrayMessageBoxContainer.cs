@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
+using I4Framework.Interface;
 
 namespace APPManager
 {

@@ -1,4 +1,5 @@
 using I4Framework;
+using ReadINI;
 using System;
 using System.Diagnostics;
 using System.IO;

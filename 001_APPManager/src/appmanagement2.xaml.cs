@@ -224,7 +224,7 @@ namespace APPManager
                 // nothing is queued.
                 if ((MainContent.self.btn3.Visibility == Visibility.Visible) || (MenuBar.btn4 != null && MenuBar.btn4.Visibility == Visibility.Visible))
                 {
-                    DialogWindow loginWin = new DialogWindow(Define.DialogType.LOGIN, true);
+                    DialogWindow loginWin = new DialogWindow((int)Define.DialogType.LOGIN, true);
                     try
                     {
                         loginWin.Owner = Application.Current.MainWindow;
@@ -654,7 +654,7 @@ namespace APPManager
                 }
                 if (list_process.Count > 0)
                 {
-                    DialogWindow loginWin = new DialogWindow(Define.DialogType.KILL_RUNNING_APP, true);
+                    DialogWindow loginWin = new DialogWindow((int)Define.DialogType.KILL_RUNNING_APP, true);
                     try
                     {
                         loginWin.Owner = Prop.MainWindow;
@@ -673,7 +673,7 @@ namespace APPManager
                         {
                             // This dialog is modeless, so the kill below goes ahead while it is
                             // shown.
-                            DialogWindow loginWin2 = new DialogWindow(Define.DialogType.KILLING_APPS, false);
+                            DialogWindow loginWin2 = new DialogWindow((int)Define.DialogType.KILLING_APPS, false);
                             try
                             {
                                 loginWin2.Owner = Application.Current.MainWindow;

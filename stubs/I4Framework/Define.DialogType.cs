@@ -5,9 +5,11 @@ namespace I4Framework
     {
         public enum DialogType
         {
-            KILLING_APPS,
-            KILL_RUNNING_APP,
-            LOGIN,
+            // Values are the app manager's DialogWindow types for the same dialogs (its AppList
+            // opens 8, 5 and 6 where appmanagement2 names these).
+            KILLING_APPS = 6,
+            KILL_RUNNING_APP = 5,
+            LOGIN = 8,
         }
     }
 }

@@ -1,10 +1,11 @@
 // Stand-in for TCMemberLoginAPILib.MemberLoginAPI, the client object of the platform's member-login
 // COM server (sign-in, topics, general services; the server is not rebuilt here). A plain stand-in:
 // Connect succeeds, Login signs in any non-empty member id and password and reports the member as
-// logged in (OnMemberStatus 1, then OnCommandMsg 2/9 "core ready"), topics are kept per subscription
-// and only the host side (RaiseTopic) sends topic data. Entitlements stay unpaid: the member has no
-// paid service keys, so GetAppServiceKeyList answers "" and every DoSomething permission read gives
-// nothing.
+// logged in (OnMemberStatus 1, OnCommandMsg 4 "service keys ready", then 2/9 "core ready"), topics
+// are kept per subscription and only the host side (RaiseTopic) sends topic data. Entitlements stay unpaid: the member holds no
+// paid service key, so GetAppServiceKeyList answers "NONE" (a list naming no service; the app
+// manager skips its key check on an empty list, so the answer is not empty) and every DoSomething
+// permission read gives nothing.
 using System.Collections.Generic;
 
 namespace TCMemberLoginAPILib
@@ -58,7 +59,8 @@ namespace TCMemberLoginAPILib
             }
             memberID = id;
             OnMemberStatus?.Invoke(id, 1);
-            OnCommandMsg?.Invoke(2, 9, "");
+            OnCommandMsg?.Invoke(4, 0, "");   // the member's service keys are ready
+            OnCommandMsg?.Invoke(2, 9, "");   // the core is ready: the app manager may go on
             return 1;
         }
 
@@ -105,8 +107,8 @@ namespace TCMemberLoginAPILib
             return connected ? 1 : 0;
         }
 
-        /// <summary>The member's paid service keys: none.</summary>
-        public string GetAppServiceKeyList(string filter) => "";
+        /// <summary>The member's paid service keys, comma separated: none ("NONE").</summary>
+        public string GetAppServiceKeyList(string filter) => "NONE";
 
         public string GetGeneralService(string key)
         {

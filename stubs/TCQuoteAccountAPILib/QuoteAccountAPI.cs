@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace TCQuoteAccountAPILib
 {
     public delegate void _IQuoteAccountAPIEvents_OnCommandMsgEventHandler(int MsgType, int MsgCode, string Msg);
-    public delegate void _IQuoteAccountAPIEvents_OnQuoteStatusEventHandler(string QuoteID, string LoginID, int Status);
+    public delegate void _IQuoteAccountAPIEvents_OnQuoteStatusEventHandler(string QuoteID, int Status);
 
     public partial class QuoteAccountAPI
     {
@@ -59,7 +59,7 @@ namespace TCQuoteAccountAPILib
                         found = q;
                     }
             if (found != null)
-                OnQuoteStatus?.Invoke(found.QuoteID, found.LoginID, status);
+                OnQuoteStatus?.Invoke(found.QuoteID, status);
         }
 
         /// <summary>Server side of the stand-in: raises OnCommandMsg as the server would.</summary>

@@ -8,7 +8,7 @@ namespace TCTradeAccountAPILib
         public string Account { get; set; } = "";
         public string AccountName { get; set; } = "";
         public string AccountType { get; set; } = "";
-        public string BrokerType { get; set; } = "";
+        public int BrokerType { get; set; }
         public string InvestorID { get; set; } = "";
         public string InvestorName { get; set; } = "";
         public int Mulitple { get; set; }

@@ -7,7 +7,7 @@ namespace TCTradeAccountAPILib
         public string AlertID { get; set; } = "";
         public string Account { get; set; } = "";
         public string Symbol { get; set; } = "";
-        public int SymbolType { get; set; }
+        public string SymbolType { get; set; } = "";
         public string Exchange { get; set; } = "";
         public int Action { get; set; }
         public int ConditionType { get; set; }

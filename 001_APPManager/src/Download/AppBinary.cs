@@ -20,6 +20,7 @@ using System.Management;
 using System.Windows.Threading;
 using System.Windows.Controls;
 using SevenZip;
+using ProgressEventArgs = SevenZip.ProgressEventArgs;
 using Image = System.Drawing.Image;
 using Formatting = System.Xml.Formatting;
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Drawing;
 
+using I4MCoreAPI;
 using I4Framework;
 
 namespace APPManager.Download

@@ -4,6 +4,7 @@ using System.Net;
 using System.Text;
 using System.Windows.Forms;
 
+using I4MCoreAPI;
 using I4Framework;
 using I4Framework.Serializable;
 using Newtonsoft.Json;

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Windows.Forms;
+using I4MCoreAPI;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;

@@ -1,6 +1,9 @@
+using CefSharp;
+using forall;
 using Gma.QrCodeNet.Encoding;
 using Gma.QrCodeNet.Encoding.Windows.Render;
 using I4Framework;
+using I4Framework.Collections;
 using static I4Framework.Define;
 using I4Framework.Serializable;
 using Newtonsoft.Json;

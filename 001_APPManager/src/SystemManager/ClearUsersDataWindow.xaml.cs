@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System;
 using I4Framework;
+using I4Framework.WPF.Component;
 using static I4Framework.Define;
 using APPManager.Download;
 using System.Windows.Media;

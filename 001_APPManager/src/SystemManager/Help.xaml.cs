@@ -407,7 +407,7 @@ namespace APPManager.SystemManager
                 {
                     Common.install_teamviewer_enable_mcgo = false;
 
-                    I4Framework.DialogWindow dw = new I4Framework.DialogWindow(52, true, "", "", true);
+                    DialogWindow dw = new DialogWindow(52, true, "", "", true);
                     try
                     {
                         dw.Owner = MainContent.helpWin;
@@ -531,7 +531,7 @@ namespace APPManager.SystemManager
                 if (_loginWindowKey != "Algo" && _loginWindowKey != "")
                 {
                     APPManager.MainContent.GrayWindow(true);
-                    SystemManager.DialogWindow_ChangePassword dw = new SystemManager.DialogWindow_ChangePassword(1);
+                    DialogWindow_ChangePassword dw = new DialogWindow_ChangePassword(1);
                     if (Common.loginType == 0)
                     {
                         dw.broker_account = Common.TradeBrokerID + "-" + APPManager.MainContent.login_id;
@@ -587,7 +587,7 @@ namespace APPManager.SystemManager
         {
             try
             {
-                SystemManager.DialogWindow_ErrorReport dw = new SystemManager.DialogWindow_ErrorReport(0, "", "");
+                DialogWindow_ErrorReport dw = new DialogWindow_ErrorReport(0, "", "");
                 try
                 {
                     if (APPManager.MainContent.MainWindowPostfix == "4")

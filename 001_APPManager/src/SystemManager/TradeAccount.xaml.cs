@@ -269,6 +269,14 @@ namespace APPManager.SystemManager
 
             Thread thr_receive = new Thread(new ThreadStart(() =>
             {
+                if (MainContent.TradeAccountAPI == null)
+                {
+                    MainContent.TradeAccountAPI = new TCTradeAccountAPILib.TradeAccountAPI();
+                    MainContent.TradeAccountAPI.OnCommandMsg += TradeAccountAPI_OnCommandMsg;
+                    MainContent.TradeAccountAPI.OnGroupAccountUpdate += TradeAccountAPI_OnGroupAccountUpdate;
+                    MainContent.TradeAccountAPI.OnTradeStatus += TradeAccountAPI_OnTradeStatus;
+                }
+                MainContent.TradeAccountAPI.Connect();
             }));
 
             thr_receive.Start();

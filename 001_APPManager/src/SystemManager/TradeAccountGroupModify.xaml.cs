@@ -9,12 +9,15 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Ink;
 using Newtonsoft.Json;
+using CefSharp;
+using CefSharp.Wpf;
 using Microsoft.Win32;
 using System.Diagnostics;
 using System.Windows.Threading;
 using System.Management;
 using TCoreAPI;
 using I4Framework;
+using APPManager.UserManager;
 namespace APPManager.SystemManager
 {
     public partial class TradeAccountGroupModify : System.Windows.Controls.UserControl

@@ -1,4 +1,7 @@
 using APPManager.SystemManager;
+using APPManager.SystemManager.HandleTool.CM;
+using APPManager.SystemManager.HandleTool.SK;
+using APPManager.SystemManager.HandleTool.Yuanta;
 using I4Framework;
 using System;
 using System.Windows;

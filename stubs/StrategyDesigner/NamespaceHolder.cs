@@ -1,0 +1,7 @@
+// Stand-in for the outside library StrategyDesigner: 001_APPManager names only its namespace and uses no member.
+
+namespace StrategyDesigner
+{
+    // A namespace needs a type to exist in a referenced assembly; this one is not used.
+    internal static class NamespaceHolder { }
+}
