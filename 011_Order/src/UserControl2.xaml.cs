@@ -1,17 +1,15 @@
 // Order.UserControl2: the order report grid, two of which OrderReport shows: every order, and (with
 // WorkingOnly) the orders still working. It lists Common.reportDatas (filled by ToggleButtons),
 // narrowed to the symbols of the position rows marked by a click (OrderManager_FilterPositionSymbol);
-// it can be grouped (SetGroupWindow), exported to CSV and have its columns chosen.
+// it can be grouped (SetGroupWindow).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using System.Windows.Input;
 using I4Framework;
 using static I4Framework.Define;
-using ColumnSettingWindow = TQuote.ColumnSettingWindow;
 
 namespace Order
 {
@@ -40,7 +38,6 @@ namespace Order
             myDataGrid.ItemsSource = view;
 
             btn_group.Click += btn_group_Click;
-            myDataGrid.ContextMenu = CreateContextMenu();
             Loaded += (s, e) =>
             {
                 txt_title.Text = WorkingOnly ? Func.GetResource("TradeReport.k02", "Working Orders").ToString()
@@ -57,25 +54,6 @@ namespace Order
             {
                 Dispatcher.BeginInvoke(new Action(() => view.Refresh()));
             }
-        }
-
-        private ContextMenu CreateContextMenu()
-        {
-            ContextMenu menu = new ContextMenu();
-            MenuItem csv = new MenuItem { Header = Func.GetResource("TradeReport.k62", "Export CSV").ToString() };
-            csv.Click += (s, e) => Common.ExportCsv(myDataGrid, Func.GetResource("TradeReport.k01", "Orders").ToString(), 1);
-            menu.Items.Add(csv);
-            MenuItem columns = new MenuItem { Header = Func.GetResource("ColumnSettingWindow.k0100", "Column Setting").ToString() };
-            columns.Click += (s, e) =>
-            {
-                ColumnSettingWindow window = new ColumnSettingWindow(this);
-                Point point = PointToScreen(Mouse.GetPosition(this));
-                window.Top = point.Y - 100;
-                window.Left = point.X - 70;
-                window.ShowDialog();
-            };
-            menu.Items.Add(columns);
-            return menu;
         }
 
         private void btn_group_Click(object sender, RoutedEventArgs e)
@@ -107,19 +85,6 @@ namespace Order
                 view.GroupDescriptions.Add(new PropertyGroupDescription(property));
             }
             txt_group.Text = grouplist.Count == 0 ? "" : "（" + string.Join(" > ", grouplist) + "）";
-        }
-
-        /// <summary>Shows the columns ticked in the column window (matched by header).</summary>
-        public void ModifyColumnSetting()
-        {
-            foreach (DataGridColumn col in myDataGrid.Columns)
-            {
-                TQuote.ColumnData data = ColumnSettingWindow.colDatas.FirstOrDefault(c => c.Name == (col.Header ?? "").ToString());
-                if (data != null)
-                {
-                    col.Visibility = data.Check ? Visibility.Visible : Visibility.Collapsed;
-                }
-            }
         }
     }
 }

@@ -1509,6 +1509,10 @@ namespace Order
                     int type = int.Parse(MsgData.ToString());
                     ToggleButtons.productType = type;
                 }
+                else if (Group.ToString() == "OrderManager_PositionFreezeColumn")
+                {
+                    myDataGrid.FrozenColumnCount = int.Parse(MsgData.ToString());
+                }
                 else if (Group.ToString() == "OrderManager_PositionColumnIndex")
                 {
                     // The display-index handler is detached while saved positions are restored.
@@ -1777,7 +1781,7 @@ namespace Order
                         }
                         myDataGrid.FrozenColumnCount = frozenColumnIndex + 1;
                         Func.SetAppCommonProperty("OrderManager_PositionFrozenColumn", myDataGrid.FrozenColumnCount.ToString());
-                        Func.SendMessage(this, MessageType.Command, myDataGrid.FrozenColumnCount, "OrderManager_PositionFrozenColumn");
+                        Func.SendMessage(this, MessageType.Command, myDataGrid.FrozenColumnCount, "OrderManager_PositionFreezeColumn");
                         break;
                     case 2://Column Setting
                         System.Windows.Point p1 = Mouse.GetPosition(item);
@@ -2040,6 +2044,8 @@ namespace Order
                             list2.Add(Func.GetResource("PositionReport.k03", null).ToString());
                             SetGroup(list1, list2);
                         }
+                        // The context menu is built once, as in UserControl4.
+                        myDataGrid.ContextMenu = CreateContentMenu();
                         RestoreColumnSetting();
                     }
                     catch (Exception er)

@@ -2310,14 +2310,15 @@ namespace Order
                         // This works as a toggle. With columns frozen it unfreezes to 0. Otherwise
                         // it freezes up to and including the right-clicked column, e.g. index 3
                         // gives 4 frozen columns, and without any right-click -1 gives 0. The
-                        // count is saved and sent as OrderManager_PositionFrozenColumn.
+                        // count is saved (OrderManager_PositionFrozenColumn) and sent as
+                        // OrderManager_PositionFreezeColumn, the group the panels register.
                         if (myDataGrid.FrozenColumnCount > 0)
                         {
                             frozenColumnIndex = -1;
                         }
                         myDataGrid.FrozenColumnCount = frozenColumnIndex + 1;
                         I4Framework.Func.SetAppCommonProperty("OrderManager_PositionFrozenColumn", myDataGrid.FrozenColumnCount.ToString());
-                        I4Framework.Func.SendMessage(this, Define.MessageType.Command, myDataGrid.FrozenColumnCount, "OrderManager_PositionFrozenColumn");
+                        I4Framework.Func.SendMessage(this, Define.MessageType.Command, myDataGrid.FrozenColumnCount, "OrderManager_PositionFreezeColumn");
                         break;
                     case 2: //欄位設置
                         // The mouse position relative to the item is converted to screen
