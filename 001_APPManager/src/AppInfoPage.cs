@@ -25,7 +25,7 @@ namespace APPManager
 
         public AppInfoPage()
         {
-            btn_run.Content = I4Framework.Func.GetResource("APPM.k1301", "Run").ToString();
+            btn_run.Content = I4Framework.Func.GetResource("APPM.k2001", "Execute").ToString();
             btn_run.Click += (s, e) => MainContent.self.ExecuteApp(exeFileName, appId, "", "", appName);
             StackPanel head = new StackPanel { Orientation = Orientation.Horizontal };
             head.Children.Add(image);

@@ -77,7 +77,7 @@ namespace APPManager
                 loginData.Id = memberId;
                 if (memberId == "")
                 {
-                    loginData.ErrMsg = Func.GetResource("TCoreLogin.k004", "Please enter ID").ToString();
+                    loginData.ErrMsg = Func.GetResource("TCoreLogin.EnterID", "Please enter ID").ToString();
                     return;
                 }
                 if (password == "" && pwd_save == "")
@@ -285,7 +285,7 @@ namespace APPManager
         public static void ShowProxySettingWindow()
         {
             string proxy = Func.GetAppCommonProperty("ProxyAddress", "").ToString();
-            string answer = Prompt(Func.GetResource("TCoreLogin.k040", "Proxy (host:port)").ToString(), proxy);
+            string answer = Prompt(Func.GetResource("TCoreLogin.Proxy", "Proxy (host:port)").ToString(), proxy);
             if (answer == null)
                 return;
             Func.SetAppCommonProperty("ProxyAddress", answer.Trim(), false, null);
@@ -295,7 +295,7 @@ namespace APPManager
         /// <summary>Adds a login server ("name|address") to the list and selects it.</summary>
         public static void ShowServerListWindow(ComboBox combobox_server)
         {
-            string answer = Prompt(Func.GetResource("TCoreLogin.k041", "Server (name|address)").ToString(), "");
+            string answer = Prompt(Func.GetResource("TCoreLogin.Server", "Server (name|address)").ToString(), "");
             if (answer == null || !answer.Contains("|"))
                 return;
             string list = Func.GetAppCommonProperty("TACServerList", "").ToString();

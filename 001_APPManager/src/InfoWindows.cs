@@ -40,7 +40,7 @@ namespace APPManager
         {
             Button close = new Button { Content = Func.GetResource("APPM.k922", "Close").ToString() };
             close.Click += (s, e) => Hide();
-            SimpleWindow.Init(this, Func.GetResource("APPM.k1501", "Announcement").ToString(),
+            SimpleWindow.Init(this, Func.GetResource("APPM.Announcement", "Announcement").ToString(),
                 new ScrollViewer { Content = list, MaxHeight = 400, VerticalScrollBarVisibility = ScrollBarVisibility.Auto }, close);
             Closing += (s, e) => { e.Cancel = true; Hide(); };
         }
@@ -61,12 +61,12 @@ namespace APPManager
     {
         public RiskDisclosureWindow()
         {
-            Button agree = new Button { Content = Func.GetResource("APPM.k1502", "Agree").ToString(), IsDefault = true };
-            Button disagree = new Button { Content = Func.GetResource("APPM.k1503", "Disagree").ToString(), IsCancel = true };
+            Button agree = new Button { Content = Func.GetResource("APPM.RiskDisclosure.Agree", "Agree").ToString(), IsDefault = true };
+            Button disagree = new Button { Content = Func.GetResource("APPM.RiskDisclosure.Disagree", "Disagree").ToString(), IsCancel = true };
             agree.Click += (s, e) => DialogResult = true;
             disagree.Click += (s, e) => DialogResult = false;
-            TextBlock text = new TextBlock { Text = Func.GetResource("APPM.k1504", "Trading involves risk.").ToString().Replace("\\n", Environment.NewLine), TextWrapping = TextWrapping.Wrap };
-            SimpleWindow.Init(this, Func.GetResource("APPM.k1505", "Risk disclosure").ToString(),
+            TextBlock text = new TextBlock { Text = Func.GetResource("APPM.RiskDisclosure.Text", "Trading involves risk.").ToString().Replace("\\n", Environment.NewLine), TextWrapping = TextWrapping.Wrap };
+            SimpleWindow.Init(this, Func.GetResource("APPM.RiskDisclosure", "Risk disclosure").ToString(),
                 new ScrollViewer { Content = text, MaxHeight = 400, VerticalScrollBarVisibility = ScrollBarVisibility.Auto }, agree, disagree);
         }
     }
@@ -76,7 +76,7 @@ namespace APPManager
     {
         public TeachWindow()
         {
-            CheckBox noMore = new CheckBox { Content = Func.GetResource("APPM.k1506", "Don't show again").ToString(), Margin = new Thickness(0, 8, 0, 0) };
+            CheckBox noMore = new CheckBox { Content = Func.GetResource("APPM.Teach.NoMore", "Don't show again").ToString(), Margin = new Thickness(0, 8, 0, 0) };
             Button ok = new Button { Content = Func.GetResource("APPM.k940", "OK").ToString(), IsDefault = true };
             ok.Click += (s, e) =>
             {
@@ -85,7 +85,7 @@ namespace APPManager
                 Close();
             };
             StackPanel body = new StackPanel();
-            body.Children.Add(new TextBlock { Text = Func.GetResource("APPM.k1507", "").ToString().Replace("\\n", Environment.NewLine), TextWrapping = TextWrapping.Wrap });
+            body.Children.Add(new TextBlock { Text = Func.GetResource("APPM.Teach.Text", "").ToString().Replace("\\n", Environment.NewLine), TextWrapping = TextWrapping.Wrap });
             body.Children.Add(noMore);
             SimpleWindow.Init(this, Func.GetResource("App.Name", "APP Manager").ToString(), body, ok);
         }
@@ -118,7 +118,7 @@ namespace APPManager
             body.Children.Add(multiplier);
             body.Children.Add(new TextBlock { Text = "QuoteDenominator" });
             body.Children.Add(denominator);
-            SimpleWindow.Init(this, Func.GetResource("APPM.k1508", "Price display").ToString(), body, ok, cancel);
+            SimpleWindow.Init(this, Func.GetResource("APPM.PriceDisplay", "Price display").ToString(), body, ok, cancel);
             Closing += (s, e) => { e.Cancel = true; Hide(); };
         }
     }

@@ -231,6 +231,12 @@ namespace APPManager
             InitializeComponent();
             self = this;
 
+            // The skin styles the part casts straight to Style (Styles.xaml), where the shell's skin lacks them.
+            ResourceDictionary styles = new ResourceDictionary { Source = new Uri("pack://application:,,,/APPManager;component/Styles.xaml") };
+            foreach (object key in styles.Keys)
+                if (Application.Current != null && Application.Current.TryFindResource(key) == null)
+                    Application.Current.Resources[key] = styles[key];
+
             // The member service: login, topics and the commands of the platform core.
             memberAPI = new MemberLoginAPI();
             memberAPI.OnCommandMsg += memberAPI_OnCommandMsg;
@@ -258,6 +264,7 @@ namespace APPManager
             };
 
             startWin = new DialogWindow(6, false, "", "", false);
+            image_systemMessage.Source = Func.GetImageFromFile(this, Prop.AppDictionariesRPath + "Images/systemtray_log.png", System.Drawing.Imaging.ImageFormat.Png, true);
 
             // The tray icon and its menu.
             m_notifyIcon = new System.Windows.Forms.NotifyIcon();
@@ -390,9 +397,18 @@ namespace APPManager
                 AppTagsPath = Prop.AppRootPath + "AppTags\\";
                 controllerPath = Prop.AppRootPath + "Controller\\";
                 AppManagerExeName = Path.GetFileName(Environment.GetCommandLineArgs()[0]);
+                // An app's desktop shortcut starts the manager with "run <appId>" (AppList's
+                // ShellLink); that app runs once the member has logged in.
+                string[] args = Prop.CommandLineArguments ?? new string[0];
+                if (args.Length >= 2 && args[0] == "run" && args[1] != "")
+                {
+                    runAppFromShortcut = true;
+                    appid_shortcut = args[1];
+                }
                 mc_zip_pwd = Func.GetAppGlobalPermanentData("MCZipPassword", "", false);
 
-                // The MultiCharts folders sit beside the registered platform-core executable.
+                // The MC folders sit beside the registered platform-core executable, as in
+                // RegisterMCComponents.
                 string tcore_key = Func.GetAppGlobalPermanentData("TCSystemName", "", false);
                 if (SessionType == "SIM")
                     tcore_key += "_SIM";
@@ -478,8 +494,8 @@ namespace APPManager
             }
         }
 
-        /// <summary>Writes the MultiCharts DLL permission the member service granted where the
-        /// MultiCharts plug-in reads it.</summary>
+        /// <summary>Writes the MC DLL permission the member service granted where the MC
+        /// plug-in reads it.</summary>
         static void DLLPermissionPatch()
         {
             try

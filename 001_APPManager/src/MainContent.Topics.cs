@@ -67,15 +67,22 @@ namespace APPManager
                             int.TryParse(F(2), out type);
                             ExecMCApp(F(0), F(1) == "" ? "MC" : F(1), type);
                             break;
-                        case "TRADE.FIRSTNEEDCHANGE": // broker-account: the trade password must be changed first
-                        case "PASSWORD_UPDATE":
-                            if (firstNeedChange_win == null || !firstNeedChange_win.IsVisible)
+                        case "TRADE.FIRSTNEEDCHANGE": // the trade password must be changed first
+                            // Mode 0 (old, new, again) is the one whose cancel answers the core.
+                            // It sets its DialogResult, so it is shown modally; while it is up,
+                            // ShowMainWindow waits (firstNeedChange_win).
+                            if (firstNeedChange_win == null)
                             {
-                                firstNeedChange_win = new DialogWindow_ChangePassword(Topic == "TRADE.FIRSTNEEDCHANGE" ? 1 : 0);
+                                firstNeedChange_win = new DialogWindow_ChangePassword(0);
                                 firstNeedChange_win.broker_account = data.Split(',')[0];
-                                firstNeedChange_win.Show();
+                                firstNeedChange_win.ShowDialog();
+                                firstNeedChange_win = null;
                             }
-                            firstNeedChange_win.Activate();
+                            else
+                                firstNeedChange_win.Activate();
+                            break;
+                        case "PASSWORD_UPDATE": // the answer to TRADE.CHANGE_PASSWORD: login,..,..,code,info
+                            Func.SendMessage(this, MessageType.Send, data, "ChangePwdResult");
                             break;
                     }
                 }

@@ -41,9 +41,9 @@ namespace APPManager
 
         public MenuBar()
         {
-            btn1 = MenuButtons.Make(Func.GetResource("APPM.k1401", "Apps").ToString(), "1", "APPM.MenuItem1");
-            btn2 = MenuButtons.Make(Func.GetResource("APPM.k1402", "My apps").ToString(), "2", "APPM.MenuItem2");
-            btn3 = MenuButtons.Make(Func.GetResource("APPM.k1403", "Settings").ToString(), "3", "APPM.MenuItem3");
+            btn1 = MenuButtons.Make(Func.GetResource("APPM.MenuApps", "Apps").ToString(), "1", "APPM.MenuItem1");
+            btn2 = MenuButtons.Make(Func.GetResource("APPM.k804", "Apps management").ToString(), "2", "APPM.MenuItem2");
+            btn3 = MenuButtons.Make(Func.GetResource("APPM.k803", "Settings").ToString(), "3", "APPM.MenuItem3");
             btn4 = MenuButtons.Make(Func.GetResource("APPM.k401", "System update").ToString(), "update", "RedButtonSquare");
             btn4.Visibility = Visibility.Collapsed;
             StackPanel panel = new StackPanel { Orientation = Orientation.Horizontal };
@@ -63,12 +63,12 @@ namespace APPManager
         public MenuBar2()
         {
             self = this;
-            btn1 = MenuButtons.Make(Func.GetResource("APPM.k1401", "Apps").ToString(), "1", "APPM.MenuItem1_Selected");
-            btn1_2 = MenuButtons.Make(Func.GetResource("APPM.k1401", "Apps").ToString(), "1", "APPM.MenuItem1");
-            btn2 = MenuButtons.Make(Func.GetResource("APPM.k1402", "My apps").ToString(), "2", "APPM.MenuItem2_Selected");
-            btn2_2 = MenuButtons.Make(Func.GetResource("APPM.k1402", "My apps").ToString(), "2", "APPM.MenuItem2");
-            btn3 = MenuButtons.Make(Func.GetResource("APPM.k1403", "Settings").ToString(), "3", "APPM.MenuItem3_Selected");
-            btn3_2 = MenuButtons.Make(Func.GetResource("APPM.k1403", "Settings").ToString(), "3", "APPM.MenuItem3");
+            btn1 = MenuButtons.Make(Func.GetResource("APPM.MenuApps", "Apps").ToString(), "1", "APPM.MenuItem1_Selected");
+            btn1_2 = MenuButtons.Make(Func.GetResource("APPM.MenuApps", "Apps").ToString(), "1", "APPM.MenuItem1");
+            btn2 = MenuButtons.Make(Func.GetResource("APPM.k804", "Apps management").ToString(), "2", "APPM.MenuItem2_Selected");
+            btn2_2 = MenuButtons.Make(Func.GetResource("APPM.k804", "Apps management").ToString(), "2", "APPM.MenuItem2");
+            btn3 = MenuButtons.Make(Func.GetResource("APPM.k803", "Settings").ToString(), "3", "APPM.MenuItem3_Selected");
+            btn3_2 = MenuButtons.Make(Func.GetResource("APPM.k803", "Settings").ToString(), "3", "APPM.MenuItem3");
             btn4 = MenuButtons.Make(Func.GetResource("APPM.k401", "System update").ToString(), "update", "RedButtonSquare");
             btn4.Visibility = Visibility.Collapsed;
             StackPanel panel = new StackPanel { Orientation = Orientation.Horizontal };

@@ -587,6 +587,7 @@ namespace APPManager
                     case "CancelUpdateAll":
                         updateAll_applayout = false;
                         break;
+                    case "RefreshUpdateCount": // the tiles send the count of apps to update
                     case "UpdateAppCountText":
                         // An empty string or "0" hides the badge, and any other text is shown as
                         // is. A null MsgData throws here and is only logged.

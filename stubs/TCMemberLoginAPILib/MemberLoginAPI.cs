@@ -3,9 +3,9 @@
 // Connect succeeds, Login signs in any non-empty member id and password and reports the member as
 // logged in (OnMemberStatus 1, OnCommandMsg 4 "service keys ready", then 2/9 "core ready"), topics
 // are kept per subscription and only the host side (RaiseTopic) sends topic data. Entitlements stay unpaid: the member holds no
-// paid service key, so GetAppServiceKeyList answers "NONE" (a list naming no service; the app
-// manager skips its key check on an empty list, so the answer is not empty) and every DoSomething
-// permission read gives nothing.
+// paid service key, so GetAppServiceKeyList answers "," (a list of empty entries: it names no
+// service, no service key is part of it, and it is not empty, since the app manager skips its key
+// check on an empty list) and every DoSomething permission read gives nothing.
 using System.Collections.Generic;
 
 namespace TCMemberLoginAPILib
@@ -107,8 +107,8 @@ namespace TCMemberLoginAPILib
             return connected ? 1 : 0;
         }
 
-        /// <summary>The member's paid service keys, comma separated: none ("NONE").</summary>
-        public string GetAppServiceKeyList(string filter) => "NONE";
+        /// <summary>The member's paid service keys, comma separated: none (",").</summary>
+        public string GetAppServiceKeyList(string filter) => ",";
 
         public string GetGeneralService(string key)
         {

@@ -17,14 +17,14 @@ namespace APPManager.SystemManager
 
         public ConnectionWindow()
         {
-            Title = Func.GetResource("APPM.k1601", "Connections").ToString();
+            Title = Func.GetResource("APPM.Connections", "Connections").ToString();
             Width = 520;
             Height = 420;
             WindowStartupLocation = WindowStartupLocation.CenterScreen;
             StackPanel root = new StackPanel { Margin = new Thickness(8) };
-            root.Children.Add(new TextBlock { Text = Func.GetResource("APPM.k1602", "Logged in").ToString(), FontWeight = FontWeights.Bold });
+            root.Children.Add(new TextBlock { Text = Func.GetResource("SM.k143", "Logged in").ToString(), FontWeight = FontWeights.Bold });
             root.Children.Add(MakeList(connDatas_login));
-            root.Children.Add(new TextBlock { Text = Func.GetResource("APPM.k1603", "Logged out").ToString(), FontWeight = FontWeights.Bold, Margin = new Thickness(0, 8, 0, 0) });
+            root.Children.Add(new TextBlock { Text = Func.GetResource("SM.k144", "Not Logged in").ToString(), FontWeight = FontWeights.Bold, Margin = new Thickness(0, 8, 0, 0) });
             root.Children.Add(MakeList(connDatas));
             Content = new ScrollViewer { Content = root, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
             Closing += (s, e) => { e.Cancel = true; Hide(); };

@@ -27,8 +27,8 @@ namespace APPManager.SystemManager
     static class QuoteText
     {
         public static string Status(int status) => status == 1
-            ? Func.GetResource("SM.k101", "Connected").ToString()
-            : Func.GetResource("SM.k102", "Disconnected").ToString();
+            ? Func.GetResource("SM.k143", "Logged in").ToString()
+            : Func.GetResource("SM.k144", "Not Logged in").ToString();
 
         public static void ShowPage(UserControl page, string title)
         {
@@ -104,7 +104,7 @@ namespace APPManager.SystemManager
             Dispatcher.BeginInvoke(new System.Action(() =>
             {
                 text_info.Text = quotename + "\n" + loginid + "\n" + QuoteText.Status(status);
-                btn_login.Content = status == 1 ? Func.GetResource("SM.k103", "Logout").ToString() : Func.GetResource("SM.k104", "Login").ToString();
+                btn_login.Content = status == 1 ? Func.GetResource("SM.k115", "Logout").ToString() : Func.GetResource("SM.k110", "Login").ToString();
             }));
         }
     }
@@ -251,12 +251,12 @@ namespace APPManager.SystemManager
                 if (group == "Greeks")
                 {
                     text_info.Text = item.quotename + "\n" + item.brokerGroupName;
-                    btn_login.Content = GreekEngineStatus == 1 ? Func.GetResource("SM.k105", "Stop engine").ToString() : Func.GetResource("SM.k106", "Start engine").ToString();
+                    btn_login.Content = GreekEngineStatus == 1 ? Func.GetResource("SM.StopGreeksEngine", "Stop engine").ToString() : Func.GetResource("SM.StartGreeksEngine", "Start engine").ToString();
                 }
                 else
                 {
                     text_info.Text = item.quotename + "\n" + item.loginid + "\n" + QuoteText.Status(item.status);
-                    btn_login.Content = item.status == 1 ? Func.GetResource("SM.k103", "Logout").ToString() : Func.GetResource("SM.k104", "Login").ToString();
+                    btn_login.Content = item.status == 1 ? Func.GetResource("SM.k115", "Logout").ToString() : Func.GetResource("SM.k110", "Login").ToString();
                 }
             }));
         }
