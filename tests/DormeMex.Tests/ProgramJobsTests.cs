@@ -1,5 +1,6 @@
-// Tests of 008_DormeMex (assembly AlviZo): one short test per job, driven through MainForm as the program
-// joins it (the portfolio engine is the stand-in of stubs/PortfolioManagerAdapter), run under Xvfb.
+// Tests of 008_DormeMex (assembly AlviZo): one short test per job of the workspace, the windows, the strategy
+// and run commands, driven through MainForm as the program joins it (the portfolio engine is the stand-in of
+// stubs/PortfolioManagerAdapter), run under Xvfb.
 using System;
 using System.Globalization;
 using System.IO;
@@ -19,47 +20,16 @@ using PMAdapterInterface.environment;
 using PMAdapterInterface.portfolio;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace DormeMex.Tests
 {
-	public class ProgramJobsTests : IDisposable
+	public class ProgramJobsTests : ProgramTestBase
 	{
-		readonly System.Collections.Generic.List<MainForm> forms = new System.Collections.Generic.List<MainForm>();
-
-		public ProgramJobsTests()
+		/// <summary>
+		/// Expand flags of the nodes that have children, depth first (the order the workspace keeps them in).
+		/// </summary>
+		static bool[] ExpandStates(TreeNodeAdv node)
 		{
-			Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-		}
-
-		MainForm Open(string path = null)
-		{
-			var form = new MainForm();
-			forms.Add(form);
-			form.CreateWorkspaceImpl(path == null ? WspCreateType.New : WspCreateType.Load, path);
-			return form;
-		}
-
-		public void Dispose()
-		{
-			foreach (var f in forms)
-				f.Dispose();
-		}
-
-		static T Find<T>(Control parent, string name) where T : Control
-		{
-			return (T)parent.Controls.Find(name, true).Single();
-		}
-
-		static ICommand Command(MainForm form, UICommandID id)
-		{
-			return form.MainController.Commands.GetCommand(id);
-		}
-
-		static void SelectCell(MainForm form, int strategy, int row, int column)
-		{
-			var ranges = new System.Collections.Generic.List<GridRangeOwned> { new GridRangeOwned(strategy, new GridRange(new GridRC(row, column), new GridRC(row, column))) };
-			((PortfolioCommon.Environment)form.Environment).DataMediator.SelectSymbols(ranges);
+			return node.Children.Where(c => c.Children.Count != 0).SelectMany(c => new[] { c.IsExpanded }.Concat(ExpandStates(c))).ToArray();
 		}
 
 		[Fact]
@@ -80,7 +50,8 @@ namespace DormeMex.Tests
 
 		/// <summary>
 		/// A version-1 file (the engine's bytes alone) loads; saving writes version 2 with the tree's expand
-		/// states, which a later load restores together with the edited portfolio settings.
+		/// states (one per node with children, depth first), which a later load restores together with the
+		/// edited portfolio settings.
 		/// </summary>
 		[Fact]
 		public void Workspace_LoadsVersion1_SavesVersion2_AndLoadsItBack()
@@ -89,23 +60,183 @@ namespace DormeMex.Tests
 			try
 			{
 				var first = Open();
+				Enter(first, 0, 0, 0, "AAPL");
+				Enter(first, 0, 0, 1, "SPY");
+				AddSignals(first, 0, "Cross");
+				Command(first, UICommandID.AddStrategy).Do();
+				Enter(first, 1, 0, 0, "MSFT");
+				Enter(first, 1, 0, 1, "QQQ");
 				File.WriteAllBytes(path, first.PortfolioManagerSite.Serialize(first.PortfolioManager));
 
 				var second = Open(path);
 				Assert.EndsWith(" - " + Path.GetFileNameWithoutExtension(path), second.Text);
 				Assert.Null(second.Wsp.TreeNodesStates);
 				Find<TextBox>(second.PortfolioSettingsWindow, "textBoxInitialCapital").Text = "250000";
-				second.TreeWindow.Tree.Root.Children[0].Expand();
+				var root = second.TreeWindow.Tree.Root;
+				root.Children[0].Children[0].Expand();
+				root.Children[0].Children[0].Children[0].Expand();
+				root.Children[1].Expand();
+				root.Children[1].Children[0].Children[0].Expand();
+				var states = new[] { false, true, true, false, true, false, true };
+				Assert.Equal(states, ExpandStates(root));
 				Assert.True(second.SaveWorkspace());
 
 				var third = Open(path);
 				Assert.Equal(250000, third.PortfolioManager.PortfolioProperties.InitialCapital);
 				Assert.NotNull(third.Wsp.TreeNodesStates);
-				Assert.True(third.TreeWindow.Tree.Root.Children[0].IsExpanded);
+				Assert.Equal(states, ExpandStates(third.TreeWindow.Tree.Root));
 			}
 			finally
 			{
 				File.Delete(path);
+			}
+		}
+
+		/// <summary>
+		/// Save is offered only after an edit (a strategy added, the data range's time zone) and is done by Ctrl+S in a dock
+		/// window; a saved workspace then gives way to New without a prompt.
+		/// </summary>
+		[Fact]
+		public void SaveFollowsEdits_AndNewStartsAnUntitledPortfolio()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "dormemex-test-" + Guid.NewGuid().ToString("N") + ".pws");
+			try
+			{
+				var seed = Open();
+				File.WriteAllBytes(path, seed.PortfolioManagerSite.Serialize(seed.PortfolioManager));
+				var form = Open(path);
+				Command(form, UICommandID.AddStrategy).Do();
+				var save = Item(form, "savePortfolioToolStripMenuItem");
+				Assert.True(save.Enabled);
+				HotkeyItem(form.DataRangeWindow, "savePortfolioToolStripMenuItem").PerformClick();
+				Assert.False(save.Enabled);
+				Assert.False(Item(form, "toolStripSave").Enabled);
+
+				Find<ComboBox>(form.DataRangeWindow, "comboBoxTimeZone").SelectedIndex = 0;
+				Assert.True(save.Enabled);
+				save.PerformClick();
+				Assert.False(save.Enabled);
+				Assert.Equal(TimeZoneMode.Local, form.PortfolioManager.SymbolsCommonSettings.TimeZone);
+
+				Item(form, "toolStripNew").PerformClick();
+				Assert.EndsWith(" - Untitled", form.Text);
+				Assert.Equal(1, form.PortfolioManager.Strategies.Count);
+				Assert.Equal(1, Find<ComboBox>(form.DataRangeWindow, "comboBoxTimeZone").SelectedIndex);
+
+				var saved = Open(path);
+				Assert.Equal(2, saved.PortfolioManager.Strategies.Count);
+				Assert.Equal(TimeZoneMode.Local, saved.PortfolioManager.SymbolsCommonSettings.TimeZone);
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		/// <summary>
+		/// File > Exit tears the workspace down and keeps the window's size and the dock layout, which the next start
+		/// restores.
+		/// </summary>
+		[Fact]
+		public void Exit_KeepsTheLayoutForTheNextStart()
+		{
+			var form = Open(show: true);
+			form.Size = new System.Drawing.Size(900, 640);
+			form.TreeWindow.Show(Find<WeifenLuo.WinFormsUI.Docking.DockPanel>(form, "panel1"), WeifenLuo.WinFormsUI.Docking.DockState.Hidden);
+			Item(form, "exitToolStripMenuItem").PerformClick();
+			Application.DoEvents();
+			Assert.False(form.Visible);
+			Assert.Null(form.Wsp);
+
+			var next = Open(show: true);
+			Assert.Equal(new System.Drawing.Size(900, 640), next.Size);
+			Assert.False(next.TreeWindow.Visible);
+			Assert.True(next.GridWindow.Visible);
+		}
+
+		/// <summary>
+		/// The View menu brings each dock window forward: a document tab behind another, or a window closed (hidden).
+		/// </summary>
+		[Fact]
+		public void ViewMenu_BringsEachWindowForward()
+		{
+			var form = Open(show: true);
+			var panel = Find<WeifenLuo.WinFormsUI.Docking.DockPanel>(form, "panel1");
+			Assert.True(form.DataRangeWindow.Visible);
+			Assert.False(form.PortfolioSettingsWindow.Visible);
+
+			Item(form, "portfolioSettingsToolStripMenuItem").PerformClick();
+			Assert.True(form.PortfolioSettingsWindow.Visible);
+			Assert.False(form.DataRangeWindow.Visible);
+			Item(form, "dataRangeToolStripMenuItem").PerformClick();
+			Assert.True(form.DataRangeWindow.Visible);
+
+			form.TreeWindow.Show(panel, WeifenLuo.WinFormsUI.Docking.DockState.Hidden);
+			form.GridWindow.Show(panel, WeifenLuo.WinFormsUI.Docking.DockState.Hidden);
+			Assert.False(form.TreeWindow.Visible || form.GridWindow.Visible);
+			Item(form, "strategyTreeToolStripMenuItem").PerformClick();
+			Item(form, "symbolListToolStripMenuItem").PerformClick();
+			Assert.True(form.TreeWindow.Visible && form.GridWindow.Visible);
+		}
+
+		/// <summary>
+		/// Backtest (toolbar) and optimization (Portfolio menu) run once the portfolio has a complete row and a signal;
+		/// each run makes its report available.
+		/// </summary>
+		[Fact]
+		public void BacktestAndOptimization_MakeTheirReportsAvailable()
+		{
+			var form = Open();
+			Enter(form, 0, 0, 0, "AAPL");
+			Enter(form, 0, 0, 1, "SPY");
+			AddSignals(form, 0, "Cross");
+			var performance = Item(form, "toolStripViewBackTest");
+			var optimization = Item(form, "viewOptimizationReportToolStripMenuItem1");
+			Assert.False(performance.Enabled || optimization.Enabled);
+
+			Item(form, "toolStripBackTest").PerformClick();
+			Assert.True(performance.Enabled);
+			Assert.False(optimization.Enabled);
+			Item(form, "runOptimizationToolStripMenuItem").PerformClick();
+			Assert.True(optimization.Enabled);
+		}
+
+		/// <summary>
+		/// The loss mode picks the boxes that count: in the relative mode the money box is neither checked nor
+		/// written, the percent and margin boxes are.
+		/// </summary>
+		[Fact]
+		public void PortfolioSettings_LossModeChoosesTheBoxesThatCount()
+		{
+			var form = Open();
+			var window = form.PortfolioSettingsWindow;
+			Find<RadioButton>(window, "radioButtonRelative").Checked = true;
+			var absolute = Find<TextBox>(window, "textBoxAbsoluteMaxPotentialLoss");
+			Assert.False(absolute.Enabled);
+			Assert.True(Find<TextBox>(window, "textBoxMaxPotentialLoss").Enabled && Find<TextBox>(window, "textBoxMarginValue").Enabled);
+
+			absolute.Text = "";
+			Find<TextBox>(window, "textBoxMaxPotentialLoss").Text = "40";
+			Find<TextBox>(window, "textBoxMarginValue").Text = "25";
+			form.Verify();
+			var properties = form.PortfolioManager.PortfolioProperties;
+			Assert.Equal(PotentialLossRules.EPotLossPerCntrctMode.Relative, properties.PotentialLossPerCtrct.Current);
+			Assert.Equal(40, properties.PotentialLossPerCtrct.GetValue(PotentialLossRules.EPotLossPerCntrctMode.Relative));
+			Assert.Equal(25, properties.MarginPerCtrct.GetValue(PotentialLossRules.EPotLossPerCntrctMode.Relative));
+		}
+
+		/// <summary>
+		/// A second start signals the running program (its named event) and stops; with none running it goes on.
+		/// </summary>
+		[Fact]
+		public void SingleInstanceGuard_SignalsTheRunningProgram()
+		{
+			Assert.True(tsServerShutdownGuard.tsServerShutdownGuard.CheckTsServerIsDown());
+			string name = PortfolioCommon.ProductPathInfo.ProductName + "flash-E62E9977-50DD-4d88-A486-37B69FFDBE9F";
+			using (var running = new EventWaitHandle(false, EventResetMode.ManualReset, name))
+			{
+				Assert.False(tsServerShutdownGuard.tsServerShutdownGuard.CheckTsServerIsDown());
+				Assert.True(running.WaitOne(0));
 			}
 		}
 

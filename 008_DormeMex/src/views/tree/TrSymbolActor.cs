@@ -141,10 +141,11 @@ namespace DormeMex.views.tree
 		public override void OnDeleteKey()
 		{
 			int deletedRow = (int)((Node)tree.SelectedNode.Tag).Tag;
+			TreeNodeAdv symbolListNode = tree.SelectedNode.Parent;
 			base.OnDeleteKey();
 			//if there are no rows for this strategy then just select node and return
-			if (!env.DataMediator.SelectNextNonEmptyTrSymbol(tree.SelectedNode.Parent.Parent.Index, deletedRow))
-				tree.SelectedNode = tree.SelectedNode.Parent;
+			if (!env.DataMediator.SelectNextNonEmptyTrSymbol(symbolListNode.Parent.Index, deletedRow))
+				tree.SelectedNode = symbolListNode;
 		}
 
 		/// <summary>
