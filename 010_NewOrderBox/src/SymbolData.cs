@@ -1,4 +1,3 @@
-using System.ComponentModel;
 using System.Windows.Media;
 
 namespace NewOrderBox
@@ -7,7 +6,7 @@ namespace NewOrderBox
     /// The quote panel's data (grid_quote and the contract box bind to it): top of book, four
     /// depth levels, session figures, mid price and days to expiry, all as display text.
     /// </summary>
-    public class SymbolData : INotifyPropertyChanged
+    public class SymbolData : DepthData
     {
         private string m_Symbol = "";
         /// <summary>
@@ -37,22 +36,6 @@ namespace NewOrderBox
         public string BidVolume { get { return m_BidVolume; } set { m_BidVolume = value; OnPropertyChanged("BidVolume"); } }
         private string m_AskVolume = "";
         public string AskVolume { get { return m_AskVolume; } set { m_AskVolume = value; OnPropertyChanged("AskVolume"); } }
-        private string m_Bid1 = "";
-        public string Bid1 { get { return m_Bid1; } set { m_Bid1 = value; OnPropertyChanged("Bid1"); } }
-        private string m_Bid2 = "";
-        public string Bid2 { get { return m_Bid2; } set { m_Bid2 = value; OnPropertyChanged("Bid2"); } }
-        private string m_Bid3 = "";
-        public string Bid3 { get { return m_Bid3; } set { m_Bid3 = value; OnPropertyChanged("Bid3"); } }
-        private string m_Bid4 = "";
-        public string Bid4 { get { return m_Bid4; } set { m_Bid4 = value; OnPropertyChanged("Bid4"); } }
-        private string m_Ask1 = "";
-        public string Ask1 { get { return m_Ask1; } set { m_Ask1 = value; OnPropertyChanged("Ask1"); } }
-        private string m_Ask2 = "";
-        public string Ask2 { get { return m_Ask2; } set { m_Ask2 = value; OnPropertyChanged("Ask2"); } }
-        private string m_Ask3 = "";
-        public string Ask3 { get { return m_Ask3; } set { m_Ask3 = value; OnPropertyChanged("Ask3"); } }
-        private string m_Ask4 = "";
-        public string Ask4 { get { return m_Ask4; } set { m_Ask4 = value; OnPropertyChanged("Ask4"); } }
         private string m_BidVolume1 = "";
         public string BidVolume1 { get { return m_BidVolume1; } set { m_BidVolume1 = value; OnPropertyChanged("BidVolume1"); } }
         private string m_BidVolume2 = "";
@@ -87,14 +70,5 @@ namespace NewOrderBox
         public Brush Color_Change { get { return m_Color_Change; } set { m_Color_Change = value; OnPropertyChanged("Color_Change"); } }
         private int m_LeftDay;
         public int LeftDay { get { return m_LeftDay; } set { m_LeftDay = value; OnPropertyChanged("LeftDay"); } }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void OnPropertyChanged(string name)
-        {
-            PropertyChangedEventHandler handler = PropertyChanged;
-            if (handler != null)
-                handler(this, new PropertyChangedEventArgs(name));
-        }
     }
 }

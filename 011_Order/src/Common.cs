@@ -159,23 +159,13 @@ namespace Order
             return "\"" + text.Replace("\"", "\"\"") + "\"";
         }
 
-        /// <summary>Price colour code, the rule the order ticket uses: 0 none (no value, zero or equal
-        /// to the reference), 1 above and 2 below the reference; with type 1 and both limits known,
-        /// 3 at or over the upper limit and 4 at or under the lower one.</summary>
+        /// <summary>Price colour code, the order ticket's rule (NewOrderBox.OrderBox.getColorType):
+        /// 0 none (no value, zero or equal to the reference), 1 above and 2 below the reference; with
+        /// type 1 and both limits known, 3 at or over the upper limit and 4 at or under the lower one;
+        /// with both limits known, any type other than 0 and 1 gives 0.</summary>
         public static int getColorType(int type, long value, long reference, long upper, long lower)
         {
-            if (value == long.MinValue)
-                return 0;
-            if (upper == 0 || lower == 0 || upper == long.MinValue || lower == long.MinValue)
-                type = 0;
-            if (value == 0 || value == reference)
-                return 0;
-            if (type == 1)
-            {
-                if (value >= upper) return 3;
-                if (value <= lower) return 4;
-            }
-            return value > reference ? 1 : 2;
+            return NewOrderBox.OrderBox.getColorType(type, value, reference, upper, lower);
         }
     }
 }

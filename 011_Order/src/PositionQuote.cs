@@ -1,10 +1,12 @@
 // Order.PositionQuote: how a quote record of the quote API lands in the position rows, shared by the
-// two position panels' OnQuote. A row of the quote's symbol takes its prices (display text in the
-// symbol's format; a missing price, long.MinValue, clears the field), colours and, for an option,
-// its style and underlying; a row whose option has this symbol as underlying takes it as its
+// two position panels' OnQuote (Deliver). A row of the quote's symbol takes its prices (display text
+// in the symbol's format; a missing price, long.MinValue, clears the field), colours and, for an
+// option, its style and underlying; a row whose option has this symbol as underlying takes it as its
 // underlying's price, which drives the exercise marks.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using TCoreAPI;
 using TCQuoteWrapperAPILib;
 
@@ -56,6 +58,73 @@ namespace Order
                     Underlying = !String.IsNullOrEmpty(o.Future) ? o.Future : o.Underlying,
                 };
             return null;
+        }
+
+        /// <summary>
+        /// The two position panels' OnQuote: a quote of one symbol (stock, future or option record)
+        /// lands in the panel's rows. The first record of each symbol is kept in dict_quoteData for
+        /// rows added later (UseQuoteData). Every row of the symbol takes the prices and gets its
+        /// P&amp;L recalculated (calculatePL); option rows on it as underlying take it as the
+        /// underlying price. The accounts touched then publish their new totals
+        /// (sendTotalPLToMargin). Errors go to the panel's log.
+        /// </summary>
+        public static void Deliver(object QuoteData, IEnumerable<PositionData> rows, ConcurrentDictionary<string, object> dict_quoteData,
+            TCQuoteAPIEx api, HashSet<string> subscribed, Action<PositionData> calculatePL, Action<string> sendTotalPLToMargin, Action<Exception> log)
+        {
+            try
+            {
+                PositionQuote quote = Read(QuoteData);
+                if (quote == null || quote.Symbol == "")
+                {
+                    return;
+                }
+
+                dict_quoteData.TryAdd(quote.Symbol, QuoteData);
+
+                HashSet<string> accounts = new HashSet<string>();
+                foreach (PositionData pdata in rows.ToList())
+                {
+                    // A failing row is logged and skipped, so the other rows still update.
+                    try
+                    {
+                        if (pdata.Symbol == quote.Symbol)
+                        {
+                            if (pdata.QuoteData == null)
+                            {
+                                pdata.QuoteData = QuoteData;
+                            }
+                            quote.ApplyTo(pdata);
+                            calculatePL(pdata);
+                            accounts.Add(pdata.BrokerID + "-" + pdata.Account);
+                            // An option's underlying is known from its first quote; a quote of
+                            // it received before is applied at once.
+                            Subscribe(api, subscribed, pdata.Future);
+                            object underlying;
+                            if (!String.IsNullOrEmpty(pdata.Future) && dict_quoteData.TryGetValue(pdata.Future, out underlying))
+                            {
+                                Read(underlying)?.ApplyAsUnderlying(pdata);
+                            }
+                        }
+                        if (pdata.Future == quote.Symbol)
+                        {
+                            quote.ApplyAsUnderlying(pdata);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        log(ex);
+                    }
+                }
+
+                foreach (string broker_acc in accounts)
+                {
+                    sendTotalPLToMargin(broker_acc);
+                }
+            }
+            catch (Exception ex)
+            {
+                log(ex);
+            }
         }
 
         private string Text(long value)

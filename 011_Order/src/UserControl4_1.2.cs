@@ -1,10 +1,10 @@
-// UserControl4_1 (the other version of the position panel): its quote connection and the quote
-// handler that keeps its rows' prices live.
+// UserControl4_1 (the other version of the position panel): its quote connection, the quote
+// handler that keeps its rows' prices live, and the message of a refused close order.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.Linq;
 using I4Framework;
+using TCoreAPI;
 using TCQuoteWrapperAPILib;
 using static I4Framework.Define;
 
@@ -60,64 +60,27 @@ namespace Order
         }
 
         /// <summary>
-        /// A quote of one symbol (stock, future or option record), kept for rows added later. Every
-        /// row of the symbol takes the prices, option rows on it as underlying take it as the
-        /// underlying price, and the rows' P&amp;L and the accounts' totals go through this
-        /// version's CalculatePL and SendTotalPLToMargin.
+        /// A quote of one symbol (stock, future or option record), through PositionQuote.Deliver into
+        /// Common.positionDatas2, with this version's CalculatePL and SendTotalPLToMargin.
         /// </summary>
         private void OnQuote(object QuoteData, int SecurityType)
         {
-            try
-            {
-                PositionQuote quote = PositionQuote.Read(QuoteData);
-                if (quote == null || quote.Symbol == "")
-                {
-                    return;
-                }
+            PositionQuote.Deliver(QuoteData, Common.positionDatas2, dict_quoteData, QuoteAPI, subscribedSymbols, CalculatePL, SendTotalPLToMargin,
+                er => Func.SystemLogger(LogStatus.ERROR, this, er.Message + Environment.NewLine + er.StackTrace));
+        }
 
-                dict_quoteData.TryAdd(quote.Symbol, QuoteData);
-
-                HashSet<string> accounts = new HashSet<string>();
-                foreach (PositionData pd in Common.positionDatas2.ToList())
-                {
-                    try
-                    {
-                        if (pd.Symbol == quote.Symbol)
-                        {
-                            if (pd.QuoteData == null)
-                            {
-                                pd.QuoteData = QuoteData;
-                            }
-                            quote.ApplyTo(pd);
-                            CalculatePL(pd);
-                            accounts.Add(pd.BrokerID + "-" + pd.Account);
-                            PositionQuote.Subscribe(QuoteAPI, subscribedSymbols, pd.Future);
-                            object underlying;
-                            if (!String.IsNullOrEmpty(pd.Future) && dict_quoteData.TryGetValue(pd.Future, out underlying))
-                            {
-                                PositionQuote.Read(underlying)?.ApplyAsUnderlying(pd);
-                            }
-                        }
-                        if (pd.Future == quote.Symbol)
-                        {
-                            quote.ApplyAsUnderlying(pd);
-                        }
-                    }
-                    catch (Exception er)
-                    {
-                        Func.SystemLogger(LogStatus.ERROR, this, er.Message + Environment.NewLine + er.StackTrace);
-                    }
-                }
-
-                foreach (string broker_acc in accounts)
-                {
-                    SendTotalPLToMargin(broker_acc);
-                }
-            }
-            catch (Exception er)
-            {
-                Func.SystemLogger(LogStatus.ERROR, this, er.Message + Environment.NewLine + er.StackTrace);
-            }
+        /// <summary>
+        /// A negative NewOrder2 return code of a futures/options close order: its localized message
+        /// is logged and shown in a modal dialog together with the symbol's name.
+        /// </summary>
+        private void ShowNewOrderError(int nRetCode, string symbol)
+        {
+            string symbol_name = Util.GetSymbolName(symbol);
+            string msg = Util.GetNewOrderErrorMsg(nRetCode);
+            Func.SystemLogger(LogStatus.DEBUG, this, "[New Order] error message = " + msg + " symbol = " + symbol);
+            TCoreAPI.DialogWindow dw = new TCoreAPI.DialogWindow(6) { Owner = Prop.MainWindow };
+            dw.text1.Text = msg + Environment.NewLine + "(" + symbol_name + ")";
+            dw.ShowDialog();
         }
     }
 }

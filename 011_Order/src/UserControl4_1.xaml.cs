@@ -1065,12 +1065,7 @@ namespace Order
                                                         "");
                                     if (nRetCode < 0)
                                     {
-                                        string symbol_name = Util.GetSymbolName(data.Symbol);
-                                        string msg = Util.GetNewOrderErrorMsg(nRetCode);
-                                        Func.SystemLogger(LogStatus.DEBUG, this, "[New Order] error message = " + msg + " symbol = " + data.Symbol);
-                                        DialogWindow dw = new DialogWindow(6) { Owner = Prop.MainWindow };
-                                        dw.text1.Text = msg + Environment.NewLine + "(" + symbol_name + ")";
-                                        dw.ShowDialog();
+                                        ShowNewOrderError(nRetCode, data.Symbol);
                                     }
                                 }
                             }
@@ -1129,12 +1124,7 @@ namespace Order
                                                         "");
                                     if (nRetCode < 0)
                                     {
-                                        string symbol_name = Util.GetSymbolName(data.Symbol);
-                                        string msg = Util.GetNewOrderErrorMsg(nRetCode);
-                                        Func.SystemLogger(LogStatus.DEBUG, this, "[New Order] error message = " + msg + " symbol = " + data.Symbol);
-                                        DialogWindow dw = new DialogWindow(6) { Owner = Prop.MainWindow };
-                                        dw.text1.Text = msg + Environment.NewLine + "(" + symbol_name + ")";
-                                        dw.ShowDialog();
+                                        ShowNewOrderError(nRetCode, data.Symbol);
                                     }
                                 }
                             }
@@ -1194,12 +1184,7 @@ namespace Order
                                                         "");
                                     if (nRetCode < 0)
                                     {
-                                        string symbol_name = Util.GetSymbolName(data.Symbol);
-                                        string msg = Util.GetNewOrderErrorMsg(nRetCode);
-                                        Func.SystemLogger(LogStatus.DEBUG, this, "[New Order] error message = " + msg + " symbol = " + data.Symbol);
-                                        DialogWindow dw = new DialogWindow(6) { Owner = Prop.MainWindow };
-                                        dw.text1.Text = msg + Environment.NewLine + "(" + symbol_name + ")";
-                                        dw.ShowDialog();
+                                        ShowNewOrderError(nRetCode, data.Symbol);
                                     }
                                 }
                             }

@@ -84,67 +84,13 @@ namespace Order
         }
 
         /// <summary>
-        /// A quote of one symbol (stock, future or option record): the first record of each symbol
-        /// is kept for rows added later (UseQuoteData). Every shown row of the symbol takes the
-        /// prices and gets its P&amp;L recalculated; option rows on it as underlying take it as the
-        /// underlying price. The accounts touched then publish their new totals.
+        /// A quote of one symbol (stock, future or option record), through PositionQuote.Deliver into
+        /// the shown rows (Common.positionDatas).
         /// </summary>
         private void OnQuote(Object QuoteData, int SecurityType)
         {
-            try
-            {
-                PositionQuote quote = PositionQuote.Read(QuoteData);
-                if (quote == null || quote.Symbol == "")
-                {
-                    return;
-                }
-
-                dict_quoteData.TryAdd(quote.Symbol, QuoteData);
-
-                HashSet<string> accounts = new HashSet<string>();
-                foreach (PositionData pdata in Common.positionDatas.ToList())
-                {
-                    // A failing row is logged and skipped, so the other rows still update.
-                    try
-                    {
-                        if (pdata.Symbol == quote.Symbol)
-                        {
-                            if (pdata.QuoteData == null)
-                            {
-                                pdata.QuoteData = QuoteData;
-                            }
-                            quote.ApplyTo(pdata);
-                            CalculatePL(pdata);
-                            accounts.Add(pdata.BrokerID + "-" + pdata.Account);
-                            // An option's underlying is known from its first quote; a quote of
-                            // it received before is applied at once.
-                            PositionQuote.Subscribe(QuoteAPI, subscribedSymbols, pdata.Future);
-                            object underlying;
-                            if (!String.IsNullOrEmpty(pdata.Future) && dict_quoteData.TryGetValue(pdata.Future, out underlying))
-                            {
-                                PositionQuote.Read(underlying)?.ApplyAsUnderlying(pdata);
-                            }
-                        }
-                        if (pdata.Future == quote.Symbol)
-                        {
-                            quote.ApplyAsUnderlying(pdata);
-                        }
-                    }
-                    catch (Exception ex)
-                    {
-                        I4Framework.Func.SystemLogger(Define.LogStatus.FAIL, this, ex.Message + Environment.NewLine + ex.StackTrace);
-                    }
-                }
-
-                foreach (string broker_acc in accounts)
-                {
-                    SendTotalPLToMargin(broker_acc);
-                }
-            }
-            catch (Exception ex)
-            {
-                I4Framework.Func.SystemLogger(Define.LogStatus.FAIL, this, ex.Message + Environment.NewLine + ex.StackTrace);
-            }
+            PositionQuote.Deliver(QuoteData, Common.positionDatas, dict_quoteData, QuoteAPI, subscribedSymbols, CalculatePL, SendTotalPLToMargin,
+                ex => I4Framework.Func.SystemLogger(Define.LogStatus.FAIL, this, ex.Message + Environment.NewLine + ex.StackTrace));
         }
     }
 }

@@ -42,19 +42,26 @@ namespace I4Framework
             try
             {
                 string asm = (owner ?? Application.Current).GetType().Assembly.GetName().Name;
-                BitmapImage img = new BitmapImage();
-                img.BeginInit();
-                img.UriSource = new Uri("pack://application:,,,/" + asm + ";component/Images/" + fileName, UriKind.Absolute);
-                img.CacheOption = BitmapCacheOption.OnLoad;
-                img.EndInit();
-                if (freeze) img.Freeze();
-                return img;
+                return LoadBitmap(new Uri("pack://application:,,,/" + asm + ";component/Images/" + fileName, UriKind.Absolute), freeze);
             }
             catch (Exception ex)
             {
                 SystemLogger(LogStatus.ERROR, owner, ex.Message);
                 return null;
             }
+        }
+
+        /// <summary>The image at uri, read whole at once (OnLoad), frozen when asked; shared by
+        /// GetBitmapImage and GetImageFromFile, whose callers catch what it throws.</summary>
+        private static BitmapImage LoadBitmap(Uri uri, bool freeze)
+        {
+            BitmapImage img = new BitmapImage();
+            img.BeginInit();
+            img.UriSource = uri;
+            img.CacheOption = BitmapCacheOption.OnLoad;
+            img.EndInit();
+            if (freeze) img.Freeze();
+            return img;
         }
 
         /// <summary>Merges a resource dictionary (file path or pack URI) into the application's

@@ -3,7 +3,6 @@ using System;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Windows.Media;
-using System.Windows.Media.Imaging;
 using static I4Framework.Define;
 
 namespace I4Framework
@@ -19,13 +18,7 @@ namespace I4Framework
                 string full = Path.IsPathRooted(path) ? path : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path);
                 if (!File.Exists(full))
                     return null;
-                BitmapImage img = new BitmapImage();
-                img.BeginInit();
-                img.CacheOption = BitmapCacheOption.OnLoad;
-                img.UriSource = new Uri(full, UriKind.Absolute);
-                img.EndInit();
-                if (freeze) img.Freeze();
-                return img;
+                return LoadBitmap(new Uri(full, UriKind.Absolute), freeze);
             }
             catch (Exception ex)
             {

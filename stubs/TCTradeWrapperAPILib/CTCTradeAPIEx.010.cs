@@ -130,22 +130,13 @@ namespace TCTradeWrapperAPILib
         /// -4 quantity not above 0, -5 side other than 1 or 2.</summary>
         public int NewOrder2(int commandType, object order)
         {
-            string broker, account, symbol;
-            int qty, side;
-            if (commandType == 8 && order is NOPStock s)
-            {
-                broker = s.BrokerID; account = s.Account; symbol = s.Symbol; qty = s.OrderQty; side = s.Side;
-            }
-            else if (commandType == 9 && order is NOPFutOpt f)
-            {
-                broker = f.BrokerID; account = f.Account; symbol = f.Symbol; qty = f.OrderQty; side = f.Side;
-            }
-            else
+            if (!(commandType == 8 && order is NOPStock) && !(commandType == 9 && order is NOPFutOpt))
                 return -1;
-            if (String.IsNullOrEmpty(broker) || String.IsNullOrEmpty(account)) return -2;
-            if (String.IsNullOrEmpty(symbol)) return -3;
-            if (qty <= 0) return -4;
-            if (side != 1 && side != 2) return -5;
+            NOPBase o = (NOPBase)order;
+            if (String.IsNullOrEmpty(o.BrokerID) || String.IsNullOrEmpty(o.Account)) return -2;
+            if (String.IsNullOrEmpty(o.Symbol)) return -3;
+            if (o.OrderQty <= 0) return -4;
+            if (o.Side != 1 && o.Side != 2) return -5;
             lock (gate)
             {
                 // A copy is kept, since callers reuse the record for follow-up orders.

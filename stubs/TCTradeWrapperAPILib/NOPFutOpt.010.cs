@@ -1,32 +1,13 @@
 // Stand-in for TCTradeWrapperAPILib.NOPFutOpt (the trade COM server's futures/options new-order
-// record): the fields the order tickets fill. Prices are the server's scaled integers as text, or
-// fill-relative forms such as "FILLED+10T" for follow-up orders.
+// record): the fields the order tickets fill besides those it shares with NOPStock (in NOPBase).
 namespace TCTradeWrapperAPILib
 {
-    public partial class NOPFutOpt
+    public partial class NOPFutOpt : NOPBase
     {
-        public string BrokerID { get; set; } = "";
-        public string Account { get; set; } = "";
-        public string Symbol { get; set; } = "";
-        public int Side { get; set; }
-        public int OrderType { get; set; }
-        public int TimeInForce { get; set; }
         public int PositionEffect { get; set; }
-        public int OrderQty { get; set; }
-        public string Price { get; set; } = "";
-        public string StopPrice { get; set; } = "";
-        public string TouchPrice { get; set; } = "";
-        public int TouchField { get; set; }
-        public int TouchCondition { get; set; }
-        public int Synthetic { get; set; }
         public int SlicedType { get; set; }
         public int DiscloseQty { get; set; }
         public string GroupID { get; set; } = "";
         public int GroupType { get; set; }
-        public string ExtCommands { get; set; } = "";
-        public string Strategy { get; set; } = "";
-        public string UserKey1 { get; set; } = "";
-        public string UserKey2 { get; set; } = "";
-        public string UserKey3 { get; set; } = "";
     }
 }
