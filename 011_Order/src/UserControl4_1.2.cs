@@ -71,16 +71,21 @@ namespace Order
 
         /// <summary>
         /// A negative NewOrder2 return code of a futures/options close order: its localized message
-        /// is logged and shown in a modal dialog together with the symbol's name.
+        /// is logged and shown in a modal dialog together with the symbol's name. Close-all calls
+        /// this from worker threads, so the dialog is shown through the dispatcher and the worker
+        /// goes on sending the rest.
         /// </summary>
         private void ShowNewOrderError(int nRetCode, string symbol)
         {
             string symbol_name = Util.GetSymbolName(symbol);
             string msg = Util.GetNewOrderErrorMsg(nRetCode);
             Func.SystemLogger(LogStatus.DEBUG, this, "[New Order] error message = " + msg + " symbol = " + symbol);
-            TCoreAPI.DialogWindow dw = new TCoreAPI.DialogWindow(6) { Owner = Prop.MainWindow };
-            dw.text1.Text = msg + Environment.NewLine + "(" + symbol_name + ")";
-            dw.ShowDialog();
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                TCoreAPI.DialogWindow dw = new TCoreAPI.DialogWindow(6) { Owner = Prop.MainWindow };
+                dw.text1.Text = msg + Environment.NewLine + "(" + symbol_name + ")";
+                dw.ShowDialog();
+            }));
         }
     }
 }

@@ -1290,7 +1290,8 @@ namespace Order
                             try
                             {
                                 PositionData data = obj as PositionData;
-                                if (data == null)
+                                // Rows of products the order manager hides (IsShow off) are not shown.
+                                if (data == null || !data.IsShow)
                                 {
                                     return false;
                                 }

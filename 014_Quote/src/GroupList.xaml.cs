@@ -641,14 +641,12 @@ namespace Quote
                                     }
                                 }
                                 // Setting SelectedIndex raises comboBox_SelectionChanged, which
-                                // starts GetGroupList for the chosen class; the tree is loaded here
-                                // as well, whatever the selection handler does.
+                                // starts GetGroupList for the chosen class.
                                 comboBox.SelectedIndex = selectIndex;
                                 System.Threading.Thread thread = new System.Threading.Thread(() => 
                                 { 
                                     GetGroupList(); 
                                 });
-                                thread.Start();
                             }
                     }
                     catch (Exception ex)
@@ -693,10 +691,7 @@ namespace Quote
             {
                 this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (System.Threading.ThreadStart)(() =>
                     {
-                        // Two loads can overlap (the selection handler's and GetSymbolClassification's);
-                        // they share one indicator, so none is left behind over the tree.
-                        if (LoadingIndicator == null)
-                            LoadingIndicator = GenerateGif();
+                        LoadingIndicator = GenerateGif();
                         LoadingIndicator.Visibility = System.Windows.Visibility.Visible;
                         comboBox.IsEnabled = false;
                     }));

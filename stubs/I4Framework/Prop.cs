@@ -13,7 +13,13 @@ namespace I4Framework
         public static string AppRootPath { get; set; } = AppDomain.CurrentDomain.BaseDirectory;
         public static string AppDictionariesRPath { get; set; } = "Dictionaries/";
         public static string AppDictionariesAPath { get; set; } = AppDomain.CurrentDomain.BaseDirectory + "Dictionaries/";
-        public static string AppUsersRootPath { get; set; } = AppDomain.CurrentDomain.BaseDirectory + "Users/";
+        /// <summary>The user's folder, which the shell owns: created when it is handed out.</summary>
+        public static string AppUsersRootPath
+        {
+            get { System.IO.Directory.CreateDirectory(appUsersRootPath); return appUsersRootPath; }
+            set { appUsersRootPath = value; }
+        }
+        static string appUsersRootPath = AppDomain.CurrentDomain.BaseDirectory + "Users/";
         public static string AppGlobalRootPath { get; set; } = AppDomain.CurrentDomain.BaseDirectory;
         public static string AppCulture { get; set; } = "zh-TW";
         public static string AppVersion { get; set; } = "";

@@ -15,7 +15,8 @@ namespace TCQuoteWrapperAPILib
         public event _ITCQuoteAPIExEvents_OnSymbolClassificationsUpdateEventHandler OnSymbolClassificationsUpdate;
 
         /// <summary>Instrument items by "item/symbol", e.g. "HotMonth/TC.F.TWF.MTX.201511".</summary>
-        public readonly Dictionary<string, string> InstrumentItems = new Dictionary<string, string>();
+        public Dictionary<string, string> InstrumentItems => instrumentItems;
+        static readonly Dictionary<string, string> instrumentItems = new Dictionary<string, string>();
 
         /// <summary>The symbol's name from the Symbols table; "" when unknown.</summary>
         public string GetSymbolName(string symbol)
@@ -31,10 +32,16 @@ namespace TCQuoteWrapperAPILib
                 return InstrumentItems.TryGetValue(item + "/" + symbol, out string value) ? value : "";
         }
 
-        /// <summary>Server side of the stand-in: the symbol table has changed.</summary>
-        public void PublishSymbolLookupUpdate() => OnSymbolLookupUpdate?.Invoke();
+        /// <summary>Server side of the stand-in: the symbol table has changed (told to every client).</summary>
+        public void PublishSymbolLookupUpdate()
+        {
+            foreach (TCQuoteAPIEx client in Clients()) client.OnSymbolLookupUpdate?.Invoke();
+        }
 
-        /// <summary>Server side of the stand-in: the classification table has changed.</summary>
-        public void PublishSymbolClassificationsUpdate() => OnSymbolClassificationsUpdate?.Invoke();
+        /// <summary>Server side of the stand-in: the classification table has changed (told to every client).</summary>
+        public void PublishSymbolClassificationsUpdate()
+        {
+            foreach (TCQuoteAPIEx client in Clients()) client.OnSymbolClassificationsUpdate?.Invoke();
+        }
     }
 }

@@ -1,9 +1,12 @@
 // Stand-in for TCQuoteWrapperAPILib.TCQuoteAPIEx, the quote COM server's client object (the server
 // is not rebuilt). It keeps the subscriptions, answers lookups from in-memory tables the host fills
 // (Classifications, ExpirationDates, Symbols), and raises OnQuoteData for subscribed symbols when
-// the host publishes data through Publish. With no host data it answers empty.
+// the host publishes data through Publish. With no host data it answers empty. As with the real
+// server, every client reaches one server: the tables are shared and what is published through
+// any client reaches every client; subscriptions and event handlers stay per client.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace TCQuoteWrapperAPILib
 {
@@ -12,6 +15,27 @@ namespace TCQuoteWrapperAPILib
 
     public partial class TCQuoteAPIEx
     {
+        static readonly object gate = new object();
+        static readonly List<WeakReference<TCQuoteAPIEx>> clients = new List<WeakReference<TCQuoteAPIEx>>();
+        static readonly Dictionary<string, string> classifications = new Dictionary<string, string>();
+        static readonly Dictionary<string, string> expirationDates = new Dictionary<string, string>();
+        static readonly Dictionary<string, string> symbols = new Dictionary<string, string>();
+
+        public TCQuoteAPIEx()
+        {
+            lock (gate) clients.Add(new WeakReference<TCQuoteAPIEx>(this));
+        }
+
+        /// <summary>The clients still alive, to which the server delivers.</summary>
+        static TCQuoteAPIEx[] Clients()
+        {
+            lock (gate)
+            {
+                clients.RemoveAll(w => !w.TryGetTarget(out _));
+                return clients.Select(w => w.TryGetTarget(out TCQuoteAPIEx c) ? c : null).Where(c => c != null).ToArray();
+            }
+        }
+
         _ITCQuoteAPIExEvents_OnCommandMsgEventHandler commandMsg;
 
         /// <summary>A handler attached here is first told the connection status, type 2 code 1
@@ -39,15 +63,14 @@ namespace TCQuoteWrapperAPILib
         public event _ITCQuoteAPIExEvents_OnQuoteDataEventHandler OnQuoteData;
 
         /// <summary>"symbol,name|symbol,name|…" answers keyed by the five classification levels joined with '/'.</summary>
-        public readonly Dictionary<string, string> Classifications = new Dictionary<string, string>();
+        public Dictionary<string, string> Classifications => classifications;
         /// <summary>yyyymmdd expiry by symbol.</summary>
-        public readonly Dictionary<string, string> ExpirationDates = new Dictionary<string, string>();
+        public Dictionary<string, string> ExpirationDates => expirationDates;
         /// <summary>Display names by symbol, answered by SymbolLookup as "symbol,name".</summary>
-        public readonly Dictionary<string, string> Symbols = new Dictionary<string, string>();
+        public Dictionary<string, string> Symbols => symbols;
 
         readonly HashSet<string> quoteSubs = new HashSet<string>();
         readonly HashSet<string> greeksSubs = new HashSet<string>();
-        readonly object gate = new object();
 
         public string GetSymbolClassifications(string level1, string level2, string level3, string level4, string level5)
         {
@@ -107,14 +130,20 @@ namespace TCQuoteWrapperAPILib
             lock (gate) return (dataType == DataType.dtOptionGreeks ? greeksSubs : quoteSubs).Contains(symbol);
         }
 
-        /// <summary>Server side of the stand-in: delivers data for a subscribed symbol to OnQuoteData.</summary>
+        /// <summary>Server side of the stand-in: delivers data for a symbol to OnQuoteData of every
+        /// client subscribed to it.</summary>
         public void Publish(SecurityType securityType, DataType dataType, string symbol, object quoteData)
         {
-            if (IsSubscribed(symbol, dataType))
-                OnQuoteData?.Invoke((int)securityType, (int)dataType, quoteData);
+            foreach (TCQuoteAPIEx client in Clients())
+                if (client.IsSubscribed(symbol, dataType))
+                    client.OnQuoteData?.Invoke((int)securityType, (int)dataType, quoteData);
         }
 
-        /// <summary>Server side of the stand-in: connection and command messages.</summary>
-        public void PublishCommand(int msgType, int msgCode, string msgString) => commandMsg?.Invoke(msgType, msgCode, msgString);
+        /// <summary>Server side of the stand-in: connection and command messages, to every client.</summary>
+        public void PublishCommand(int msgType, int msgCode, string msgString)
+        {
+            foreach (TCQuoteAPIEx client in Clients())
+                client.commandMsg?.Invoke(msgType, msgCode, msgString);
+        }
     }
 }

@@ -56,6 +56,7 @@ namespace TQuote
         public TQuoteUC()
         {
             InitializeComponent();
+            Func.LoadResourceDictionary("pack://application:,,,/TQuote;component/Styles.xaml");
 
             this.target = new Target();
             self = this;
