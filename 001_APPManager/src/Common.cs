@@ -95,6 +95,11 @@ namespace APPManager
                 string session = (combobox_connect?.SelectedItem as ComboBoxItem)?.Tag?.ToString() ?? "";
                 if (session != "")
                     hash_cgi_data["AppManager_Session"] = session;
+                // The broker (by key) and connection (by name) that the login windows select again next time.
+                if (combobox_group?.SelectedItem is ComboBoxItem broker)
+                    Func.SetAppCommonProperty("ConnectType1", broker.Tag?.ToString() ?? "", false, null);
+                if (combobox_connect?.SelectedItem is ComboBoxItem connect)
+                    Func.SetAppCommonProperty("ConnectType2", connect.Content?.ToString() ?? "", false, null);
 
                 // The saved hash stands for the password while the user has not typed a new one.
                 pwd = password;

@@ -82,12 +82,14 @@ namespace APPManager
             {
                 if (noMore.IsChecked == true)
                     Func.SetAppCommonProperty("ShowTeachWindow", "0", false, null);
-                Close();
+                Hide();
             };
             StackPanel body = new StackPanel();
             body.Children.Add(new TextBlock { Text = Func.GetResource("APPM.Teach.Text", "").ToString().Replace("\\n", Environment.NewLine), TextWrapping = TextWrapping.Wrap });
             body.Children.Add(noMore);
             SimpleWindow.Init(this, Func.GetResource("App.Name", "APP Manager").ToString(), body, ok);
+            // MainContent shows the same window again at the next login, so it is only hidden.
+            Closing += (s, e) => { e.Cancel = true; Hide(); };
         }
     }
 

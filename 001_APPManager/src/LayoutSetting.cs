@@ -65,8 +65,8 @@ namespace APPManager
                     var map = AppInfo.GetAppInfoMap(MainContent.AppFilesPath + app.appid + "\\AppInfo.xml", MainContent.self, true);
                     if (map == null)
                         continue;
-                    MainContent.self.ExecuteApp(map["FULLEXENAME"], app.appid, map.ContainsKey("APPCATE") ? map["APPCATE"] : "", map.ContainsKey("TIMESTAMP") ? map["TIMESTAMP"] : "",
-                        map.ContainsKey("APPNAME") ? map["APPNAME"] : app.appid, false, "0", true, app, null, "", "", true, true, name);
+                    MainContent.self.ExecuteApp(map["FULLEXENAME"], app.appid, map.ContainsKey("CATE") ? map["CATE"] : "", map.ContainsKey("TIMESTAMP") ? map["TIMESTAMP"] : "",
+                        map.ContainsKey("APPNAME") ? map["APPNAME"] : app.appid, false, map.ContainsKey("FORCE") ? map["FORCE"] : "0", true, app, null, "", "", true, true, name);
                 }
                 catch (Exception ex)
                 {

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -207,9 +208,9 @@ namespace APPManager
                     passwordBox_unlock.Password = "";
                 }
 
-                if (m_notifyIcon != null && m_notifyIcon.ContextMenu != null)
+                if (m_notifyIcon != null && m_notifyIcon.ContextMenuStrip != null)
                 {
-                    foreach (System.Windows.Forms.ToolStripMenuItem item in m_notifyIcon.ContextMenuStrip.Items)
+                    foreach (System.Windows.Forms.ToolStripMenuItem item in m_notifyIcon.ContextMenuStrip.Items.OfType<System.Windows.Forms.ToolStripMenuItem>())
                     {
                         if (item.Tag != null)
                         {
@@ -247,9 +248,9 @@ namespace APPManager
                     LockGrid.Visibility = Visibility.Collapsed;
                 }                
 
-                if (m_notifyIcon != null && m_notifyIcon.ContextMenu != null)
+                if (m_notifyIcon != null && m_notifyIcon.ContextMenuStrip != null)
                 {
-                    foreach (System.Windows.Forms.ToolStripMenuItem item in m_notifyIcon.ContextMenuStrip.Items)
+                    foreach (System.Windows.Forms.ToolStripMenuItem item in m_notifyIcon.ContextMenuStrip.Items.OfType<System.Windows.Forms.ToolStripMenuItem>())
                     {
                         if (item.Tag != null)
                         {

@@ -259,9 +259,9 @@ namespace APPManager
 
                         if (m_notifyIcon != null)
                         {
-                            if (m_notifyIcon.ContextMenu != null)
+                            if (m_notifyIcon.ContextMenuStrip != null)
                             {
-                                foreach (ToolStripMenuItem item in m_notifyIcon.ContextMenuStrip.Items)
+                                foreach (ToolStripMenuItem item in m_notifyIcon.ContextMenuStrip.Items.OfType<ToolStripMenuItem>())
                                 {
                                     // After login, tray items tagged "unlock" are hidden and every
                                     // other tagged item is shown. Untagged items keep their

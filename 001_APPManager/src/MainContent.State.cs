@@ -281,6 +281,20 @@ namespace APPManager
             m_notifyIcon.Text = Func.GetResource("App.Name", "APP Manager").ToString();
             m_notifyIcon.MouseClick += m_notifyIcon_MouseClick;
             m_notifyIcon.MouseDoubleClick += m_notifyIcon_MouseDoubleClick;
+
+            SystemEvents.SessionEnding += SystemEvents_SessionEnding;
+
+            if (propertiesLoaded)
+                CreatePages();
+        }
+
+        /// <summary>Creates the tray menu (it reads ShowApps), the pages and the windows that host
+        /// them once, after the settings are read.</summary>
+        void CreatePages()
+        {
+            if (pagesCreated)
+                return;
+            pagesCreated = true;
             try
             {
                 CreateSystemTrayMenu2();
@@ -289,19 +303,6 @@ namespace APPManager
             {
                 Func.SystemLogger(LogStatus.ERROR, this, ex.Message + Environment.NewLine + ex.StackTrace);
             }
-
-            SystemEvents.SessionEnding += SystemEvents_SessionEnding;
-
-            if (propertiesLoaded)
-                CreatePages();
-        }
-
-        /// <summary>Creates the pages and the windows that host them once, after the settings are read.</summary>
-        void CreatePages()
-        {
-            if (pagesCreated)
-                return;
-            pagesCreated = true;
             try
             {
                 page3 = new TradeAccount();
@@ -327,6 +328,7 @@ namespace APPManager
                     page2_2 = new AppManagement2();
                     page3_2 = new SystemSettingPage();
                     appStoreWin = new AppStoreWindow();
+                    menuItem_appStore.Visibility = Visibility.Visible;
                 }
                 else
                 {
@@ -392,6 +394,8 @@ namespace APPManager
                 AppRegions = Func.GetAppGlobalPermanentData("REGIONS", "0", false);
 
                 AppFilesPath = Prop.AppRootPath + "AppFiles\\";
+                // The app catalogue lists this folder's subfolders; on a fresh machine it is made here.
+                Directory.CreateDirectory(AppFilesPath);
                 appPath = AppFilesPath;
                 ExternalPath = Prop.AppRootPath + "External\\";
                 AppTagsPath = Prop.AppRootPath + "AppTags\\";
@@ -521,8 +525,8 @@ namespace APPManager
                 return;
             }
             string name = map.ContainsKey("APPNAME") ? map["APPNAME"] : appId;
-            ExecuteApp(map["FULLEXENAME"], appId, map.ContainsKey("APPCATE") ? map["APPCATE"] : "", map.ContainsKey("TIMESTAMP") ? map["TIMESTAMP"] : "",
-                name, false, "0", askUpdate, null, null, "", exec_param);
+            ExecuteApp(map["FULLEXENAME"], appId, map.ContainsKey("CATE") ? map["CATE"] : "", map.ContainsKey("TIMESTAMP") ? map["TIMESTAMP"] : "",
+                name, false, map.ContainsKey("FORCE") ? map["FORCE"] : "0", askUpdate, null, null, "", exec_param);
         }
 
         /// <summary>Records the running apps (for RestoreOpenApps at the next start) and kills them.</summary>
@@ -550,10 +554,12 @@ namespace APPManager
             }
         }
 
-        /// <summary>Saves the app tiles' order (layout 1) as comma-separated app ids.</summary>
+        /// <summary>Saves the app tiles' order of the layout in use as comma-separated app ids.</summary>
         public static void SaveAppItemOrder()
         {
-            AppItemOrder = list_appListItemBig.Select(i => i.appId).ToList();
+            AppItemOrder = NewAppManager == "2"
+                ? list_appListItemBig2.Select(i => i.appId).ToList()
+                : list_appListItemBig.Select(i => i.appId).ToList();
             Func.SetAppGlobalPermanentData("AppItemOrder", string.Join(",", AppItemOrder));
         }
 

@@ -351,9 +351,9 @@ namespace APPManager
             {
                 if (LockWindowBorder.Visibility == Visibility.Visible)
                 {
-                    if (m_notifyIcon.ContextMenu != null)
+                    if (m_notifyIcon.ContextMenuStrip != null)
                     {
-                        foreach (ToolStripMenuItem i in m_notifyIcon.ContextMenuStrip.Items)
+                        foreach (ToolStripMenuItem i in m_notifyIcon.ContextMenuStrip.Items.OfType<ToolStripMenuItem>())
                         {
                             if (i.Tag != null)
                             {

@@ -102,6 +102,7 @@ namespace APPManager
                 text_pwd.KeyUp                  += text_pwd_KeyUp;
                 text_pwd.GotKeyboardFocus       += text_pwd_GotKeyboardFocus;
                 text_pwd.LostKeyboardFocus      += text_pwd_LostKeyboardFocus;
+                text_newPwd.PasswordChanged     += (s, ev) => Common.loginData.NewPwd = text_newPwd.Password;
                 text_forgetPwd.MouseLeftButtonUp+= text_forgetPwd_MouseLeftButtonUp;
                 text_register.MouseLeftButtonUp += text_register_MouseLeftButtonUp;
                 border_title.MouseLeftButtonDown+= border_title_MouseLeftButtonDown;
@@ -367,6 +368,9 @@ namespace APPManager
 
                                     Common.loginData.Id = mobile;
                                     Common.loginData.Pwd = Common.loginData.NewPwd;
+                                    // The login reads the password box: it takes the password just registered.
+                                    text_pwd.Password = Common.loginData.NewPwd;
+                                    Common.pwd_save = "";
 
                                     Common.DoLogin(combobox_server, combobox_group, combobox_connect, text_id, text_pwd, 0);
 
@@ -679,6 +683,7 @@ namespace APPManager
                 stackPanel_otherAccount.Visibility = Visibility.Collapsed;
 
                 Common.loginData.NewPwd = "";
+                text_newPwd.Clear();
                 Common.loginData.SecurityCode = "";
                 Common.loginData.ErrMsg = "";
             }
@@ -728,6 +733,7 @@ namespace APPManager
             checkbox_remberPwd.Visibility = Visibility.Collapsed;
 
             Common.loginData.NewPwd = "";
+            text_newPwd.Clear();
             Common.loginData.SecurityCode = "";
             Common.loginData.ErrMsg = "";
         }

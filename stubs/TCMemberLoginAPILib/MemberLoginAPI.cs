@@ -1,7 +1,9 @@
 // Stand-in for TCMemberLoginAPILib.MemberLoginAPI, the client object of the platform's member-login
 // COM server (sign-in, topics, general services; the server is not rebuilt here). A plain stand-in:
 // Connect succeeds, Login signs in any non-empty member id and password and reports the member as
-// logged in (OnMemberStatus 1, OnCommandMsg 4 "service keys ready", then 2/9 "core ready"), topics
+// logged in (OnMemberStatus 1, OnCommandMsg 4 "service keys ready", then 2/9 "core ready"), or
+// refuses an empty one (OnCommandMsg 2/10 "login failed"); Disconnect and CoreQuit report the member
+// logged out (OnMemberStatus 0) and the core disconnected (OnCommandMsg 2/0); topics
 // are kept per subscription and only the host side (RaiseTopic) sends topic data. Entitlements stay unpaid: the member holds no
 // paid service key, so GetAppServiceKeyList answers "," (a list of empty entries: it names no
 // service, no service key is part of it, and it is not empty, since the app manager skips its key
@@ -40,8 +42,14 @@ namespace TCMemberLoginAPILib
 
         public void Disconnect()
         {
+            bool wasConnected = connected;
+            string id = memberID;
             connected = false;
             memberID = "";
+            if (id != "")
+                OnMemberStatus?.Invoke(id, 0);
+            if (wasConnected)
+                OnCommandMsg?.Invoke(2, 0, "");
         }
 
         /// <summary>Asks the core to quit; the stand-in disconnects.</summary>
@@ -54,7 +62,7 @@ namespace TCMemberLoginAPILib
                 return 0;
             if (string.IsNullOrEmpty(id) || string.IsNullOrEmpty(password))
             {
-                OnCommandMsg?.Invoke(2, 2, "Login failed (-14)");
+                OnCommandMsg?.Invoke(2, 10, "Login failed (-14)");
                 return 1;
             }
             memberID = id;
