@@ -1,21 +1,14 @@
 // Stand-in for TCoreAPI.Quote (the platform-core quote helper; not rebuilt here): opens a client of
 // the quote server stand-in and (un)subscribes symbols on it.
-using System.Collections.Generic;
 using TCQuoteWrapperAPILib;
 
 namespace TCoreAPI
 {
     public static partial class Quote
     {
-        /// <summary>Every client opened by Conn, so a host can publish data to them.</summary>
-        public static readonly List<TCQuoteAPIEx> Connections = new List<TCQuoteAPIEx>();
-
-        public static TCQuoteAPIEx Conn()
-        {
-            TCQuoteAPIEx api = new TCQuoteAPIEx();
-            lock (Connections) Connections.Add(api);
-            return api;
-        }
+        /// <summary>A new client; like every client, it reaches the one quote server, so what a
+        /// host publishes through any client reaches it.</summary>
+        public static TCQuoteAPIEx Conn() => new TCQuoteAPIEx();
 
         /// <summary>Security type from the symbol's family prefix (TC.S. stock, TC.F. future, TC.O. option).</summary>
         public static SecurityType SecurityTypeOf(string symbol)
