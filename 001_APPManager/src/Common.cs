@@ -352,7 +352,8 @@ namespace APPManager
                 return p.PrivateMemorySize64 / 1024;
         }
 
-        /// <summary>Zips the folder sourceFolder into targetFolder\name.zip (replacing an older one).</summary>
+        /// <summary>Packs the folder sourceFolder into targetFolder\name.7z, the name its callers read
+        /// (replacing an older one; the archive inside is a zip).</summary>
         public static void PackFiles(string sourceFolder, string targetFolder, string name)
         {
             try
@@ -360,7 +361,7 @@ namespace APPManager
                 if (!Directory.Exists(sourceFolder))
                     return;
                 Directory.CreateDirectory(targetFolder);
-                string zip = Path.Combine(targetFolder, name + ".zip");
+                string zip = Path.Combine(targetFolder, name + ".7z");
                 if (File.Exists(zip))
                     File.Delete(zip);
                 ZipFile.CreateFromDirectory(sourceFolder, zip);

@@ -363,9 +363,9 @@ namespace APPManager
                             if (MainContent.SessionType == "SIM")
                                 txtFile = destPath + @"\" + Func.GetAppGlobalPermanentData("TCSystemName", "", false).ToString() + "_SIM_" + MainContent.login_id + "_" + m_appid + ".txt";
 
-                            // This assumes PackFiles writes fileName plus ".7z" into destPath. If
-                            // no such file exists, FileInfo.Length below throws and the outer
-                            // catch shows the failure dialog.
+                            // PackFiles writes fileName plus ".7z" into destPath. If packing
+                            // failed, FileInfo.Length below throws and the outer catch shows the
+                            // failure dialog.
                             string zipFile = destPath + @"\" + fileName + ".7z";
                             FileInfo fileDetial = new FileInfo(zipFile);
 

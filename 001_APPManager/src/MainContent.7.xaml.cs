@@ -426,7 +426,7 @@ namespace APPManager
                     }));
             }
 
-            // Runs on every path, so settings tabs are added after each install.
+            // Runs on every path, so settings tabs of newly installed controllers are added.
             AddSystemSetting();
         }
 
@@ -481,7 +481,9 @@ namespace APPManager
                                                 }
                                             }
 
-                                            bool found = false;
+                                            // This runs at start-up and after each install: a controller
+                                            // tab already on the page is not added again.
+                                            bool found = page8.tabControl.Items.OfType<TabItem>().Any(t => t.Tag is Hashtable h && (string)h["APPID"] == controller.Name && (string)h["NAME"] == key);
 
                                             Hashtable controllerHash = new Hashtable();
                                             controllerHash["APPID"] = controller.Name;

@@ -234,13 +234,13 @@ namespace APPManager
                         
                         Trace.WriteLine("TCore CoreQuit & Disconnect......start");
                         Trace.WriteLine("QuoteAccountAPI Disconnect");
-                        QuoteAccountAPI.Disconnect();
+                        QuoteAccountAPI?.Disconnect();
                         Trace.WriteLine("TradeAccountAPI Disconnect");
-                        TradeAccountAPI.Disconnect();
+                        TradeAccountAPI?.Disconnect();
                         Trace.WriteLine("QuoteAdvAPI Disconnect");
-                        QuoteAdvAPI.Disconnect();
+                        QuoteAdvAPI?.Disconnect();
                         Trace.WriteLine("TradeAdvAPI Disconnect");
-                        TradeAdvAPI.Disconnect();
+                        TradeAdvAPI?.Disconnect();
 
                         Trace.WriteLine("MemberLoginAPI CoreQuit");
                         memberAPI.CoreQuit();

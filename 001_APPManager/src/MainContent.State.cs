@@ -313,6 +313,7 @@ namespace APPManager
                 page5 = new Setting();
                 page6 = new Help();
                 page8 = new Setting();
+                AddSystemSetting();
                 page9 = new AppManagement();
                 page10 = new TradeAccountGroup();
                 page11 = new WorkSpace();
@@ -685,7 +686,7 @@ namespace APPManager
         /// core for it (topic CTP_SETTLEMENT, answered through memberAPI_OnTopicData).</summary>
         public void ShowSettlementWindow(string broker_acc)
         {
-            ShowSettlementWindow win = settlementWindows.FirstOrDefault(w => w.broker_acc == broker_acc && w.IsVisible);
+            ShowSettlementWindow win = settlementWindows.FirstOrDefault(w => w.broker_acc == broker_acc);
             if (win == null)
             {
                 win = new ShowSettlementWindow("", 0) { broker_acc = broker_acc };

@@ -74,7 +74,9 @@ namespace APPManager
                             if (firstNeedChange_win == null)
                             {
                                 firstNeedChange_win = new DialogWindow_ChangePassword(0);
-                                firstNeedChange_win.broker_account = data.Split(',')[0];
+                                // Mode 0 reads "brokerName:broker-account"; the topic gives "broker-account".
+                                string broker_acc = data.Split(',')[0], brokerid = broker_acc.Split('-')[0];
+                                firstNeedChange_win.broker_account = (SystemManager.TradeAccount.dict_broker_name.TryGetValue(brokerid, out string brokerName) ? brokerName : brokerid) + ":" + broker_acc;
                                 firstNeedChange_win.ShowDialog();
                                 firstNeedChange_win = null;
                             }

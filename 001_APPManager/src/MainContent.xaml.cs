@@ -170,10 +170,10 @@ namespace APPManager
                     if (memberAPI != null)
                     {
                         // The services are disconnected before CoreQuit.
-                        QuoteAccountAPI.Disconnect();
-                        TradeAccountAPI.Disconnect();
-                        QuoteAdvAPI.Disconnect();
-                        TradeAdvAPI.Disconnect();
+                        QuoteAccountAPI?.Disconnect();
+                        TradeAccountAPI?.Disconnect();
+                        QuoteAdvAPI?.Disconnect();
+                        TradeAdvAPI?.Disconnect();
 
                         memberAPI.CoreQuit();
                     }
@@ -182,10 +182,10 @@ namespace APPManager
                 case SessionEndReasons.SystemShutdown:
                     if (memberAPI != null)
                     {
-                        QuoteAccountAPI.Disconnect();
-                        TradeAccountAPI.Disconnect();
-                        QuoteAdvAPI.Disconnect();
-                        TradeAdvAPI.Disconnect();
+                        QuoteAccountAPI?.Disconnect();
+                        TradeAccountAPI?.Disconnect();
+                        QuoteAdvAPI?.Disconnect();
+                        TradeAdvAPI?.Disconnect();
 
                         memberAPI.CoreQuit();
                     }

@@ -1,7 +1,7 @@
 // Stand-in for TCTradeAccountAPILib.TradeAccountAPI, the client object of the platform's trade-account
 // COM server (the server is not rebuilt here). It keeps brokers, accounts, account groups and trade
-// alerts in memory as the host fills them; Login/Logout change an account's status and raise
-// OnTradeStatus. With no host data every list is empty.
+// alerts in memory as the host fills them; Login/Logout report the login state through OnTradeStatus,
+// apart from the review state the host publishes. With no host data every list is empty.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -26,7 +26,9 @@ namespace TCTradeAccountAPILib
         public readonly Dictionary<string, List<AccountItem>> Accounts = new Dictionary<string, List<AccountItem>>();
         readonly Dictionary<string, string> passwords = new Dictionary<string, string>();
         readonly Dictionary<string, int> autoLogin = new Dictionary<string, int>();
-        readonly Dictionary<string, int> status = new Dictionary<string, int>();
+        /// <summary>Review state by "BrokerID,Account" (filled by the host): 1 may log in, 0 not reviewed,
+        /// 2 suspended. An account with none published counts as reviewed.</summary>
+        public readonly Dictionary<string, int> ReviewStatus = new Dictionary<string, int>();
         readonly List<GroupAccountItem> groups = new List<GroupAccountItem>();
         readonly List<TradeAlertItem> alerts = new List<TradeAlertItem>();
         bool connected;
@@ -71,9 +73,10 @@ namespace TCTradeAccountAPILib
             }
         }
 
+        /// <summary>The account's review state (not its login state).</summary>
         public int GetAccountStatus(string brokerID, string account)
         {
-            lock (gate) return status.TryGetValue(Key(brokerID, account), out int s) ? s : 0;
+            lock (gate) return ReviewStatus.TryGetValue(Key(brokerID, account), out int s) ? s : 1;
         }
 
         public string GetAccountPassword(string brokerID, string account)
@@ -100,18 +103,13 @@ namespace TCTradeAccountAPILib
         public int Login(string brokerID, string account, string password, int type)
         {
             if (!connected) return 0;
-            lock (gate)
-            {
-                passwords[Key(brokerID, account)] = password ?? "";
-                status[Key(brokerID, account)] = 2;
-            }
+            lock (gate) passwords[Key(brokerID, account)] = password ?? "";
             OnTradeStatus?.Invoke(brokerID, account, account, 2);
             return 1;
         }
 
         public void Logout(string brokerID, string account)
         {
-            lock (gate) status[Key(brokerID, account)] = 0;
             OnTradeStatus?.Invoke(brokerID, account, account, 0);
         }
 
@@ -126,7 +124,8 @@ namespace TCTradeAccountAPILib
             }
         }
 
-        /// <summary>Adds (or replaces) a user group; accountList is ";"-separated "broker-account" entries.</summary>
+        /// <summary>Adds (or replaces) a user group; accountList is "|"-separated
+        /// "broker:account:accountType:multiplier" entries. Names come from the known sub-accounts.</summary>
         public void AddGroupAccount(string groupName, string accountList)
         {
             int count;
@@ -134,10 +133,16 @@ namespace TCTradeAccountAPILib
             {
                 groups.RemoveAll(g => g.GetGroupName() == groupName);
                 GroupAccountItem group = new GroupAccountItem { UserAdd = 1 };
-                group.SetGroup(groupName, (accountList ?? "").Split(';').Where(s => s != "").Select(s =>
+                group.SetGroup(groupName, (accountList ?? "").Split('|').Where(s => s != "").Select(s =>
                 {
-                    int dash = s.IndexOf('-');
-                    return new AccountItem { BrokerID = dash > 0 ? s.Substring(0, dash) : "", Account = dash > 0 ? s.Substring(dash + 1) : s };
+                    string[] f = s.Split(':');
+                    AccountItem item = new AccountItem();
+                    Accounts.Values.SelectMany(l => l).FirstOrDefault(a => a.BrokerID == f[0] && a.Account == f[1])?.CopyTo(item);
+                    item.BrokerID = f[0];
+                    item.Account = f[1];
+                    item.AccountType = f[2];
+                    item.Mulitple = int.TryParse(f[3], out int m) ? m : 1;
+                    return item;
                 }));
                 groups.Add(group);
                 count = groups.Count;

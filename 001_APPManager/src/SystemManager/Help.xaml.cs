@@ -534,11 +534,11 @@ namespace APPManager.SystemManager
                     DialogWindow_ChangePassword dw = new DialogWindow_ChangePassword(1);
                     if (Common.loginType == 0)
                     {
-                        dw.broker_account = Common.TradeBrokerID + "-" + APPManager.MainContent.login_id;
+                        dw.broker_account = Common.TradeBrokerID + ":" + APPManager.MainContent.login_id;
                     }
                     else
                     {
-                        dw.broker_account = Common.TradeBrokerID + "-" + Common.id;
+                        dw.broker_account = Common.TradeBrokerID + ":" + Common.id;
                     }
 
                     dw.Title = I4Framework.Func.GetResource("APPM.k1910", "Change Password").ToString();

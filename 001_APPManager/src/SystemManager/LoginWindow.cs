@@ -107,8 +107,10 @@ namespace APPManager.SystemManager
                     I4Framework.Func.SystemLogger(Define.LogStatus.Fail, this, "QuoteAccountAPI.Login quoteid=" + this.quoteid + " account=" + this.account);
                     MainContent.QuoteAccountAPI.Login(this.quoteid, this.account, this.password);
                     // QuoteAccount refreshes the info page only when this loginid matches the
-                    // source's login id, so it follows the account just entered.
-                    QuoteInfoPage.self.loginid = account;
+                    // source's login id, so it follows the account just entered. The newer
+                    // quote page (QuoteInfoPageEX) reads account from this window instead.
+                    if (QuoteInfoPage.self != null)
+                        QuoteInfoPage.self.loginid = account;
                     this.DialogResult = true;
 				}
 			}

@@ -219,6 +219,7 @@ namespace APPManager.SystemManager
                 {
                     LoginWindow win = new LoginWindow(1) { login = false, quoteid = item.quoteid, quotename = item.quotename, account = item.loginid, needpassword = item.needpassword == 1 };
                     win.ShowDialog();
+                    item.loginid = win.account;
                 }
                 UpdateAccountInfo();
             };
@@ -240,6 +241,10 @@ namespace APPManager.SystemManager
                 greeks.Content = null;
             UpdateAccountInfo();
             QuoteText.ShowPage(this, listItem.quotename);
+            // Closing the page confirms the Greeks tabs' changes.
+            if (greeks.Content is TabControl done)
+                foreach (TabItem tab in done.Items)
+                    ((GreeksSettingPage1)tab.Content).SetGreeksSetting();
         }
 
         public void UpdateAccountInfo()
