@@ -138,7 +138,7 @@ namespace DormeMex
 		public void SaveData()
 		{
 			Data.IntervalType = radioButtonBack.Checked ? IntervalType.Back : IntervalType.Date;
-			textBoxBackNumber.Save();
+			if (textBoxBackNumber.Enabled) textBoxBackNumber.Save();
 			// Count is not read from a control; it is taken from Data.BackInterval as it stands
 			// after textBoxBackNumber.Save().
 			Data.BackInterval = new SBackInterval((SBackInterval.BackType)backTypeNames.GetValueByIndex(comboBoxBackType.SelectedIndex), dateTimePickerBack.Value, Data.BackInterval.Count);

@@ -84,8 +84,8 @@ namespace DormeMex
             try
             {
                 IFormatter formatter = new BinaryFormatter();
-                // OpenWrite does not truncate, so a shorter file can leave old bytes at the end.
-                using (FileStream stream = File.OpenWrite(path))
+                // Create replaces the file, so a shorter save leaves none of the old bytes at the end.
+                using (FileStream stream = File.Create(path))
                 {
                     formatter.Serialize(stream, data);
                 }

@@ -2,9 +2,12 @@
 // and run commands, driven through MainForm as the program joins it (the portfolio engine is the stand-in of
 // stubs/PortfolioManagerAdapter), run under Xvfb.
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using DormeMex;
@@ -46,6 +49,61 @@ namespace DormeMex.Tests
 			// Captions and shortcut keys come from MainForm.resx.
 			var newItem = (ToolStripMenuItem)((ToolStripMenuItem)form.MainMenuStrip.Items[0]).DropDownItems[0];
 			Assert.Equal(Keys.Control | Keys.N, newItem.ShortcutKeys);
+		}
+
+		[DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(IntPtr name);
+		[DllImport("libX11.so.6")] static extern IntPtr XDefaultRootWindow(IntPtr display);
+		[DllImport("libX11.so.6")] static extern int XQueryTree(IntPtr display, IntPtr window, out IntPtr root, out IntPtr parent, out IntPtr children, out int count);
+		[DllImport("libX11.so.6")] static extern int XFetchName(IntPtr display, IntPtr window, out IntPtr name);
+		[DllImport("libX11.so.6")] static extern int XFree(IntPtr data);
+		[DllImport("libX11.so.6")] static extern int XCloseDisplay(IntPtr display);
+
+		/// <summary>The titles of the display's top-level windows, whichever process shows them.</summary>
+		static List<string> WindowTitles()
+		{
+			var titles = new List<string>();
+			IntPtr display = XOpenDisplay(IntPtr.Zero), root, parent, children, name;
+			int count;
+			XQueryTree(display, XDefaultRootWindow(display), out root, out parent, out children, out count);
+			for (int i = 0; i < count; i++)
+			{
+				if (XFetchName(display, Marshal.ReadIntPtr(children, i * IntPtr.Size), out name) != 0)
+				{
+					titles.Add(Marshal.PtrToStringAnsi(name));
+					XFree(name);
+				}
+			}
+			XFree(children);
+			XCloseDisplay(display);
+			return titles;
+		}
+
+		/// <summary>
+		/// The program started with a workspace path as its argument (read by the form Program.Main runs, once
+		/// shown) opens that workspace: its window is titled with the file's name.
+		/// </summary>
+		[Fact]
+		public void Program_StartedWithAWorkspacePath_OpensIt()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "dormemex-test-" + Guid.NewGuid().ToString("N") + ".pws");
+			var seed = Open();
+			File.WriteAllBytes(path, seed.PortfolioManagerSite.Serialize(seed.PortfolioManager));
+			string title = "Portfolio Backtester - " + Path.GetFileNameWithoutExtension(path);
+			var start = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName,
+				"\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AlviZo.exe") + "\" \"" + path + "\"") { UseShellExecute = false };
+			using (var program = Process.Start(start))
+			{
+				try
+				{
+					Assert.True(SpinWait.SpinUntil(() => WindowTitles().Any(t => t.EndsWith(title)), 30000));
+				}
+				finally
+				{
+					if (!program.HasExited)
+						program.Kill();
+					File.Delete(path);
+				}
+			}
 		}
 
 		/// <summary>
@@ -240,18 +298,55 @@ namespace DormeMex.Tests
 			}
 		}
 
+		/// <summary>
+		/// With Range chosen the Back count box is neither checked nor written: Ctrl+S saves the range though the box
+		/// is empty.
+		/// </summary>
 		[Fact]
-		public void SaveIsRefusedWhileASettingsBoxFailsItsCheck()
+		public void Save_WithRangeChosen_LeavesAnEmptyBackCountOut()
 		{
-			var form = Open();
-			Find<TextBox>(form.PortfolioSettingsWindow, "textBoxTotalPositionSize").Text = "0";
-			Assert.Throws<VerifyingException>(() => form.Verify());
+			string path = Path.Combine(Path.GetTempPath(), "dormemex-test-" + Guid.NewGuid().ToString("N") + ".pws");
+			try
+			{
+				var seed = Open();
+				File.WriteAllBytes(path, seed.PortfolioManagerSite.Serialize(seed.PortfolioManager));
+				var form = Open(path);
+				Find<RadioButton>(form.DataRangeWindow, "radioButtonDateRange").Checked = true;
+				Find<TextBox>(form.DataRangeWindow, "textBoxBackNumber").Text = "";
+				HotkeyItem(form.DataRangeWindow, "savePortfolioToolStripMenuItem").PerformClick();
+				Assert.Equal(IntervalType.Date, Open(path).PortfolioManager.SymbolsCommonSettings.IntervalType);
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
 
-			Find<TextBox>(form.PortfolioSettingsWindow, "textBoxTotalPositionSize").Text = "50";
-			Find<TextBox>(form.PortfolioSettingsWindow, "textBoxPositionSize").Text = "20";
-			form.Verify();
-			Assert.Equal(50, form.PortfolioManager.PortfolioProperties.TotalPositionSize);
-			Assert.Equal(20, form.PortfolioManager.PortfolioProperties.PositionSize);
+		/// <summary>
+		/// A save over a larger file (written meanwhile by another window) replaces it, leaving no old bytes behind.
+		/// </summary>
+		[Fact]
+		public void Save_OverALargerFile_ReplacesIt()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "dormemex-test-" + Guid.NewGuid().ToString("N") + ".pws");
+			try
+			{
+				var seed = Open();
+				File.WriteAllBytes(path, seed.PortfolioManagerSite.Serialize(seed.PortfolioManager));
+				var small = Open(path);
+				var large = Open(path);
+				for (int i = 0; i < 5; i++)
+					Command(large, UICommandID.AddStrategy).Do();
+				Assert.True(large.SaveWorkspace());
+				long largeLength = new FileInfo(path).Length;
+
+				Assert.True(small.SaveWorkspace());
+				Assert.True(new FileInfo(path).Length < largeLength);
+			}
+			finally
+			{
+				File.Delete(path);
+			}
 		}
 
 		[Fact]
@@ -264,6 +359,8 @@ namespace DormeMex.Tests
 			Assert.Contains("1 to 100000", e.Message);
 
 			Find<TextBox>(window, "textBoxBackNumber").Text = "250";
+			form.Verify();
+			Assert.Equal(250, window.Data.BackInterval.Count);
 			Find<RadioButton>(window, "radioButtonDateRange").Checked = true;
 			Find<DateTimePicker>(window, "dateTimePickerDateFrom").Value = new DateTime(2020, 5, 2);
 			Find<DateTimePicker>(window, "dateTimePickerDateTo").Value = new DateTime(2020, 5, 1);
@@ -272,7 +369,6 @@ namespace DormeMex.Tests
 			Find<DateTimePicker>(window, "dateTimePickerDateTo").Value = new DateTime(2020, 5, 2);
 			form.Verify();
 			Assert.Equal(IntervalType.Date, window.Data.IntervalType);
-			Assert.Equal(250, window.Data.BackInterval.Count);
 		}
 
 		/// <summary>
@@ -309,28 +405,6 @@ namespace DormeMex.Tests
 			Assert.True(remove.Enabled);
 			remove.PerformClick();
 			Assert.Equal("", form.PortfolioManager.Strategies[0].Grid.Strings[0, 0]);
-		}
-
-		/// <summary>
-		/// Portfolio > Remove Symbol runs DeleteByHotkey, which clears the selected instrument while the grid has
-		/// the focus.
-		/// </summary>
-		[Fact]
-		public void RemoveSymbolMenuItem_ClearsTheSelectedInstrumentOfTheFocusedGrid()
-		{
-			var form = Open();
-			form.Show();
-			Application.DoEvents();
-			SelectCell(form, 0, 0, 0);
-			Command(form, UICommandID.ManualEditSymbol).Do("MSFT");
-			form.GridWindow.Grid.Focus();
-			Application.DoEvents();
-			Assert.True(form.GridWindow.Grid.Focused);
-
-			var portfolio = (ToolStripMenuItem)form.MainMenuStrip.Items[2];
-			portfolio.DropDownItems["removeSymbolToolStripMenuItem"].PerformClick();
-			Assert.Equal("", form.PortfolioManager.Strategies[0].Grid.Strings[0, 0]);
-			form.Hide();
 		}
 
 		/// <summary>

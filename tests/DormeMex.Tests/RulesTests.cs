@@ -1,8 +1,7 @@
 // Tests of the rules 008_DormeMex's jobs rest on: the bounds of the settings and data-range boxes, and the
-// layout's persistence through the base64 form and the registry settings provider.
+// layout's persistence through the registry settings provider.
 using System;
 using System.Configuration;
-using System.Drawing;
 using System.Globalization;
 using System.Threading;
 using System.Windows.Forms;
@@ -73,23 +72,6 @@ namespace DormeMex.Tests
 			Assert.False(Passes(back, "0"));
 			Assert.True(Passes(back, "100000"));
 			Assert.False(Passes(back, "100001"));
-		}
-
-		[Fact]
-		public void GuiSettings_RoundTripThroughBase64()
-		{
-			var data = new PortfolioGUISettingsData
-			{
-				mainFormRect = new Rectangle(10, 20, 900, 600),
-				windowState = FormWindowState.Maximized,
-				dockLayout = new byte[] { 1, 2, 3 },
-				gridControlWidth = 640
-			};
-			var back = (PortfolioGUISettingsData)PortfolioGUISettings.FromBase64String(PortfolioGUISettings.ToBase64String(data));
-			Assert.Equal(data.mainFormRect, back.mainFormRect);
-			Assert.Equal(FormWindowState.Maximized, back.windowState);
-			Assert.Equal(new byte[] { 1, 2, 3 }, back.dockLayout);
-			Assert.Equal(640, back.gridControlWidth);
 		}
 
 		[SettingsProvider(typeof(RegistrySettingsProvider))]

@@ -2,6 +2,8 @@
 // actors build them, clicked on the selected node), the Delete key, rename in place and drag and drop, with the
 // stand-in engine of stubs/PortfolioManagerAdapter, under Xvfb. A menu is not shown (that is modal): its items are
 // clicked with the node selected, as they would be once it opened.
+using System;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Aga.Controls.Tree;
@@ -119,6 +121,58 @@ namespace DormeMex.Tests
 			tree.SelectedNode = instruments.Children[2];
 			PressDelete(tree);
 			Assert.Equal(new[] { "IBM", "AAPL" }, Texts(instruments));
+		}
+
+		/// <summary>
+		/// Runs an action that opens a file dialog and answers the dialog with path, typed as its file name and accepted.
+		/// </summary>
+		static void AnswerFileDialog(string path, Action open)
+		{
+			using (var timer = new Timer { Interval = 50 })
+			{
+				timer.Tick += delegate
+				{
+					Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+					if (dialog == null)
+						return;
+					timer.Stop();
+					dialog.Controls.OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+					dialog.AcceptButton.PerformClick();
+				};
+				timer.Start();
+				open();
+			}
+		}
+
+		/// <summary>
+		/// The instruments node's Export writes the strategy's rows to the file chosen; Import adds a file's rows to
+		/// another strategy's instruments.
+		/// </summary>
+		[Fact]
+		public void InstrumentsMenu_ExportsAndImportsTheList()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "dormemex-test-" + Guid.NewGuid().ToString("N") + ".txt");
+			try
+			{
+				var form = Open(show: true);
+				Enter(form, 0, 0, 0, "AAPL");
+				Enter(form, 0, 0, 1, "SPY");
+				Enter(form, 0, 1, 0, "IBM");
+				Command(form, UICommandID.AddStrategy).Do();
+				var tree = form.TreeWindow.Tree;
+				Focus(tree);
+				var menu = new TreeSymbolListPopupMenu(form.Environment, form.MainController.Commands);
+				tree.SelectedNode = tree.Root.Children[0].Children[0];
+				AnswerFileDialog(path, () => Click(menu, ResourceStr.ExportSymbolListMenuItem));
+				tree.SelectedNode = tree.Root.Children[1].Children[0];
+				AnswerFileDialog(path, () => Click(menu, ResourceStr.ImportInstrumentListMenuItem));
+				Assert.Equal(new[] { "AAPL", "IBM" }, Texts(tree.Root.Children[1].Children[0]));
+				Assert.Equal(new[] { "SPY" }, Texts(tree.Root.Children[1].Children[0].Children[0]));
+			}
+			finally
+			{
+				File.Delete(path);
+			}
 		}
 
 		/// <summary>

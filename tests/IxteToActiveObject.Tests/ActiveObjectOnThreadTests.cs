@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Windows.Forms;
 using IxteTo.ActiveObject;
 using Xunit;
 
@@ -92,6 +93,30 @@ namespace IxteToActiveObject.Tests
             {
                 int inner = ao.DoSync(delegate { return ao.DoSync(delegate { return 4; }) + 1; });
                 Assert.Equal(5, inner);
+            }
+        }
+    }
+
+    public class ActiveObjectOnWindowMessagesTests
+    {
+        [Fact]
+        public void CallFromAnotherThreadRunsOnTheUiThreadAndItsFailureReachesTheCaller()
+        {
+            using (var ao = new ActiveObjectOnWindowMessages(true))
+            {
+                int uiThread = Thread.CurrentThread.ManagedThreadId, ranOn = 0;
+                Exception failure = null;
+                var caller = new Thread(() =>
+                {
+                    ranOn = ao.DoSync(() => Thread.CurrentThread.ManagedThreadId, 5000);
+                    try { ao.DoSync(delegate { throw new InvalidOperationException("ui"); }, 5000); }
+                    catch (Exception e) { failure = e; }
+                });
+                caller.Start();
+                while (!caller.Join(10))
+                    Application.DoEvents();
+                Assert.Equal(uiThread, ranOn);
+                Assert.Equal("ui", Assert.IsType<InvalidOperationException>(failure).Message);
             }
         }
     }

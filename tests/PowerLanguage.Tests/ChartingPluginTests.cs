@@ -91,5 +91,28 @@ namespace ChartingPlugin.Tests
 
             Assert.Equal(new[] { "down Left 1,2", "up Right 3,4", "click Middle 5,6", "dbl Left 7,8", "move None 9,10", "leave None 0,0" }, seen);
         }
+
+        [Fact]
+        public void Symbol_object_relays_its_events_with_the_current_symbol()
+        {
+            var o = new SymbolObject();
+            o.FireSymbolChanged();   // no subscriber: nothing happens
+            o.FireHistoryLoaded();
+            var seen = new List<string>();
+            EventHandler log(string kind) => (s, e) => { Assert.Same(o, s); seen.Add(kind); };
+            o.SymbolChanged += sym => seen.Add("symbol " + sym.DataStream);
+            o.HistoryLoaded += log("history");
+            o.NewRTBar += log("new");
+            o.UpdateRTBar += log("update");
+            o.PlayBackExist += log("playback");
+
+            o.Symbol = Sym(1, 3);
+            o.FireSymbolChanged();
+            o.FireHistoryLoaded();
+            o.FireNewRTBar();
+            o.FireUpdateRTBar();
+            o.FirePlayBackExist();
+            Assert.Equal(new[] { "symbol 3", "history", "new", "update", "playback" }, seen);
+        }
     }
 }

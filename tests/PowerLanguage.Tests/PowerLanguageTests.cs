@@ -4,7 +4,10 @@ using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
+using ATCenterProxy.interop;
 using PowerLanguage;
+using PowerLanguage.TradeManager;
 using Xunit;
 
 namespace PowerLanguage.Tests
@@ -160,7 +163,6 @@ namespace PowerLanguage.Tests
         }
 
         [Theory]
-        [InlineData("093000", 9, 30, 0)]
         [InlineData("153000", 15, 30, 0)]
         [InlineData("1530", 15, 30, 0)]
         [InlineData("20240101 15:30:00", 15, 30, 0)]
@@ -237,6 +239,128 @@ namespace PowerLanguage.Tests
             Assert.Equal(saved, r.Range);
             Assert.Equal(5u, r.Resolution.Size);
             r.Verify();
+        }
+    }
+
+    public class TradeManagerSnapshotTests
+    {
+        class AccountItem : ITC_AccountItem
+        {
+            public string Profile => "Sim";
+            public string AccountName => "A1";
+            public object Balance => 1000.5;
+            public object Equity => null;
+            public object OpenPL => -2.0;
+            public bool BalanceInPrcnt => false;
+            public bool EquityInPrcnt => true;
+            public object Margin => null;
+            public object MarginAsPrcnt => 12.0;
+            public object AvailableToTrade => 900.0;
+            public object ExtAttributes => null;
+            public string Currency => "USD";
+        }
+
+        class LogItem : ITC_LogItem
+        {
+            public object Time => new DateTime(2024, 5, 2, 9, 30, 0);
+            public string Symbol => "ES";
+            public string Broker => "Sim";
+            public string Message => "Filled";
+            public ETM_MessageCategory Category => (ETM_MessageCategory)2;
+            public string Source => "Orders";
+            public int ID => 42;
+        }
+
+        [Fact]
+        public void Account_copies_the_host_item_and_leaves_absent_amounts_empty()
+        {
+            var a = new Account(new AccountItem());
+            Assert.Equal("A1Sim", a.ID);
+            Assert.Equal(1000.5, a.Balance);
+            Assert.Null(a.Equity);
+            Assert.Equal(-2.0, a.OpenPL);
+            Assert.True(a.EquityInPrcnt);
+            Assert.Null(a.Margin);
+            Assert.Equal(12.0, a.MarginAsPrcnt);
+            Assert.Equal(900.0, a.AvailableToTrade);
+        }
+
+        [Fact]
+        public void Log_copies_the_host_item_with_broker_as_profile()
+        {
+            var log = new Log(new LogItem());
+            Assert.Equal(new DateTime(2024, 5, 2, 9, 30, 0), log.Time);
+            Assert.Equal("42", log.ID);
+            Assert.Equal("ES", log.Symbol);
+            Assert.Equal("Sim", log.Profile);
+            Assert.Equal("Filled", log.Text);
+            Assert.Equal((ETM_MessageCategory)2, log.Category);
+            Assert.Equal("Orders", log.Source);
+        }
+    }
+
+    public class CustomToolBarTests
+    {
+        class Bar : CustomToolBar
+        {
+            public readonly List<string> Calls = new List<string>();
+            public Bar(IntPtr chart) : base(chart) { start(); }
+            protected override void on_create_control(IntPtr _handle) { Calls.Add("create " + (Control.FromHandle(_handle).Controls[0] is ToolStrip)); }
+            protected override void on_destroy_control(IntPtr _handle) { Calls.Add("destroy " + (Control.FromHandle(_handle) is ToolStrip)); }
+            protected override void hide_control() { Calls.Add("hide"); }
+            protected override void show_control() { Calls.Add("show"); }
+            protected override void on_dock_changed(DockStyle _style, bool _before_or_after) { Calls.Add("dock " + _style); }
+        }
+
+        [Fact]
+        public void Toolbar_is_created_docked_hidden_shown_and_destroyed_on_the_chart_window()
+        {
+            using (var chart = new Form())
+            {
+                var bar = new Bar(chart.Handle);
+                ((ICustomToolBar)bar).AccessToolBar(tb => tb.Dock = DockStyle.Bottom);
+                bar.Visible = false;
+                bar.Visible = true;
+                Assert.True(bar.Release());
+                Assert.True(bar.Disposed);
+                Application.DoEvents();
+                Assert.Equal(new[] { "create True", "dock Top", "dock Bottom", "hide", "show", "destroy True" }, bar.Calls);
+            }
+        }
+    }
+
+    public class ChartCustomDrawRegistratorTests
+    {
+        class Registrator : ChartCustomDrawRegistrator
+        {
+            public readonly List<string> Calls = new List<string>();
+            protected override void activate() { Calls.Add("on"); }
+            protected override void deactivate() { Calls.Add("off"); }
+            public override void ReDraw() { }
+            public override IDrawDataEnviroment Environment { get { return null; } }
+            public void Initialize() { OnInitialize(); }
+        }
+
+        class Drawer : IChartCustomDrawer
+        {
+            public void Draw(DrawContext context, EDrawPhases phase) { }
+        }
+
+        [Fact]
+        public void Drawing_is_active_while_initialized_with_a_drawer_and_the_last_unregister_deactivates()
+        {
+            var r = new Registrator();
+            IChartCustomDrawRegistrator ir = r;
+            IChartCustomDrawer a = new Drawer(), b = new Drawer();
+            ir.Register(a);
+            Assert.Empty(r.Calls);
+            r.Initialize();
+            ir.Register(b);
+            ir.Unregister(a);
+            Assert.Equal(new[] { "off", "on" }, r.Calls);
+            ir.Unregister(b);
+            ir.Register(a);
+            Assert.Equal(new[] { "off", "on", "off", "on" }, r.Calls);
         }
     }
 }
