@@ -85,9 +85,7 @@ namespace DormeMex.Tests
 		[Fact]
 		public void Program_StartedWithAWorkspacePath_OpensIt()
 		{
-			string path = Path.Combine(Path.GetTempPath(), "dormemex-test-" + Guid.NewGuid().ToString("N") + ".pws");
-			var seed = Open();
-			File.WriteAllBytes(path, seed.PortfolioManagerSite.Serialize(seed.PortfolioManager));
+			string path = NewWorkspaceFile();
 			string title = "Portfolio Backtester - " + Path.GetFileNameWithoutExtension(path);
 			var start = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName,
 				"\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AlviZo.exe") + "\" \"" + path + "\"") { UseShellExecute = false };
@@ -101,7 +99,6 @@ namespace DormeMex.Tests
 				{
 					if (!program.HasExited)
 						program.Kill();
-					File.Delete(path);
 				}
 			}
 		}
@@ -114,40 +111,33 @@ namespace DormeMex.Tests
 		[Fact]
 		public void Workspace_LoadsVersion1_SavesVersion2_AndLoadsItBack()
 		{
-			string path = Path.Combine(Path.GetTempPath(), "dormemex-test-" + Guid.NewGuid().ToString("N") + ".pws");
-			try
-			{
-				var first = Open();
-				Enter(first, 0, 0, 0, "AAPL");
-				Enter(first, 0, 0, 1, "SPY");
-				AddSignals(first, 0, "Cross");
-				Command(first, UICommandID.AddStrategy).Do();
-				Enter(first, 1, 0, 0, "MSFT");
-				Enter(first, 1, 0, 1, "QQQ");
-				File.WriteAllBytes(path, first.PortfolioManagerSite.Serialize(first.PortfolioManager));
+			string path = TempFile(".pws");
+			var first = Open();
+			Enter(first, 0, 0, 0, "AAPL");
+			Enter(first, 0, 0, 1, "SPY");
+			AddSignals(first, 0, "Cross");
+			Command(first, UICommandID.AddStrategy).Do();
+			Enter(first, 1, 0, 0, "MSFT");
+			Enter(first, 1, 0, 1, "QQQ");
+			File.WriteAllBytes(path, first.PortfolioManagerSite.Serialize(first.PortfolioManager));
 
-				var second = Open(path);
-				Assert.EndsWith(" - " + Path.GetFileNameWithoutExtension(path), second.Text);
-				Assert.Null(second.Wsp.TreeNodesStates);
-				Find<TextBox>(second.PortfolioSettingsWindow, "textBoxInitialCapital").Text = "250000";
-				var root = second.TreeWindow.Tree.Root;
-				root.Children[0].Children[0].Expand();
-				root.Children[0].Children[0].Children[0].Expand();
-				root.Children[1].Expand();
-				root.Children[1].Children[0].Children[0].Expand();
-				var states = new[] { false, true, true, false, true, false, true };
-				Assert.Equal(states, ExpandStates(root));
-				Assert.True(second.SaveWorkspace());
+			var second = Open(path);
+			Assert.EndsWith(" - " + Path.GetFileNameWithoutExtension(path), second.Text);
+			Assert.Null(second.Wsp.TreeNodesStates);
+			Find<TextBox>(second.PortfolioSettingsWindow, "textBoxInitialCapital").Text = "250000";
+			var root = second.TreeWindow.Tree.Root;
+			root.Children[0].Children[0].Expand();
+			root.Children[0].Children[0].Children[0].Expand();
+			root.Children[1].Expand();
+			root.Children[1].Children[0].Children[0].Expand();
+			var states = new[] { false, true, true, false, true, false, true };
+			Assert.Equal(states, ExpandStates(root));
+			Assert.True(second.SaveWorkspace());
 
-				var third = Open(path);
-				Assert.Equal(250000, third.PortfolioManager.PortfolioProperties.InitialCapital);
-				Assert.NotNull(third.Wsp.TreeNodesStates);
-				Assert.Equal(states, ExpandStates(third.TreeWindow.Tree.Root));
-			}
-			finally
-			{
-				File.Delete(path);
-			}
+			var third = Open(path);
+			Assert.Equal(250000, third.PortfolioManager.PortfolioProperties.InitialCapital);
+			Assert.NotNull(third.Wsp.TreeNodesStates);
+			Assert.Equal(states, ExpandStates(third.TreeWindow.Tree.Root));
 		}
 
 		/// <summary>
@@ -157,38 +147,29 @@ namespace DormeMex.Tests
 		[Fact]
 		public void SaveFollowsEdits_AndNewStartsAnUntitledPortfolio()
 		{
-			string path = Path.Combine(Path.GetTempPath(), "dormemex-test-" + Guid.NewGuid().ToString("N") + ".pws");
-			try
-			{
-				var seed = Open();
-				File.WriteAllBytes(path, seed.PortfolioManagerSite.Serialize(seed.PortfolioManager));
-				var form = Open(path);
-				Command(form, UICommandID.AddStrategy).Do();
-				var save = Item(form, "savePortfolioToolStripMenuItem");
-				Assert.True(save.Enabled);
-				HotkeyItem(form.DataRangeWindow, "savePortfolioToolStripMenuItem").PerformClick();
-				Assert.False(save.Enabled);
-				Assert.False(Item(form, "toolStripSave").Enabled);
+			string path = NewWorkspaceFile();
+			var form = Open(path);
+			Command(form, UICommandID.AddStrategy).Do();
+			var save = Item(form, "savePortfolioToolStripMenuItem");
+			Assert.True(save.Enabled);
+			HotkeyItem(form.DataRangeWindow, "savePortfolioToolStripMenuItem").PerformClick();
+			Assert.False(save.Enabled);
+			Assert.False(Item(form, "toolStripSave").Enabled);
 
-				Find<ComboBox>(form.DataRangeWindow, "comboBoxTimeZone").SelectedIndex = 0;
-				Assert.True(save.Enabled);
-				save.PerformClick();
-				Assert.False(save.Enabled);
-				Assert.Equal(TimeZoneMode.Local, form.PortfolioManager.SymbolsCommonSettings.TimeZone);
+			Find<ComboBox>(form.DataRangeWindow, "comboBoxTimeZone").SelectedIndex = 0;
+			Assert.True(save.Enabled);
+			save.PerformClick();
+			Assert.False(save.Enabled);
+			Assert.Equal(TimeZoneMode.Local, form.PortfolioManager.SymbolsCommonSettings.TimeZone);
 
-				Item(form, "toolStripNew").PerformClick();
-				Assert.EndsWith(" - Untitled", form.Text);
-				Assert.Equal(1, form.PortfolioManager.Strategies.Count);
-				Assert.Equal(1, Find<ComboBox>(form.DataRangeWindow, "comboBoxTimeZone").SelectedIndex);
+			Item(form, "toolStripNew").PerformClick();
+			Assert.EndsWith(" - Untitled", form.Text);
+			Assert.Equal(1, form.PortfolioManager.Strategies.Count);
+			Assert.Equal(1, Find<ComboBox>(form.DataRangeWindow, "comboBoxTimeZone").SelectedIndex);
 
-				var saved = Open(path);
-				Assert.Equal(2, saved.PortfolioManager.Strategies.Count);
-				Assert.Equal(TimeZoneMode.Local, saved.PortfolioManager.SymbolsCommonSettings.TimeZone);
-			}
-			finally
-			{
-				File.Delete(path);
-			}
+			var saved = Open(path);
+			Assert.Equal(2, saved.PortfolioManager.Strategies.Count);
+			Assert.Equal(TimeZoneMode.Local, saved.PortfolioManager.SymbolsCommonSettings.TimeZone);
 		}
 
 		/// <summary>
@@ -305,21 +286,12 @@ namespace DormeMex.Tests
 		[Fact]
 		public void Save_WithRangeChosen_LeavesAnEmptyBackCountOut()
 		{
-			string path = Path.Combine(Path.GetTempPath(), "dormemex-test-" + Guid.NewGuid().ToString("N") + ".pws");
-			try
-			{
-				var seed = Open();
-				File.WriteAllBytes(path, seed.PortfolioManagerSite.Serialize(seed.PortfolioManager));
-				var form = Open(path);
-				Find<RadioButton>(form.DataRangeWindow, "radioButtonDateRange").Checked = true;
-				Find<TextBox>(form.DataRangeWindow, "textBoxBackNumber").Text = "";
-				HotkeyItem(form.DataRangeWindow, "savePortfolioToolStripMenuItem").PerformClick();
-				Assert.Equal(IntervalType.Date, Open(path).PortfolioManager.SymbolsCommonSettings.IntervalType);
-			}
-			finally
-			{
-				File.Delete(path);
-			}
+			string path = NewWorkspaceFile();
+			var form = Open(path);
+			Find<RadioButton>(form.DataRangeWindow, "radioButtonDateRange").Checked = true;
+			Find<TextBox>(form.DataRangeWindow, "textBoxBackNumber").Text = "";
+			HotkeyItem(form.DataRangeWindow, "savePortfolioToolStripMenuItem").PerformClick();
+			Assert.Equal(IntervalType.Date, Open(path).PortfolioManager.SymbolsCommonSettings.IntervalType);
 		}
 
 		/// <summary>
@@ -328,25 +300,16 @@ namespace DormeMex.Tests
 		[Fact]
 		public void Save_OverALargerFile_ReplacesIt()
 		{
-			string path = Path.Combine(Path.GetTempPath(), "dormemex-test-" + Guid.NewGuid().ToString("N") + ".pws");
-			try
-			{
-				var seed = Open();
-				File.WriteAllBytes(path, seed.PortfolioManagerSite.Serialize(seed.PortfolioManager));
-				var small = Open(path);
-				var large = Open(path);
-				for (int i = 0; i < 5; i++)
-					Command(large, UICommandID.AddStrategy).Do();
-				Assert.True(large.SaveWorkspace());
-				long largeLength = new FileInfo(path).Length;
+			string path = NewWorkspaceFile();
+			var small = Open(path);
+			var large = Open(path);
+			for (int i = 0; i < 5; i++)
+				Command(large, UICommandID.AddStrategy).Do();
+			Assert.True(large.SaveWorkspace());
+			long largeLength = new FileInfo(path).Length;
 
-				Assert.True(small.SaveWorkspace());
-				Assert.True(new FileInfo(path).Length < largeLength);
-			}
-			finally
-			{
-				File.Delete(path);
-			}
+			Assert.True(small.SaveWorkspace());
+			Assert.True(new FileInfo(path).Length < largeLength);
 		}
 
 		[Fact]

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -25,6 +26,7 @@ namespace DormeMex.Tests
 		const string LayoutValue = "GUISettings";
 		readonly object userLayout;
 		readonly List<MainForm> forms = new List<MainForm>();
+		readonly List<string> files = new List<string>();
 
 		protected ProgramTestBase()
 		{
@@ -43,6 +45,8 @@ namespace DormeMex.Tests
 		{
 			foreach (var f in forms)
 				f.Dispose();
+			foreach (var f in files)
+				File.Delete(f);
 			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(LayoutKey))
 			{
 				if (userLayout != null)
@@ -67,6 +71,23 @@ namespace DormeMex.Tests
 				Application.DoEvents();
 			}
 			return form;
+		}
+
+		/// <summary>A temporary file's path, deleted after the test.</summary>
+		protected string TempFile(string extension)
+		{
+			string path = Path.Combine(Path.GetTempPath(), "dormemex-test-" + Guid.NewGuid().ToString("N") + extension);
+			files.Add(path);
+			return path;
+		}
+
+		/// <summary>A temporary workspace file holding a new portfolio.</summary>
+		protected string NewWorkspaceFile()
+		{
+			string path = TempFile(".pws");
+			var seed = Open();
+			File.WriteAllBytes(path, seed.PortfolioManagerSite.Serialize(seed.PortfolioManager));
+			return path;
 		}
 
 		protected static T Find<T>(Control parent, string name) where T : Control

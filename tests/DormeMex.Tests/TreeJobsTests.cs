@@ -151,28 +151,21 @@ namespace DormeMex.Tests
 		[Fact]
 		public void InstrumentsMenu_ExportsAndImportsTheList()
 		{
-			string path = Path.Combine(Path.GetTempPath(), "dormemex-test-" + Guid.NewGuid().ToString("N") + ".txt");
-			try
-			{
-				var form = Open(show: true);
-				Enter(form, 0, 0, 0, "AAPL");
-				Enter(form, 0, 0, 1, "SPY");
-				Enter(form, 0, 1, 0, "IBM");
-				Command(form, UICommandID.AddStrategy).Do();
-				var tree = form.TreeWindow.Tree;
-				Focus(tree);
-				var menu = new TreeSymbolListPopupMenu(form.Environment, form.MainController.Commands);
-				tree.SelectedNode = tree.Root.Children[0].Children[0];
-				AnswerFileDialog(path, () => Click(menu, ResourceStr.ExportSymbolListMenuItem));
-				tree.SelectedNode = tree.Root.Children[1].Children[0];
-				AnswerFileDialog(path, () => Click(menu, ResourceStr.ImportInstrumentListMenuItem));
-				Assert.Equal(new[] { "AAPL", "IBM" }, Texts(tree.Root.Children[1].Children[0]));
-				Assert.Equal(new[] { "SPY" }, Texts(tree.Root.Children[1].Children[0].Children[0]));
-			}
-			finally
-			{
-				File.Delete(path);
-			}
+			string path = TempFile(".txt");
+			var form = Open(show: true);
+			Enter(form, 0, 0, 0, "AAPL");
+			Enter(form, 0, 0, 1, "SPY");
+			Enter(form, 0, 1, 0, "IBM");
+			Command(form, UICommandID.AddStrategy).Do();
+			var tree = form.TreeWindow.Tree;
+			Focus(tree);
+			var menu = new TreeSymbolListPopupMenu(form.Environment, form.MainController.Commands);
+			tree.SelectedNode = tree.Root.Children[0].Children[0];
+			AnswerFileDialog(path, () => Click(menu, ResourceStr.ExportSymbolListMenuItem));
+			tree.SelectedNode = tree.Root.Children[1].Children[0];
+			AnswerFileDialog(path, () => Click(menu, ResourceStr.ImportInstrumentListMenuItem));
+			Assert.Equal(new[] { "AAPL", "IBM" }, Texts(tree.Root.Children[1].Children[0]));
+			Assert.Equal(new[] { "SPY" }, Texts(tree.Root.Children[1].Children[0].Children[0]));
 		}
 
 		/// <summary>
