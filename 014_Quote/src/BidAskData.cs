@@ -3,23 +3,11 @@
 // shown, Color_Price the colour code of getColorType, and the bar styles "0" none, "1" ask, "2" bid
 // that the constructor gives the ask half and the bid half. QuoteMatchData is one of the last five
 // trades: Index its label, the price in the buy or sell column, Color_Price 1 bid / 2 ask.
-using System.ComponentModel;
 
 namespace Quote
 {
-    public class BidAskData : INotifyPropertyChanged
+    public class BidAskData : NotifyingData
     {
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void Set<T>(ref T field, T value, string name)
-        {
-            if (Equals(field, value))
-                return;
-            field = value;
-            if (PropertyChanged != null)
-                PropertyChanged(this, new PropertyChangedEventArgs(name));
-        }
-
         private string _Price = "", _BidVolume = "", _AskVolume = "", _BidBarStyle = "0", _AskBarStyle = "0";
         private double _BidBar, _AskBar;
         private int _Color_Price;
@@ -33,19 +21,8 @@ namespace Quote
         public string AskBarStyle { get { return _AskBarStyle; } set { Set(ref _AskBarStyle, value, "AskBarStyle"); } }
     }
 
-    public class QuoteMatchData : INotifyPropertyChanged
+    public class QuoteMatchData : NotifyingData
     {
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void Set<T>(ref T field, T value, string name)
-        {
-            if (Equals(field, value))
-                return;
-            field = value;
-            if (PropertyChanged != null)
-                PropertyChanged(this, new PropertyChangedEventArgs(name));
-        }
-
         private string _Index = "", _BuyPrice = "", _SellPrice = "";
         private int _Color_Price;
         public string Index { get { return _Index; } set { Set(ref _Index, value, "Index"); } }

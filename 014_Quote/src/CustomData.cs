@@ -1,25 +1,13 @@
 // Quote.CustomData: the view model of one quote tile (UserControl7 binds its DataContext to it).
 // Written from UserControl7's bindings and assignments. A new tile is empty: its overlay
 // (TempVisibility) shows, its alert icon is collapsed and its buy/sell buttons are off.
-using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
 
 namespace Quote
 {
-    public class CustomData : INotifyPropertyChanged
+    public class CustomData : NotifyingData
     {
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void Set<T>(ref T field, T value, string name)
-        {
-            if (Equals(field, value))
-                return;
-            field = value;
-            if (PropertyChanged != null)
-                PropertyChanged(this, new PropertyChangedEventArgs(name));
-        }
-
         private string _Name = "", _Id = "", _Time = "", _Price = "", _Percent = "", _Change = "", _Volume = "",
             _BidPrice1 = "", _BidPrice2 = "", _BidVolume = "", _AskPrice1 = "", _AskPrice2 = "", _AskVolume = "";
         public string Name { get { return _Name; } set { Set(ref _Name, value, "Name"); } }

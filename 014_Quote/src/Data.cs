@@ -9,24 +9,29 @@ using System.Windows;
 
 namespace Quote
 {
-    public class Data : INotifyPropertyChanged
+    /// <summary>The rows and view models of the quote views: a property set to a new value raises
+    /// PropertyChanged.</summary>
+    public abstract class NotifyingData : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public Data(string c0, string c1, string c2, string c3, string c4, string c5, string c6, string c7,
-            string c8, string c9, double c10, string c11, string k, string symbol, Visibility alertVisibility)
-        {
-            _C0 = c0; _C1 = c1; _C2 = c2; _C3 = c3; _C4 = c4; _C5 = c5; _C6 = c6; _C7 = c7;
-            _C8 = c8; _C9 = c9; _C10 = c10; _C11 = c11; _K = k; _Symbol = symbol; _AlertVisibility = alertVisibility;
-        }
-
-        private void Set<T>(ref T field, T value, string name)
+        protected void Set<T>(ref T field, T value, string name)
         {
             if (Equals(field, value))
                 return;
             field = value;
             if (PropertyChanged != null)
                 PropertyChanged(this, new PropertyChangedEventArgs(name));
+        }
+    }
+
+    public class Data : NotifyingData
+    {
+        public Data(string c0, string c1, string c2, string c3, string c4, string c5, string c6, string c7,
+            string c8, string c9, double c10, string c11, string k, string symbol, Visibility alertVisibility)
+        {
+            _C0 = c0; _C1 = c1; _C2 = c2; _C3 = c3; _C4 = c4; _C5 = c5; _C6 = c6; _C7 = c7;
+            _C8 = c8; _C9 = c9; _C10 = c10; _C11 = c11; _K = k; _Symbol = symbol; _AlertVisibility = alertVisibility;
         }
 
         private string _C0 = "", _C1 = "", _C2 = "", _C3 = "", _C4 = "", _C5 = "", _C6 = "", _C7 = "", _C8 = "", _C9 = "", _C11 = "", _K = "";
