@@ -438,6 +438,11 @@ namespace APPManager
 
                     }
 
+                    if (Keykey != "" || Values != "")
+                    {
+                        dict_updateInfo[Keykey] = Values;
+                    }
+
                 }
 
                 // The "show all" link appears only when there is more than one version entry.
