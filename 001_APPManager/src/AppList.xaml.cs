@@ -369,11 +369,17 @@ namespace APPManager
                             // Kills in parallel and waits for each exit, so the app files are
                             // released before any update begins. This blocks the calling thread
                             // while the progress dialog shows.
-                            Parallel.ForEach(list_p, (p) =>
+                            try
                             {
-                                p.Kill(); p.WaitForExit();
-                            });
-                            SecQuestion2.Close();
+                                Parallel.ForEach(list_p, (p) =>
+                                {
+                                    p.Kill(); p.WaitForExit();
+                                });
+                            }
+                            finally
+                            {
+                                SecQuestion2.Close();
+                            }
                             return false;
                         }
                     }

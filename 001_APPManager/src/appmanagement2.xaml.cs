@@ -688,12 +688,18 @@ namespace APPManager
                             // Kills run in parallel. WaitForExit means the call returns only after
                             // every matched process has exited. An exception from any kill reaches
                             // the outer catch, so the result is then true.
-                            System.Threading.Tasks.Parallel.ForEach(list_process, (p) =>
+                            try
                             {
-                                p.Kill();
-                                p.WaitForExit();
-                            });
-                            loginWin2.Close();
+                                System.Threading.Tasks.Parallel.ForEach(list_process, (p) =>
+                                {
+                                    p.Kill();
+                                    p.WaitForExit();
+                                });
+                            }
+                            finally
+                            {
+                                loginWin2.Close();
+                            }
                             return false;
                         }
                         else
