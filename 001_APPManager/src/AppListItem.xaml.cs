@@ -447,9 +447,8 @@ namespace APPManager
                     {
                         Func.SystemLogger(Define.LogStatus.LOG_ERROR, this, ex.Message + Environment.NewLine + ex.StackTrace);
                     }
+                    Func.SendMessage(this, Define.MessageType.MESSAGE_ALL, null, "PleaseDoNextAppUpdate");
                 }));
-
-                Func.SendMessage(this, Define.MessageType.MESSAGE_ALL, null, "PleaseDoNextAppUpdate");
             }
             catch (Exception ex)
             {

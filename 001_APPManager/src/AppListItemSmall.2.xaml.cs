@@ -1271,8 +1271,7 @@ namespace APPManager
 
 		/// <summary>
 		/// Download failure. Resets this entry and its big entries to idle on the UI thread, then
-		/// asks for the next queued update. That request is sent from the calling thread and can
-		/// run before the posted reset.
+		/// asks for the next queued update from there, after the reset.
 		/// </summary>
 		void downloadingWindow_OnFailedEvent(object sender, EventArgs e)
 		{
@@ -1396,10 +1395,8 @@ namespace APPManager
                     {
                         Func.SystemLogger(Define.LogStatus.LOG_ERROR, this, innerEx.Message + Environment.NewLine + innerEx.StackTrace);
                     }
+                    Func.SendMessage(this, Define.MessageType.SystemMessage, null, "PleaseDoNextAppUpdate");
                 }));
-
-
-                Func.SendMessage(this, Define.MessageType.SystemMessage, null, "PleaseDoNextAppUpdate");
             }
             catch (Exception outerEx)
             {

@@ -1439,9 +1439,9 @@ namespace APPManager
                     {
                         Func.SystemLogger(LogStatus.FAULT,this,ex.Message+Environment.NewLine+ex.StackTrace);
                     }
+                    // check queued
+                    Func.SendMessage(this,MessageType.ASYNC,null,"PleaseDoNextAppUpdate");
                 }));
-                // check queued
-                Func.SendMessage(this,MessageType.ASYNC,null,"PleaseDoNextAppUpdate");
             }
             catch (Exception ex)
             {
