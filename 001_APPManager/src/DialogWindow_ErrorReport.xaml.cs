@@ -473,7 +473,8 @@ namespace APPManager
                 dw14.Activate();
 
                 //close loading win
-                loading_win.Close();
+                if (loading_win != null)
+                    loading_win.Close();
                 loading_win = null;
                 this.IsEnabled = true;
             }
@@ -936,8 +937,8 @@ namespace APPManager
                 {
                     Func.SystemLogger(Define.LogStatus.INFO, this, new string[] { "[UploadFile] upload failed msg=" + result });
                     result = ((string)Func.GetResource("APPM.k706", "Submit fail")).ToString() + Environment.NewLine + result;
-                    // upload_result_ok is shared by the .txt and .7z uploads and reset only once
-                    // before the pair. So if the .txt upload fails, the later .7z dialog reports
+                    // upload_result_ok is shared by the .txt and .7z uploads and reset before the
+                    // pair and before each retry. So if the .txt upload fails, the first .7z dialog reports
                     // failure with the .txt error even when the archive succeeds.
                     upload_result_ok = false;
                     upload_error_msg = result;
@@ -1029,6 +1030,7 @@ namespace APPManager
                     // nor closes the window. Retries repeat as long as the user picks OK.
                     System.Threading.Thread load_run = new System.Threading.Thread(() =>
                     {
+                        upload_result_ok = true;
                         UploadFile(url, file, showMsg);
                     });
                     load_run.SetApartmentState(System.Threading.ApartmentState.MTA);
@@ -1077,6 +1079,8 @@ namespace APPManager
                     {
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (System.Threading.ThreadStart)delegate ()
                         {
+                            if (!upload_result_ok)
+                                MainContent.GrayWindow(false);
                             Close();
                         });
                     }
