@@ -55,6 +55,7 @@ namespace APPManager.Download
         public string appCate = "0";
         public string timeStamp = "";
         private bool needUnzipFile = true;  //是否為GameSetup
+        private bool unzipFailed = false;
 
         public string statusCode = "";
 
@@ -225,6 +226,13 @@ namespace APPManager.Download
                                                 process7z.BeginOutputReadLine();
                                                 process7z.BeginErrorReadLine();
                                                 process7z.WaitForExit();
+                                                if (unzipFailed || process7z.ExitCode != 0)
+                                                {
+                                                    I4Framework.Func.SystemLogger(I4Framework.Define.LogStatus.ERROR, this, "解壓縮失敗 ExitCode=" + process7z.ExitCode);
+                                                    OnFailedEvent(this, null);
+                                                    response.Close();
+                                                    return;
+                                                }
 
                                                 I4Framework.Func.SendMessage(this, I4Framework.Define.MessageType.SendMessageToApp, 100, "UpdateUnzipProgressBarValue" + appId);
                                                 Thread.Sleep(300);
@@ -233,6 +241,8 @@ namespace APPManager.Download
                                             {
                                                 I4Framework.Func.SystemLogger(I4Framework.Define.LogStatus.DEBUG, this, "解壓縮失敗 7z.exe 不存在");
                                                 OnFailedEvent(this, null);
+                                                response.Close();
+                                                return;
                                             }
                                         }
                                         catch (Exception ex)
@@ -333,6 +343,7 @@ namespace APPManager.Download
                             {
                                 I4Framework.Func.SystemLogger(I4Framework.Define.LogStatus.ERROR, this, ex.Message + Environment.NewLine + ex.StackTrace);
                                 OnFailedEvent(this, new I4EventArgs(I4Framework.Define.Status.FailStopError, ex.StackTrace));
+                                return;
                              
                             }
                         }
@@ -423,7 +434,7 @@ namespace APPManager.Download
                 Trace.WriteLine("[process7z_ErrorDataReceived] " + e.Data);
                 if (e.Data != null && e.Data.Trim().Length > 0)
                 {
-                    OnFailedEvent(this, null);
+                    unzipFailed = true;
                 }
             }
             catch (Exception ex)
