@@ -77,9 +77,20 @@ namespace APPManager.Download
 
             WebRequest request = RS.request;
 
-            // EndGetResponse throws WebException for error statuses and sits outside the try
-            // below. The else branch therefore sees only other non-OK codes.
-            using (HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(result))
+            // EndGetResponse throws WebException for error statuses; that is caught here and
+            // raises OnFailedEvent. The else branch therefore sees only other non-OK codes.
+            HttpWebResponse webResponse;
+            try
+            {
+                webResponse = (HttpWebResponse)request.EndGetResponse(result);
+            }
+            catch (Exception e)
+            {
+                Func.SystemLogger(LogStatus.Error, this, e.StackTrace);
+                OnFailedEvent(this, new I4EventArgs(Status.Error, e));
+                return;
+            }
+            using (HttpWebResponse response = webResponse)
             {
 
                 try
