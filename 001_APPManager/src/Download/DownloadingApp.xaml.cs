@@ -576,12 +576,11 @@ namespace APPManager.Download
                         }));
 
                         Func.SystemLogger(Define.LogStatus.DEBUG, this, "[appBinary_OnFailedEvent] 3 App更新失敗回復備份，先移除App " + appId);
-                        if (Directory.Exists(appInstallPath))
                         {
                             // The restore runs only when the deletion succeeded. If it failed, the
                             // app is shown as not installed instead, since its folder is in an
                             // unknown state.
-                            bool r = MainContent.DeleteDirectory(appInstallPath, this);
+                            bool r = !Directory.Exists(appInstallPath) || MainContent.DeleteDirectory(appInstallPath, this);
                             if (r == false)
                             {
                                 Func.SystemLogger(Define.LogStatus.DEBUG, this, "[appBinary_OnFailedEvent] 移除App失敗，將App顯示為未安裝 " + appId);
