@@ -477,11 +477,12 @@ namespace APPManager
             try
             {
                 String file_mc = Prop.AppRootPath + "MC.zip";
-                // File.Move does not overwrite. If mctraderlib.dat already exists, this throws,
-                // MC.zip stays in place, and the error is only logged.
+                // File.Move does not overwrite, so an existing mctraderlib.dat is removed first
+                // and replaced by MC.zip.
                 if (System.IO.File.Exists(file_mc))
                 {
                     String file_new = Prop.AppRootPath + "mctraderlib.dat";
+                    System.IO.File.Delete(file_new);
                     System.IO.File.Move(file_mc, file_new);
                 }
             }
@@ -1063,11 +1064,9 @@ namespace APPManager
             string[] fs = System.IO.Directory.GetFiles(path);
             foreach (string fName in fs)
             {
-                // The case-insensitive substring match runs against the full path GetFiles
-                // returns, not just the file name. For example, "app" matches both "MyApp.zip" and
-                // "AppData.txt". If the folder path itself contains the text, every file in the
-                // folder is deleted.
-                if (fName.ToUpper().Contains(filename.ToUpper()))
+                // The case-insensitive substring match runs against the file name only, not the
+                // folder path. For example, "app" matches both "MyApp.zip" and "AppData.txt".
+                if (System.IO.Path.GetFileName(fName).ToUpper().Contains(filename.ToUpper()))
                 {
                     System.IO.File.Delete(fName);
                 }
