@@ -852,7 +852,7 @@ namespace APPManager
             {
                 tcore_key = Func.GetAppGlobalPermanentData("TCSystemName", "", false) + "_SIM";
             }
-            object o = Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\JALRELOR\" + tcore_key, "TCore", "");
+            object o = Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\JALRELOR\" + tcore_key, "TCore", null);
             string root_path = "";
             if (o != null)
             {

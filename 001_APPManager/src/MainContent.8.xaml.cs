@@ -141,7 +141,7 @@ namespace APPManager
                 // application root is used instead. SIM sessions read a separate instance key with
                 // the _SIM suffix. The stored value is a path whose parent becomes the TCore root,
                 // e.g. "C:\T\TCore.exe" gives "C:\T".
-                object o = Registry.GetValue("HKEY_LOCAL_MACHINE\\Software\\JALRELOR\\" + instanceName, "TCore", "");
+                object o = Registry.GetValue("HKEY_LOCAL_MACHINE\\Software\\JALRELOR\\" + instanceName, "TCore", null);
                 string tcorePath = "";
                 if (o != null)
                 {
@@ -270,7 +270,7 @@ namespace APPManager
                         instanceName += "_SIM";
                     }
 
-                    object o = Registry.GetValue("HKEY_LOCAL_MACHINE\\Software\\JALRELOR\\" + instanceName, "TCore", "");
+                    object o = Registry.GetValue("HKEY_LOCAL_MACHINE\\Software\\JALRELOR\\" + instanceName, "TCore", null);
                     string tcorePath = "";
                     if (o != null)
                     {
@@ -420,7 +420,7 @@ namespace APPManager
                     instanceName += "_SIM";
                 }
 
-                object o = Registry.GetValue("HKEY_LOCAL_MACHINE\\Software\\JALRELOR\\" + instanceName, "TCore", "");
+                object o = Registry.GetValue("HKEY_LOCAL_MACHINE\\Software\\JALRELOR\\" + instanceName, "TCore", null);
                 string tcorePath = "";
                 if (o != null)
                 {
