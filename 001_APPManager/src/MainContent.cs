@@ -380,7 +380,7 @@ namespace APPManager
                 else
                 {
                     //Get appIdList
-                    rootdict = JsonConvert.DeserializeObject<Dictionary<String, JArray>>(json_appIdList);
+                    rootdict = (json_appIdList.Trim() == "[]") ? new Dictionary<String, JArray> { { "DEL", new JArray() }, { "ADD", new JArray() } } : JsonConvert.DeserializeObject<Dictionary<String, JArray>>(json_appIdList);
 
                     // The map is cleared even when there is no CATE list. After that, every
                     // category label lookup in the older layout throws and is logged per item.
