@@ -391,6 +391,14 @@ namespace APPManager.SystemManager
                 this.data.Ratio = 0;
                 string temp = I4Framework.Prop.AppRootPath + @"TeamViewerQS_" + I4Framework.Prop.AppCulture + ".exe";
                 string file = I4Framework.Prop.AppRootPath + @"TeamViewer\TeamViewerQS_" + I4Framework.Prop.AppCulture + ".exe";
+                if (e.Error != null || e.Cancelled)
+                {
+                    if (File.Exists(temp))
+                    {
+                        File.Delete(temp);
+                    }
+                    return;
+                }
                 if (File.Exists(temp))
                 {
                     if (!System.IO.Directory.Exists(I4Framework.Prop.AppRootPath + "TeamViewer"))
