@@ -211,11 +211,15 @@ namespace APPManager.SystemManager
                     string[] arry1 = GreeksList.Split(';');
                     if (arry1.Length > 0)
                     {
-                        QuoteListCategoryItemEX category_greeks = new QuoteListCategoryItemEX();
-                        category_greeks.cate = "Greeks";
-                        category_greeks.text.Text = Func.GetResource("SM.k148", "Greeks Quote Service").ToString();
-                        // Index 0 places Greeks above every quote category.
-                        stackPanel1.Children.Insert(0, category_greeks);
+                        QuoteListCategoryItemEX category_greeks = stackPanel1.Children.OfType<QuoteListCategoryItemEX>().FirstOrDefault(c => c.cate == "Greeks");
+                        if (category_greeks == null)
+                        {
+                            category_greeks = new QuoteListCategoryItemEX();
+                            category_greeks.cate = "Greeks";
+                            category_greeks.text.Text = Func.GetResource("SM.k148", "Greeks Quote Service").ToString();
+                            // Index 0 places Greeks above every quote category.
+                            stackPanel1.Children.Insert(0, category_greeks);
+                        }
                         
                         for (int i = 0; i < arry1.Length; i++)
                         {
@@ -251,10 +255,18 @@ namespace APPManager.SystemManager
                             item.brokerGroupName = broker;
 
 
-                            // A new header is built for each entry and replaces the dictionary
-                            // entry.
-                            QuoteListHeader header = new QuoteListHeader("Greeks");
-                            dict_quoteHeader["Greeks"] = header;
+                            // The header is taken from the dictionary, or built and stored when
+                            // absent.
+                            QuoteListHeader header = null;
+                            if (dict_quoteHeader.ContainsKey("Greeks"))
+                            {
+                                header = dict_quoteHeader["Greeks"];
+                            }
+                            if (header == null)
+                            {
+                                header = new QuoteListHeader("Greeks");
+                                dict_quoteHeader["Greeks"] = header;
+                            }
 
                             if (!stackPanel1.Children.Contains(header))
                             {
