@@ -305,16 +305,16 @@ namespace APPManager.SystemManager
                                 if (param1 == "")
                                 {
                                     // At the root, only classifications listed in this app
-                                    // property are kept (the default is three codes). The first
-                                    // entry not in the list returns from the whole delegate, so
-                                    // entries after it are not added either.
+                                    // property are kept (the default is three codes). An
+                                    // entry not in the list is skipped, and the entries after
+                                    // it are still checked.
                                     string tags = Func.GetAppCommonProperty("RiskSettingSymboClassification", "MCTCORE_FUT,MCTCORE_OPT,MCTCORE_STK").ToString();
                                     List<string> tagList = tags.Split(',').ToList();
                                     if (!tagList.Contains(tag))
                                     {
                                         this.DownloadIndicator1.Visibility = Visibility.Collapsed;
                                         this.treeView.IsEnabled = true;
-                                        return;
+                                        continue;
                                     }
 
                                     TreeViewItem treeViewItem = new TreeViewItem();
