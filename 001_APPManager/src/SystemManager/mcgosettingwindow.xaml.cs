@@ -40,16 +40,25 @@ namespace APPManager.SystemManager {
                 }
 
                 Thread t;
+                Exception fetchError = null;
 
                 // The fetch runs on its own thread, but Join blocks the UI thread until it ends,
                 // so the reads below see the filled values.
                 ThreadStart threadStart = new ThreadStart (() => {
-                    MainContent.TradeAdvAPI.GetMCGORTMonitorSetting (settingItem);
+                    try {
+                        MainContent.TradeAdvAPI.GetMCGORTMonitorSetting (settingItem);
+                    } catch (Exception ex) {
+                        fetchError = ex;
+                    }
                 });
 
                 t = new Thread (threadStart);
                 t.Start ();
                 t.Join ();
+
+                if (fetchError != null) {
+                    throw fetchError;
+                }
 
                 Func.SystemLogger (Define.LogStatus.Trace, this, "GetMCGORTMonitorSetting FillInfo=" + settingItem.FillInfo + " Enable=" + settingItem.Enable + " QuoteInfo=" + settingItem.QuoteInfo + " ReportInfo=" + settingItem.ReportInfo + " SignalInfo=" + settingItem.SignalInfo + " TradeInfo=" + settingItem.TradeInfo);
 
