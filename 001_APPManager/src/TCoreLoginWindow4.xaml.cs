@@ -383,7 +383,7 @@ namespace APPManager
             catch (Exception ex)
             {
                 Func.SystemLogger(Define.LogStatus.LOG_ERROR, this, new string[] { ex.Message + Environment.NewLine + ex.StackTrace });
-                Environment.Exit(0);
+                new DialogWindow(PopUpDialog.DialogOk, true) { text3 = { Text = ex.Message }, WindowStartupLocation = WindowStartupLocation.CenterOwner, Owner = this }.ShowDialog();
             }
             btn_register.IsEnabled = true;
 
