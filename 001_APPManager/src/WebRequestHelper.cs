@@ -216,13 +216,6 @@ namespace APPManager
                 // The response arrives on a thread-pool thread in FinishWebRequest, not on the
                 // caller's thread.
                 request.BeginGetResponse(new AsyncCallback(FinishWebRequest), reqState);
-
-
-                if (request != null)
-                {
-                    request.Abort();
-                    request = null;
-                }
             }
             catch (WebException ex)
             {
@@ -356,13 +349,6 @@ namespace APPManager
 
 
                 request.BeginGetResponse(ResponseCallback, reqState);
-
-
-                if (request != null)
-                {
-                    request.Abort();
-                    request = null;
-                }
             }
             catch (WebException ex)
             {
@@ -408,11 +394,26 @@ namespace APPManager
 
             // EndGetResponse throws WebException for error status codes and for requests aborted
             // through AbortDownloading.
-            using (HttpWebResponse response = (HttpWebResponse)req.EndGetResponse(result))
+            try
             {
-                Func.SendMessage(this, MessageType.Send, response.StatusCode, "WebResponseStatusCode");
+                using (HttpWebResponse response = (HttpWebResponse)req.EndGetResponse(result))
+                {
+                    Func.SendMessage(this, MessageType.Send, response.StatusCode, "WebResponseStatusCode");
 
-                CallBack.Invoke(response);
+                    CallBack.Invoke(response);
+                }
+            }
+            catch (WebException ex)
+            {
+                Func.SystemLogger(LogStatus.ERROR, this, new string[] { "WebExceptionStatus= " + ex.Status + " " + ex.Message + Environment.NewLine + ex.StackTrace });
+                try
+                {
+                    this.OnRequestFailedEvent(this, new I4EventArgs(Status.FAIL_EACH_OTHER, ex));
+                }
+                catch (Exception)
+                {
+                    Func.SystemLogger(LogStatus.ERROR, this, new string[] { ex.Message + Environment.NewLine + ex.StackTrace });
+                }
             }
         }
 

@@ -10,8 +10,8 @@ namespace APPManager.Download
     class LogMemberAction
     {
         /// <summary>
-        /// Fire and forget. The post runs on its own thread and LogFinishWebRequest ignores the
-        /// result, so the caller never learns whether logging succeeded. The JSON body uses the
+        /// Fire and forget. The post runs on its own thread and LogFinishWebRequest only closes the
+        /// response, so the caller never learns whether logging succeeded. The JSON body uses the
         /// keys USER, ID, VER, REG and STA.
         /// </summary>
         public void LogAction(string user, string appId, string appVersion, string reg, string action)
@@ -35,6 +35,14 @@ namespace APPManager.Download
 
         private void LogFinishWebRequest(IAsyncResult result)
         {
+            try
+            {
+                ((WebRequestState)result.AsyncState).request.EndGetResponse(result).Close();
+            }
+            catch (Exception ex)
+            {
+                Func.SystemLogger(LogStatus.ERROR, this, ex.Message + Environment.NewLine + ex.StackTrace);
+            }
         }
     }
 }
