@@ -28,6 +28,7 @@ namespace APPManager
         private bool isDragging = false;
         private bool updateAll = false;
         private bool updateAll_applayout = false;
+        private string updateAll_layout_name = "";
 
         public AppList()
         {
@@ -241,7 +242,7 @@ namespace APPManager
                         // has ids.
                         if (updateAll_applayout)
                         {
-                            CheckIfAppNeedUpdate2();
+                            CheckIfAppNeedUpdate2(updateAll_layout_name);
                         }
                         else
                         {
@@ -424,7 +425,7 @@ namespace APPManager
         /// <summary>
         /// Same as CheckIfAppNeedUpdate, but only for apps that are also in hash_layout_appid. When
         /// none are left, it clears the layout flag and runs the layout apps. Calls that come from
-        /// the PleaseDoNextAppUpdate message pass an empty layout_name.
+        /// the PleaseDoNextAppUpdate message pass the layout_name of the call that started the chain.
         /// </summary>
         public void CheckIfAppNeedUpdate2(string layout_name = "")
         {
@@ -463,6 +464,7 @@ namespace APPManager
                     // Keeps the flag set, so the next PleaseDoNextAppUpdate message continues this
                     // layout chain instead of the general queue.
                     updateAll_applayout = true;
+                    updateAll_layout_name = layout_name;
                 }
             }
             catch (Exception ex)

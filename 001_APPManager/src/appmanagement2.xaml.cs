@@ -21,6 +21,7 @@ namespace APPManager
         /// </summary>
         public static AppManagement2 self;
         private bool updateAll_applayout = false;
+        private string updateAll_layout_name = "";
 
         public AppManagement2()
         {
@@ -554,6 +555,7 @@ namespace APPManager
                 else
                 {
                     updateAll_applayout = true;
+                    updateAll_layout_name = layout_name;
                 }
             }
             catch (Exception ex)
@@ -574,7 +576,7 @@ namespace APPManager
                         // CheckIfAppNeedUpdate2. Otherwise the shared queue drives it.
                         if (updateAll_applayout)
                         {
-                            CheckIfAppNeedUpdate2();
+                            CheckIfAppNeedUpdate2(updateAll_layout_name);
                         }
                         else
                         {
