@@ -30,6 +30,8 @@ namespace PMAdapterInterface.Tests
             Assert.True(new GridRC(2, 5) < GridRC.End);
             Assert.False(new GridRC(1, 1) > new GridRC(1, 1));
             Assert.Equal(new GridRC(7, 9), new GridRC(new GridRC(7, 9).ToUInt64()));
+            Assert.Equal(new GridRC(5, -1), new GridRC(new GridRC(5, -1).ToUInt64()));
+            Assert.Equal(GridRC.End, new GridRC(GridRC.End.ToUInt64()));
             var r = new GridRange(new GridRC(2, 1), new GridRC(4, 3));
             Assert.Equal(3, r.RowsCount);
             Assert.Equal(3, r.ColumnsCount);

@@ -68,14 +68,14 @@ namespace PMAdapterInterface
 
         /// <summary>
         /// Row in the high half and column in the low half. For example, (1,2) gives
-        /// 0x0000000100000002. A negative column sign-extends when cast and can corrupt the row
-        /// bits when added.
+        /// 0x0000000100000002. A negative column is taken as its unsigned 32-bit value, so it
+        /// fills only the low half.
         /// </summary>
         public UInt64 ToUInt64()
         {
             UInt64 res=(UInt64) row;
             res = res << 32;
-            res += (UInt64)column;
+            res += (UInt64)(uint)column;
             return res;
         }
 
