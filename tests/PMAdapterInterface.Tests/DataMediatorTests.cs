@@ -96,5 +96,25 @@ namespace PMAdapterInterface.Tests
                 Assert.Equal(new[] { new SignalIdOwned(0, 1), new SignalIdOwned(2, 1) }, Items(env.DataMediator.currentSignalsObj));
             }
         }
+
+        [Fact]
+        public void UpdateDropsSelectionsWhenNoStrategyIsLeft()
+        {
+            using (var env = new Environment())
+            {
+                var pm = new FakePortfolio().Add(4, 3, 2);
+                env.PortfolioManager = pm;
+                env.DataMediator.SelectSignal(new SignalIdOwned(0, 1));
+                pm.List.Clear();
+                env.CurrentStrategiesObj.Update();
+                Assert.Equal(0, env.CurrentSignals.Count);
+
+                pm.Add(4, 3, 2);
+                env.DataMediator.SelectTrSymbol(0, 1);
+                pm.List.Clear();
+                env.CurrentSymbolsObj.Update();
+                Assert.Equal(0, env.CurrentSymbols.Count);
+            }
+        }
     }
 }

@@ -185,7 +185,7 @@ namespace PortfolioCommon
 					i = new GridRangeOwned(stCount - 1, item.Range);
 				else
 					i = item;
-				if (UpdateRange(ref i))
+				if (stCount > 0 && UpdateRange(ref i))
 				{
 					newSelect.Add(i);
 				}

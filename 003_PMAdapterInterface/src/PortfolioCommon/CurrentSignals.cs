@@ -55,8 +55,8 @@ namespace PortfolioCommon
             foreach (SignalIdOwned s in selection)
             {
                 // A signal whose strategy no longer exists is moved onto the last strategy,
-                // keeping its signal index. With no strategies the ID becomes -1 and the indexer
-                // in UpdateRange receives -1.
+                // keeping its signal index. With no strategies the ID becomes -1 and the entry
+                // is dropped without reaching UpdateRange.
                 tmp = s.StrategyID >= portfolioStrategiesCount 
                     ? new SignalIdOwned(
                          portfolioStrategiesCount - 1, s.Id) 
@@ -64,7 +64,7 @@ namespace PortfolioCommon
 
                 // Entries whose signal index is out of range, or that carry no signal index, are
                 // dropped rather than clamped.
-                if (UpdateRange(ref tmp))
+                if (portfolioStrategiesCount > 0 && UpdateRange(ref tmp))
                     newSelection.Add(tmp);
             }
             selection = newSelection;
