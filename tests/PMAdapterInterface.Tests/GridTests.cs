@@ -98,6 +98,11 @@ namespace PMAdapterInterface.Tests
             Assert.Equal("S0R0C0", pm.Grid(2).Name(2, 0));
             Assert.Equal("S1R2C1", pm.Grid(1).Name(2, 1));
 
+            // An open end reaches the grid's last row and column.
+            one.Apply(new Ranges().Add(2, 1, 1, -1, -1), pm);
+            Assert.Equal("S0R0C0", pm.Grid(2).Name(2, 2));
+            Assert.Equal("S2R1C0", pm.Grid(2).Name(1, 0));
+
             Assert.True(new GridModel(new Ranges().Add(0, 0, 0, 0, 1).Add(1, 0, 0, 0, 2), pm).Empty);
 
             // A whole strategy is taken without its last (new-symbol) row.

@@ -149,8 +149,10 @@ namespace PortfolioCommon.grid {
 
     private static void apply_range(ISymbolsGrid _grid, GridRange _range, SymbolInfo _symbol) {
       ISymbolsGridSymbols symbols = _grid.Symbols;
-      for (int r = _range.From.Row; r <= _range.To.Row; r++) {
-        for (int c = _range.From.Column; c <= _range.To.Column; c++) {
+      int r_end = _range.To.RowIsEnd ? _grid.RowCount : _range.To.Row + 1;
+      int c_end = _range.To.ColumnIsEnd ? _grid.ColumnCount : _range.To.Column + 1;
+      for (int r = _range.From.Row; r < r_end; r++) {
+        for (int c = _range.From.Column; c < c_end; c++) {
           symbols[r, c] = _symbol;
         }
       }
