@@ -57,6 +57,8 @@ namespace IxteTo.ActiveObject
 
 			lock( this )
 			{
+				lock( m_signal_lock )
+					m_signal = Signals.Work;
 				m_thread = new Thread( new ThreadStart( execution_flow ) );
 				// SetApartmentState must run before Thread.Start; with Unknown the runtime picks
 				// the default apartment.
@@ -126,8 +128,13 @@ namespace IxteTo.ActiveObject
 		{
 			// The signal value is written before the event is set, so the woken worker reads the
 			// new value.
-			m_signal = _val;
-			m_evnt.Set( );
+			lock( m_signal_lock )
+			{
+				if( Signals.Stop == m_signal && Signals.Work == _val )
+					return;
+				m_signal = _val;
+				m_evnt.Set( );
+			}
 		}
 
 		/// <summary>
@@ -157,6 +164,10 @@ namespace IxteTo.ActiveObject
 		/// Evento for Work&amp;Stop
 		/// </summary>
 		private readonly AutoResetEvent m_evnt = new AutoResetEvent( false );
+		/// <summary>
+		/// Guard for m_signal
+		/// </summary>
+		private readonly object m_signal_lock = new object( );
 		/// <summary>
 		/// Evento for ready-to-Stop
 		/// </summary>
