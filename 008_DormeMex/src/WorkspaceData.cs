@@ -55,8 +55,7 @@ namespace DormeMex
         }
 
         /// <summary>
-        /// Data with no "version" entry fails in V1 and again in V2, because V2 also reads "gui";
-        /// the first exception is not caught.
+        /// Data with no "version" entry is loaded by V1 only, because V2 also reads "gui".
         /// </summary>
         protected WorkspaceData(SerializationInfo info, StreamingContext context)
         {
@@ -67,6 +66,7 @@ namespace DormeMex
             catch (SerializationException)
             {
                 WorkspaceData_V1(info, context);
+                return;
             }
 
             WorkspaceData_V2(info, context);

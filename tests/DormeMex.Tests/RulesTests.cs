@@ -1,8 +1,11 @@
-// Tests of the rules 008_DormeMex's jobs rest on: the bounds of the settings and data-range boxes, and the
-// layout's persistence through the registry settings provider.
+// Tests of the rules 008_DormeMex's jobs rest on: the bounds of the settings and data-range boxes, workspace data
+// without a version entry, and the layout's persistence through the registry settings provider.
 using System;
 using System.Configuration;
 using System.Globalization;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Windows.Forms;
 using DormeMex.Common;
@@ -72,6 +75,29 @@ namespace DormeMex.Tests
 			Assert.False(Passes(back, "0"));
 			Assert.True(Passes(back, "100000"));
 			Assert.False(Passes(back, "100001"));
+		}
+
+		/// <summary>Workspace data as written before it carried a version entry: the engine's bytes alone.</summary>
+		[Serializable]
+		sealed class UnversionedWorkspaceData : ISerializable
+		{
+			public void GetObjectData(SerializationInfo info, StreamingContext context)
+			{
+				info.SetType(typeof(WorkspaceData));
+				info.AddValue("portfolioManager", new byte[] { 1, 2, 3 });
+			}
+		}
+
+		[Fact]
+		public void WorkspaceData_WithoutVersionEntry_ReadsItsPortfolioBytes()
+		{
+			var formatter = new BinaryFormatter();
+			var stream = new MemoryStream();
+			formatter.Serialize(stream, new UnversionedWorkspaceData());
+			stream.Position = 0;
+			var data = (WorkspaceData)formatter.Deserialize(stream);
+			Assert.Equal(new byte[] { 1, 2, 3 }, data.PortfolioManager);
+			Assert.Null(data.Gui);
 		}
 
 		[SettingsProvider(typeof(RegistrySettingsProvider))]
