@@ -495,7 +495,7 @@ namespace DormeMex.views
                     strategiesViews[_owned.StrategyId].Draw(_owned.First.Range);
                 }
                 
-                int lastRowFilled = strategiesViews[strategiesViews.Count - 1].ViewRange.Second;
+                int lastRowFilled = strategiesViews.Count > 0 ? strategiesViews[strategiesViews.Count - 1].ViewRange.Second : grid.FixedRows - 1;
 
                 if (lastRowFilled < grid.RowsCount - 1)
                 {
