@@ -352,7 +352,7 @@ namespace DormeMex.views
 					{
 						if( crr.Index != -1 )
 							tree.SelectedNode = crr;
-						else
+						else if( crr.Children.Count != 0 )
 							tree.SelectedNode = crr.Children[ crr.Children.Count-1 ];
 						cutted = true;
 						break;
@@ -556,7 +556,7 @@ namespace DormeMex.views
 
 		/// <summary>
 		/// Must follow the same order as SaveNodeTreeExpandState; if the tree has more parent nodes
-		/// than saved flags, states[_n] throws.
+		/// than saved flags, the extra nodes are left as they are.
 		/// </summary>
 		private void LoadNodeTreeExpandState( TreeNodeAdv _node, ref List<bool> states, ref int _n )
 		{
@@ -564,7 +564,7 @@ namespace DormeMex.views
 			{
 				if( inner.Children.Count != 0 )
 				{
-					if( states[_n] )
+					if( _n < states.Count && states[_n] )
 					{
 						inner.Expand();
 					}
