@@ -219,6 +219,10 @@ namespace DormeMex.Tests
 			actor.EndDragDrop(tree.Root.Children[2], NodePosition.After);
 			Assert.Equal(new[] { "Strategy2", "Strategy3", "Strategy1" }, Names(form));
 			Assert.Equal(new[] { "Strategy2", "Strategy3", "Strategy1" }, Texts(tree.Root));
+
+			// A later drop that no drag of this tree began changes nothing.
+			actor.EndDragDrop(tree.Root.Children[0], NodePosition.After);
+			Assert.Equal(new[] { "Strategy2", "Strategy3", "Strategy1" }, Names(form));
 		}
 	}
 }

@@ -126,7 +126,8 @@ namespace DormeMex.views.tree {
 		}
 
 		private void FinalizeDragDrop() {
-			dragDropCommand.Dispose();
+			if (dragDropCommand != null)
+				dragDropCommand.Dispose();
 			dragDropCommand = null;
 		}
 
