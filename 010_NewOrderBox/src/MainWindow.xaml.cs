@@ -32,11 +32,13 @@ namespace NewOrderBox
                 decimal decMidPrice = 0;
 
                 decimal.TryParse(TradingPrice, out decTradingPrice);
-                decimal.TryParse(Bid,          out decBid);
-                decimal.TryParse(Ask,          out decAsk);
+                bool hasBid = decimal.TryParse(Bid,          out decBid);
+                bool hasAsk = decimal.TryParse(Ask,          out decAsk);
+                if (!hasBid || !hasAsk)
+                    return midprice;
 
-                // A bid, ask or last trade that fails to parse stays 0, so an empty ask with bid
-                // 100 gives a mid of 50.
+                // A last trade that fails to parse stays 0. A bid or ask that fails to parse
+                // gives "-".
                 decMidPrice = (decBid + decAsk) / 2;
 
                 // The casts truncate and throw OverflowException outside the int range, and a zero
