@@ -884,9 +884,8 @@ namespace NewOrderBox
                 {
                     foreach (ComboBoxItem item in combobox_account.Items.Cast<ComboBoxItem>().ToList())
                     {
-                        // A tag is matched by substring, and the last matching item wins the
-                        // selection.
-                        if (item.Tag.ToString().Contains(m_account))
+                        // A tag must equal the current broker and account exactly.
+                        if (item.Tag.ToString() == m_brokerid + "-" + m_account)
                         {
                             combobox_account.SelectedItem = item;
                         }
