@@ -470,11 +470,10 @@ namespace NewOrderBox
                                         this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(setDefPrice));
                                     }
                                 }
-                                else
+                                else if (future.Symbol == symbol_underlying)
                                 {
-                                    // Any futures quote whose symbol is not the order symbol is
-                                    // treated as the underlying, and its trade price is stored as
-                                    // price_underlying.
+                                    // A futures quote for the underlying symbol has its trade
+                                    // price stored as price_underlying.
                                     price_underlying = tradingprice;
                                 }
                                 #endregion
