@@ -539,6 +539,7 @@ namespace NewOrderBox
                 // The expected format is "TYPE:a,b;TYPE:c". Empty records from a trailing ';' are
                 // skipped. A record without ':' throws on arr_product[1], so the combobox is not
                 // rebuilt.
+                dict_orderTypeMatrix.Clear();
                 string[] arr_record = result.Split(';');
                 foreach (string rec in arr_record)
                 {

@@ -250,7 +250,8 @@ namespace NewOrderBox
                 }
                 else if (orderType == 1)
                 {
-                    string str2 = TradeAPI.GetOrderTypeMatrix(this.orderData.BrokerID, this.orderData.Account, this.orderData.Symbol, 0);
+                    string str2 = TradeAPI.GetOrderTypeMatrix(this.orderData.BrokerID, this.orderData.Account, this.orderData.Symbol, 0).ToUpper();
+                    this.dict_orderTypeMatrix.Clear();
                     string[] strArray = str2.Split(new char[] { ';' });
                     foreach (string str3 in strArray)
                     {
@@ -260,9 +261,8 @@ namespace NewOrderBox
                             // Each matrix entry has the form TYPE:TIF,TIF, and entries are joined
                             // by ';'. For example, "MARKET:ROD,IOC;LIMIT:ROD" gives MARKET → [ROD,
                             // IOC]. An entry without ':' throws on strArray2[1], and the catch
-                            // below drops the whole order. The field dictionary is only
-                            // overwritten key by key and never cleared, so keys from earlier calls
-                            // stay in it.
+                            // below drops the whole order. The field dictionary is cleared before
+                            // it is filled, so keys from earlier calls do not stay in it.
                             List<string> list = strArray2[1].Split(new char[] { ',' }).ToList<string>();
                             this.dict_orderTypeMatrix[strArray2[0]] = list;
                         }
