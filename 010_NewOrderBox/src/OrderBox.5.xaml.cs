@@ -498,8 +498,9 @@ namespace NewOrderBox
                     }
                     // These types carry both a stop and a limit. A buy limit below its stop, or a
                     // sell limit above it, is refused; for example, a buy with stop 10.50 and
-                    // limit 10.40 stops here. Type 4 shows k57/k58, and the others show k59/k60.
-                    int[] numArray3 = new int[] { 4, 6, 8, 13 };
+                    // limit 10.40 stops here. Types 4 and 400 show k57/k58, and the others show
+                    // k59/k60.
+                    int[] numArray3 = new int[] { 4, 6, 8, 13, 400 };
                     if (numArray3.Contains<int>(OrderType))
                     {
                         long num5 = TCoreAPI.Util.ConvertToTrade(this.orderData.Symbol, this.textBox_stopPrice.Text);
@@ -511,7 +512,7 @@ namespace NewOrderBox
                                 TCoreAPI.DialogWindow window2 = new TCoreAPI.DialogWindow(false) {
                                     Owner = (Window) base.Parent
                                 };
-                                if (OrderType == 4)
+                                if (OrderType == 4 || OrderType == 400)
                                 {
                                     window2.txtBlock1.Text = Func.GetResource("NewOrderBox.k57", "").ToString().Replace(@"\n", "\r\n");
                                 }
@@ -530,7 +531,7 @@ namespace NewOrderBox
                             TCoreAPI.DialogWindow window3 = new TCoreAPI.DialogWindow(false) {
                                 Owner = (Window) base.Parent
                             };
-                            if (OrderType == 4)
+                            if (OrderType == 4 || OrderType == 400)
                             {
                                 window3.txtBlock1.Text = Func.GetResource("NewOrderBox.k58", "").ToString().Replace(@"\n", "\r\n");
                             }

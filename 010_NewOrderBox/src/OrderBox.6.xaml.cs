@@ -147,8 +147,8 @@ namespace NewOrderBox
                         }
                     }
                     // A buy limit may not be below its stop and a sell limit may not be above it.
-                    // Type 4 has its own message pair and the other types share another.
-                    if (new int[] { 4, 6, 8, 13 }.Contains(OrderType))
+                    // Types 4 and 400 have their own message pair and the other types share another.
+                    if (new int[] { 4, 6, 8, 13, 400 }.Contains(OrderType))
                     {
                         long stopPrice, limitPrice;
                         stopPrice = Util.ConvertToTrade(orderData.Symbol, textBox_stopPrice.Text);
@@ -160,7 +160,7 @@ namespace NewOrderBox
                             {
                                 DialogWindow dialog = new DialogWindow(false);
                                 dialog.Owner = (Window)this.Parent;
-                                if (OrderType == 4)
+                                if (OrderType == 4 || OrderType == 400)
                                 {
                                     dialog.txtBlock1.Text = Func.GetResource("NewOrderBox.k57").ToString().Replace("\\n", "\r\n");
                                 }
@@ -183,7 +183,7 @@ namespace NewOrderBox
                             {
                                 DialogWindow dialog = new DialogWindow(false);
                                 dialog.Owner = (Window)this.Parent;
-                                if (OrderType == 4)
+                                if (OrderType == 4 || OrderType == 400)
                                 {
                                     dialog.txtBlock1.Text = Func.GetResource("NewOrderBox.k58").ToString().Replace("\\n", "\r\n");
                                 }
