@@ -60,9 +60,9 @@ namespace Order
                 // Reads a "Parent" property through reflection; any exception returns null instead
                 // of propagating.
                 parent =
-                    (CollectionViewGroup)group.Items.GetType()
+                    (CollectionViewGroup)group.GetType()
                     .GetProperty("Parent",
-                    System.Reflection.BindingFlags.GetProperty)
+                    System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
                     .GetValue(group, null);
             }
             catch (Exception)
