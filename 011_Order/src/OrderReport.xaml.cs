@@ -8,6 +8,7 @@ namespace Order
     public partial class OrderReport : UserControl
     {
         string account = "";
+        int productType = 0;
         public OrderReport(string acc = "", int product_type = 0)
         {
             Init(acc, product_type);
@@ -26,6 +27,7 @@ namespace Order
             this.InitializeComponent();
 
             account = acc;
+            productType = product_type;
             this.Loaded += new RoutedEventHandler(OrderReport_Loaded);
             // productType is shared on ToggleButtons and is overwritten again on first load.
             ToggleButtons.productType = product_type;
@@ -40,8 +42,8 @@ namespace Order
                 isFirstLoad = false;
 
                 //设置产品类型
-                int product_type = 0;
-                // A missing or non-integer Tag gives 0, replacing the constructor's product_type.
+                int product_type = productType;
+                // A missing or non-integer Tag keeps the constructor's product_type.
                 if (Tag != null)
                 {
                     int i = 0;
