@@ -79,6 +79,7 @@ namespace Order
 
                 _HasPrice = value;
                 Notify("HasPrice");
+                Notify("DayPLString");
             }
         }
         /// <summary>
@@ -828,6 +829,8 @@ namespace Order
                 _OpenPL = value;
 
                 Notify("OpenPL");
+                Notify("OpenPLString");
+                Notify("DayPLString");
                 Notify("Sort_OpenPL");
                 // OpenCost is "N" text. decimal.TryParse's default style accepts group separators,
                 // so "-3,000.00" reads as -3000. A zero or unparsable cost gives "-".
