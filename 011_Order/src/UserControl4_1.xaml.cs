@@ -603,9 +603,9 @@ namespace Order
                         // Common.positionDatas2. The rows are copied to a list first, so later
                         // changes to the view do not affect the loop.
                         List<PositionData> list_data = myDataGrid.Items.Cast<PositionData>().ToList();
-                        // Positions close in parallel. Each failure is logged on its own and does
-                        // not stop the others.
-                        Parallel.ForEach(list_data, (data) =>
+                        // Positions close one after another on the UI thread. Each failure is
+                        // logged on its own and does not stop the others.
+                        list_data.ForEach((data) =>
                         {
                             try
                             {
