@@ -444,8 +444,8 @@ namespace Order
                             pdata.SIV = siv;
                             pdata.PIV = piv;
 
-                            // Futures show a fixed 1 in both Delta and QtyDelta, whatever the feed
-                            // sends and whatever the position size.
+                            // Futures show a fixed 1 in Delta and the signed Qty in QtyDelta,
+                            // whatever the feed sends.
                             if (optgreeks.Symbol.StartsWith("TC.F."))//期貨合約 delta=1
                             {
                                 pdata.Delta = string.Format("{0:F" + Common.frac_Delta + "}", 1);
@@ -462,7 +462,7 @@ namespace Order
 
                             if(optgreeks.Symbol.StartsWith("TC.F."))//期貨合約 delta=1
                             {
-                                pdata.QtyDelta = string.Format("{0:F" + Common.frac_Delta + "}", 1);
+                                pdata.QtyDelta = string.Format("{0:F" + Common.frac_Delta + "}", (decimal)pdata.Qty);
                             }
                             else
                             {
@@ -1121,10 +1121,10 @@ namespace Order
                     }
 
                     // The grid's current Items are captured once. Each row is then closed by its
-                    // own ClosePosition on thread-pool threads, and each failure is logged
+                    // own ClosePosition in turn on the UI thread, and each failure is logged
                     // separately.
                     var list_temp = myDataGrid.Items.Cast<PositionData>().ToList();
-                    System.Threading.Tasks.Parallel.ForEach(list_temp, data =>
+                    foreach (var data in list_temp)
                     {
                         try
                         {
@@ -1134,7 +1134,7 @@ namespace Order
                         {
                             I4Framework.Func.SystemLogger(Define.LogStatus.FAIL, this, ex.Message + Environment.NewLine + ex.StackTrace);
                         }
-                    });
+                    }
                 }
             }
             catch (Exception ex)
