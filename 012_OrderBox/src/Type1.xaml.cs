@@ -180,14 +180,17 @@ namespace OrderBox
 
         void CalcValue1()
         {
-            // An empty box is skipped. Any other text that is not a number makes decimal.Parse
-            // throw.
+            // An empty box is skipped. Any other text that is not a number is skipped as well.
             if (textbox_price.Text == "")
                 return;
 
-            // An up-down cleared to null throws here.
+            // An up-down cleared to null is skipped.
+            if (!intUpDown_diff.Value.HasValue)
+                return;
             int diff = intUpDown_diff.Value.Value;
-            decimal price = decimal.Parse(textbox_price.Text);
+            decimal price;
+            if (!decimal.TryParse(textbox_price.Text, out price))
+                return;
 
             // Direction is the opposite of CalcValue2, so both ways keep the same gap: for a buy
             // the stop sits diff ticks below the limit, for a sell above it. Buy, diff 2, tick
@@ -212,8 +215,12 @@ namespace OrderBox
             if (textbox_stopPrice.Text == "")
                 return;
 
+            if (!intUpDown_diff.Value.HasValue)
+                return;
             int diff = intUpDown_diff.Value.Value;
-            decimal stopPrice = decimal.Parse(textbox_stopPrice.Text);
+            decimal stopPrice;
+            if (!decimal.TryParse(textbox_stopPrice.Text, out stopPrice))
+                return;
 
             int direction = 1;
 
@@ -304,8 +311,12 @@ namespace OrderBox
             if (textbox_price2.Text == "")
                 return;
 
+            if (!intUpDown_diff.Value.HasValue)
+                return;
             int diff = intUpDown_diff.Value.Value;
-            decimal price = decimal.Parse(textbox_price2.Text);
+            decimal price;
+            if (!decimal.TryParse(textbox_price2.Text, out price))
+                return;
 
             // Builds the fraction text: whole 99, numerator 16 and text_deno2 "/32" give "99
             // 16/32". Stop and limit share text_deno2 as their denominator.
@@ -341,8 +352,12 @@ namespace OrderBox
             if (textbox_stopPrice2.Text == "")
                 return;
 
+            if (!intUpDown_diff.Value.HasValue)
+                return;
             int diff = intUpDown_diff.Value.Value;
-            decimal stopPrice = decimal.Parse(textbox_stopPrice2.Text);
+            decimal stopPrice;
+            if (!decimal.TryParse(textbox_stopPrice2.Text, out stopPrice))
+                return;
 
             string price_str = string.Format("{0} {1}{2}", textbox_stopPrice.Text, textbox_stopPrice2.Text, text_deno2.Text);
             long price_long = Util.ConvertToTrade(m_symbol, price_str);
