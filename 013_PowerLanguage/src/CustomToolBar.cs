@@ -119,9 +119,8 @@ namespace PowerLanguage {
             if (ao != null)
                 ao.DoAsync(() => {
                     if (m_tb != null)  {
-                        // This passes the strip's own handle, not the host handle that
-                        // on_create_control received.
-                        on_destroy_control(m_tb.Handle);
+                        // This passes the same host handle that on_create_control received.
+                        on_destroy_control(m_tb.MyHandle);
                         m_tb.Dispose();
                     }
                     m_tb = null;

@@ -306,7 +306,7 @@ namespace PowerLanguage.Tests
             public readonly List<string> Calls = new List<string>();
             public Bar(IntPtr chart) : base(chart) { start(); }
             protected override void on_create_control(IntPtr _handle) { Calls.Add("create " + (Control.FromHandle(_handle).Controls[0] is ToolStrip)); }
-            protected override void on_destroy_control(IntPtr _handle) { Calls.Add("destroy " + (Control.FromHandle(_handle) is ToolStrip)); }
+            protected override void on_destroy_control(IntPtr _handle) { Calls.Add("destroy " + (Control.FromHandle(_handle).Controls[0] is ToolStrip)); }
             protected override void hide_control() { Calls.Add("hide"); }
             protected override void show_control() { Calls.Add("show"); }
             protected override void on_dock_changed(DockStyle _style, bool _before_or_after) { Calls.Add("dock " + _style); }
