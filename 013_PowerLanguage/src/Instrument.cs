@@ -82,8 +82,8 @@ namespace PowerLanguage
         {
             get
             {
-                // Derived on each read: PriceScale 0.5 with MinMove 2 gives 1.0.
-                return PriceScale*MinMove;
+                // Derived on each read: PriceScale 100 with MinMove 1 gives 0.01.
+                return MinMove/PriceScale;
             }
         }
 

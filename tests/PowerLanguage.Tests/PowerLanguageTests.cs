@@ -227,6 +227,7 @@ namespace PowerLanguage.Tests
                 new Resolution(default(EResolution), 5), 0, "Feed", ESymbolCategory.Forex,
                 RequestTimeZone.Local, RequestQuoteField.BidAsk, "RTH", saved, 0, OptionType.Put, BuildVolumeOn.TickCount, 0);
             Assert.Equal(ATCenterProxy.interop.MTPA_MCSymbolCategories.eMTPA_MCSC_FOREX, instrument.ASymbolInfo2.SymbolCategory);
+            Assert.Equal(0.25, instrument.PriceStep);
 
             var r = new InstrumentDataRequest(instrument);
             Assert.Equal("ESZ4", r.Symbol);
