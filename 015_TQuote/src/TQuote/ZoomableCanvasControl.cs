@@ -35,9 +35,9 @@ namespace TQuote
                         fe.Measure(constraint);
 
                         // Top 10 plus height 40 gives 50. A child without Canvas.Top or Left set
-                        // yields NaN.
-                        bottom = Math.Max(bottom, GetTop(fe) + fe.DesiredSize.Height);
-                        right = Math.Max(right, GetLeft(fe) + fe.DesiredSize.Width);
+                        // counts as placed at 0.
+                        bottom = Math.Max(bottom, (double.IsNaN(GetTop(fe)) ? 0 : GetTop(fe)) + fe.DesiredSize.Height);
+                        right = Math.Max(right, (double.IsNaN(GetLeft(fe)) ? 0 : GetLeft(fe)) + fe.DesiredSize.Width);
                     }
                 }
                 // Sent on every measure pass.
