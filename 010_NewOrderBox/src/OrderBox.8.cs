@@ -141,7 +141,7 @@ namespace NewOrderBox
             btn_sell.IsEnabled = false;
             btn_buyMarket.IsEnabled = false;
             btn_sellMarket.IsEnabled = false;
-            u();
+            ShowMaxDelta();
         }
 
         /// <summary>
@@ -153,7 +153,7 @@ namespace NewOrderBox
             btn_buyMarket.IsEnabled = true;
             btn_sellMarket.IsEnabled = true;
             combobox_PositionEffect_SelectionChanged(null, null);
-            v();
+            HideMaxDelta();
         }
         #endregion
 
@@ -164,7 +164,7 @@ namespace NewOrderBox
         /// </summary>
         private void DoSymbolLookup(string keyword)
         {
-            ae();
+            ClearSymbolList();
             if (QuoteAPI == null || String.IsNullOrWhiteSpace(keyword))
             {
                 return;

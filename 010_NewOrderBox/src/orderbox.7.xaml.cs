@@ -558,7 +558,7 @@ namespace NewOrderBox
         /// <summary>
         /// Shows the max delta line. The expiry line's own visibility is left unchanged.
         /// </summary>
-        private void u()
+        private void ShowMaxDelta()
         {
             grid_msg.Visibility = Visibility.Visible;
             stackPanel_msg2.Visibility = Visibility.Visible;
@@ -575,7 +575,7 @@ namespace NewOrderBox
         /// Hides the delta line, and the whole grid only if the expiry line is hidden as well. The
         /// delta text is still updated, so it is current when the line is shown again.
         /// </summary>
-        private void v()
+        private void HideMaxDelta()
         {
             if (stackPanel_msg1.Visibility == Visibility.Collapsed) //1.0.0.139
             {
@@ -826,7 +826,7 @@ namespace NewOrderBox
         /// Empties the lookup results. After this, Enter in the contract box changes nothing until
         /// a new lookup returns matches.
         /// </summary>
-        private void ae()
+        private void ClearSymbolList()
         {
             try
             {
