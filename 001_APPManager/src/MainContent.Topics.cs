@@ -22,12 +22,12 @@ namespace APPManager
                 try
                 {
                     string data = strParam ?? "";
-                    string[] f = data.Split(new[] { "[,]" }, StringSplitOptions.None);
-                    string F(int i) => i < f.Length ? f[i] : "";
+                    string[] fields = data.Split(new[] { "[,]" }, StringSplitOptions.None);
+                    string Field(int i) => i < fields.Length ? fields[i] : "";
                     switch (Topic)
                     {
                         case "App_SystemTrayMessage": // title[,]message[,]appid[,]appver
-                            ShowSystemTrayMessage(F(0), F(1), F(2), F(3), false, lParam);
+                            ShowSystemTrayMessage(Field(0), Field(1), Field(2), Field(3), false, lParam);
                             break;
                         case "App_UpdateApp": // appid: download the app again
                             if (data != "")
@@ -54,7 +54,7 @@ namespace APPManager
                             ShowPage(1, 1);
                             break;
                         case "App_ExecApp": // appid[,]parameters
-                            ExecRunAsApp(F(0), F(1), true);
+                            ExecRunAsApp(Field(0), Field(1), true);
                             break;
                         case "App_AppManagerConsole": // 1 show, 0 hide the main window
                             if (lParam == 0)
@@ -64,8 +64,8 @@ namespace APPManager
                             break;
                         case "App_MCFunction": // name[,]exe[,]type
                             int type;
-                            int.TryParse(F(2), out type);
-                            ExecMCApp(F(0), F(1) == "" ? "MC" : F(1), type);
+                            int.TryParse(Field(2), out type);
+                            ExecMCApp(Field(0), Field(1) == "" ? "MC" : Field(1), type);
                             break;
                         case "TRADE.FIRSTNEEDCHANGE": // the trade password must be changed first
                             // Mode 0 (old, new, again) is the one whose cancel answers the core.

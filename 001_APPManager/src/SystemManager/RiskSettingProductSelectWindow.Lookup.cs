@@ -1,6 +1,6 @@
-// The quote connection of the risk-setting symbol picker: ez opens it on a thread and joins its
-// events (the symbol tree is built when the classification table is ready), DoSymbolLookup fills the
-// contract box's list. Written for the build.
+// The quote connection of the risk-setting symbol picker: ConnectQuoteAPI opens it on a thread and
+// joins its events (the symbol tree is built when the classification table is ready), DoSymbolLookup
+// fills the contract box's list. Written for the build.
 using System;
 using System.Threading;
 using I4Framework;
@@ -9,14 +9,15 @@ namespace APPManager.SystemManager
 {
     public partial class RiskSettingProductSelectWindow
     {
-        void ez()
+        void ConnectQuoteAPI()
         {
             try
             {
                 QuoteAPI = TCoreAPI.Quote.Conn();
                 QuoteAPI.OnCommandMsg += QuoteAPI_OnCommandMsg;
                 QuoteAPI.OnSymbolClassificationsUpdate += QuoteAPI_OnSymbolClassificationsUpdate;
-                // The stand-in's table is there at once; a real server announces it later.
+                // Builds the tree at once if the table is already there; the server may also
+                // announce it later.
                 QuoteAPI_OnSymbolClassificationsUpdate();
             }
             catch (Exception ex)

@@ -175,12 +175,12 @@ namespace APPManager.SystemManager
         {
             try
            {
-                // With no QuoteAPI yet, the ez thread is started. With QuoteAPI present but the
-                // update not yet received, the tree stays empty until
+                // With no QuoteAPI yet, the ConnectQuoteAPI thread is started. With QuoteAPI present
+                // but the update not yet received, the tree stays empty until
                 // QuoteAPI_OnSymbolClassificationsUpdate runs.
                 if (QuoteAPI == null)
                 {
-                    new Thread(ez).Start();
+                    new Thread(ConnectQuoteAPI).Start();
                 }
                 else if (symbolClassisifationsReady)
                 {
@@ -860,7 +860,7 @@ namespace APPManager.SystemManager
         #endregion Text_Contract
 
         #region [Func] Func Extend
-        private void fa()
+        private void ClearSymbolList()
         {
             try
             {
