@@ -889,7 +889,7 @@ namespace APPManager
                     this.border_new.ToolTip = appnewversion;
                     this.text_newVersion.Text = appnewversion;
 
-                    MainContent.self.ShowSystemTrayMessage((string)appName, (string)Func.GetResource("APPM.k917", "Update available, please update").ToString(), appId, appNewVersion, false, 0, 0, "", "", "", "", true);
+                    MainContent.self.ShowSystemTrayMessage(appName, Func.GetResource("APPM.k917", "Update available, please update").ToString(), appId, appNewVersion, false, 0, 0, "", "", "", "", true);
                     MainContent.self.ChangeSystemTrayIcon(true);
 
                     JObject parameter = new JObject();

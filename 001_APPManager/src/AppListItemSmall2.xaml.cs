@@ -497,8 +497,7 @@ namespace APPManager
         {
             try
             {
-                Cursor cc = Cursor_self;
-                Mouse.SetCursor(cc);
+                Mouse.SetCursor(Cursor_self);
                 e.UseDefaultCursors = false;
                 e.Handled = true;
             }

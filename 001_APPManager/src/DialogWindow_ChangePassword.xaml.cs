@@ -269,7 +269,7 @@ namespace APPManager
                         {
                             // The message box is modal, so DialogResult is set only after the user
                             // dismisses it.
-                            new DialogWindow(36, true, "", "", true)
+                            new DialogWindow(PopUpDialog.DialogOk, true, "", "", true)
                             {
                                 Owner = this,
                                 text3 = { Text = Func.GetResource("APPM.k1916", "Change password success").ToString() }
@@ -280,7 +280,7 @@ namespace APPManager
                         }
                         else  //失败
                         {
-                            new DialogWindow(36, true, "", "", true)
+                            new DialogWindow(PopUpDialog.DialogOk, true, "", "", true)
                             {
                                 Owner = this,
                                 text3 = {  Text = returninfo + " (" + returncode + ")" }

@@ -347,7 +347,7 @@ namespace APPManager
             {
                 // AppServiceKeyList is used as one string, so this is a substring test for the MC
                 // service key. Without the key, a notice dialog is shown and nothing is started.
-                if (!((string)AppServiceKeyList).Contains(Common.mc_service_key))
+                if (!AppServiceKeyList.Contains(Common.mc_service_key))
                 {
                     var dialog = new DialogWindow(53, true, name, "", true);
                     try

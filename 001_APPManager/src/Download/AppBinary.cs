@@ -303,10 +303,7 @@ namespace APPManager.Download
                                     File.Copy(tmp_path, appFolder + appId + "_" + appVersion + ".zip", true);
 
                                     //== 20200120
-                                    System.Windows.Threading.Dispatcher dis = MainContent.self.Dispatcher;
-                                    DispatcherPriority dispatcherPriority = DispatcherPriority.Normal;
-                                    
-                                    dis.BeginInvoke(dispatcherPriority, (ThreadStart)delegate()
+                                    MainContent.self.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (ThreadStart)delegate()
                                     {
                                         try
                                         {

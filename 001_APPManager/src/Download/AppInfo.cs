@@ -102,7 +102,7 @@ namespace APPManager.Download
 
                     if (responseString != null)
                     {
-                        Dictionary<string, JArray> json_data = JsonConvert.DeserializeObject<Dictionary<string, JArray>>((string)responseString);
+                        Dictionary<string, JArray> json_data = JsonConvert.DeserializeObject<Dictionary<string, JArray>>(responseString);
 
                         foreach (JObject o in json_data["INFO"])
                         {
@@ -120,8 +120,7 @@ namespace APPManager.Download
                             appCate = properties["CATE"];
                             statusCode = properties["COD"];
 
-                            String configPath = "";
-                            String appConfigPath = configPath + "AppInfo.xml";
+                            String appConfigPath = "AppInfo.xml";
                             if(File.Exists(appConfigPath))
                             {
 								Property<String, String> jsonContent;

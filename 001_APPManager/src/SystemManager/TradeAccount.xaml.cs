@@ -469,8 +469,7 @@ namespace APPManager.SystemManager
 
                 foreach (string key in dict_broker_name.Keys.ToList())
                 {
-                    string temp = key + "," + dict_broker_name[key];
-                    writer.WriteLine(temp);
+                    writer.WriteLine(key + "," + dict_broker_name[key]);
                 }
 
                 writer.Close();
