@@ -141,9 +141,9 @@ namespace DormeMex
 			if (textBoxBackNumber.Enabled) textBoxBackNumber.Save();
 			// Count is not read from a control; it is taken from Data.BackInterval as it stands
 			// after textBoxBackNumber.Save().
-			Data.BackInterval = new SBackInterval((SBackInterval.BackType)backTypeNames.GetValueByIndex(comboBoxBackType.SelectedIndex), dateTimePickerBack.Value, Data.BackInterval.Count);
+			Data.BackInterval = new SBackInterval(backTypeNames.GetValueByIndex(comboBoxBackType.SelectedIndex), dateTimePickerBack.Value, Data.BackInterval.Count);
 			Data.DateInterval = new SDateInterval(dateTimePickerDateFrom.Value, dateTimePickerDateTo.Value);
-			Data.TimeZone = (TimeZoneMode)(timeZoneModes.GetValueByIndex(comboBoxTimeZone.SelectedIndex));
+			Data.TimeZone = timeZoneModes.GetValueByIndex(comboBoxTimeZone.SelectedIndex);
 			Data.ServerMode = checkBoxServerMode.Checked ? DataServerMode.OnLine : DataServerMode.Offline;
 			Data.AnchorBackInterval = buttonAnchor1.Checked;
 			Data.AnchorDateInterval = buttonAnchor2.Checked;

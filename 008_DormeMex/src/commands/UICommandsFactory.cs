@@ -56,7 +56,7 @@ namespace DormeMex.commands {
 
 			//Дополненные UI command
 			FillRowDirectedCommands(
-				default(UICommandID),
+				UICommandID.FormatSymbolsWithoutAdding,
 				UICommandID.FormatInstrumentsWithAdding,
 				UICommandID.ManualEditSymbol,
 				UICommandID.InsertTradeableSymbol,
@@ -103,7 +103,7 @@ namespace DormeMex.commands {
 				command.Value.Refresh();
 		}
 		/// <summary>
-		/// Each id gets a new UIBaseWrapCommand, including default(UICommandID). The indexer
+		/// Each id gets a new UIBaseWrapCommand, including FormatSymbolsWithoutAdding. The indexer
 		/// overwrites, so this replaces any command added under the same id by the constructors
 		/// above, and a repeated id keeps the last wrapper.
 		/// </summary>

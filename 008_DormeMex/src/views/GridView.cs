@@ -172,8 +172,8 @@ namespace DormeMex.views
                         // Subtracting the strategy's first view row gives a row inside its own
                         // grid. For example, view row 10 in a strategy starting at 8 becomes row
                         // 2.
-                        int invisibleWidth = strategiesViews[strategyIndex].ViewRange.First;
-                        GridRange range = new GridRange(new GridRC(intersection.Start.Row - invisibleWidth, intersection.Start.Column), new GridRC(intersection.End.Row - invisibleWidth, intersection.End.Column));
+                        int strategyFirstRow = strategiesViews[strategyIndex].ViewRange.First;
+                        GridRange range = new GridRange(new GridRC(intersection.Start.Row - strategyFirstRow, intersection.Start.Column), new GridRC(intersection.End.Row - strategyFirstRow, intersection.End.Column));
                         selectedRanges.Add(new GridRangeOwned(strategyIndex, range));
                     }   
                 }
@@ -346,7 +346,7 @@ namespace DormeMex.views
         static Range DataRangeToViewRange(GridRange srcRange, int strategyStartRow)
         {
             GridRange range;
-            if(srcRange.To.Row == -1)
+            if(srcRange.To.RowIsEnd)
             {
                 range = new GridRange(new GridRC(srcRange.From.Row + strategyStartRow, srcRange.From.Column), new GridRC(-1, srcRange.To.Column));
             }
@@ -620,29 +620,29 @@ namespace DormeMex.views
         /// The parity of the first index chooses the even or odd view, so neighbouring cells
         /// alternate between two backgrounds.
         /// </summary>
-        public void HighlightCell(int c, int r, bool valid)
+        public void HighlightCell(int row, int column, bool valid)
         {
             if (valid)
             {
-                if (c % 2 == 0)
+                if (row % 2 == 0)
                 {
-                    grid[c, r].View = normalSymbolViewEven;
+                    grid[row, column].View = normalSymbolViewEven;
                 }
                 else
                 {
-                    grid[c, r].View = normalSymbolViewOdd;
+                    grid[row, column].View = normalSymbolViewOdd;
                 }
             }
             else
             {
 
-                if (c % 2 == 0)
+                if (row % 2 == 0)
                 {
-                    grid[c, r].View = missingSymbolViewEven;
+                    grid[row, column].View = missingSymbolViewEven;
                 }
                 else
                 {
-                    grid[c, r].View = missingSymbolViewOdd;
+                    grid[row, column].View = missingSymbolViewOdd;
                 }
 
             }
@@ -653,15 +653,15 @@ namespace DormeMex.views
         /// check relies on every view except the missing-symbol ones having normalForeColor as
         /// foreground.
         /// </summary>
-        public void HighlightErrorRowCell(int c, int r, bool valid)
+        public void HighlightErrorRowCell(int row, int column, bool valid)
         {
-            if (grid[c, r].View.ForeColor == normalForeColor)
+            if (grid[row, column].View.ForeColor == normalForeColor)
             {
-                grid[c, r].View = errorRowSymbolView;
+                grid[row, column].View = errorRowSymbolView;
             }
             else
             {
-                grid[c, r].View = errorRowAndMisssingSymbolView;
+                grid[row, column].View = errorRowAndMisssingSymbolView;
             }
         }
 

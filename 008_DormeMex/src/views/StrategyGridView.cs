@@ -23,7 +23,7 @@ namespace DormeMex.views
     /// </summary>
     class StrategyGridView
     {
-        public delegate void CellHeighlighter(int c, int r, bool valid);
+        public delegate void CellHeighlighter(int row, int column, bool valid);
 
         private int num;
         /// <summary>
@@ -169,14 +169,14 @@ namespace DormeMex.views
         private void DrawHeaderRow(int row)
         {
             // The header spans 10 columns, matching the width used by Intersect.
-            ReplaceRow(row, 10);
+            ReplaceRow(row, GridView.ColumnsCount);
             SourceGrid.Cells.ColumnHeader header = new SourceGrid.Cells.ColumnHeader(StrategyData.Name);
             header.View = headerView;
             header.AutomaticSortEnabled = false;
             header.Tag = CellType.Header;
 
             grid[row, 0] = header;
-            grid[row, 0].ColumnSpan = 10;
+            grid[row, 0].ColumnSpan = GridView.ColumnsCount;
 
             grid[row, 0].Controller.AddController(headerController);
 

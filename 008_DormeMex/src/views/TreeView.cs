@@ -82,7 +82,7 @@ namespace DormeMex.views
 			tree.KeyPress += tree_KeyPress;
 			tree.KeyDown += new KeyEventHandler(tree_KeyDown);
 
-			tree.Expanded += new EventHandler<TreeViewAdvEventArgs>(tree_Expanding);
+			tree.Expanded += new EventHandler<TreeViewAdvEventArgs>(tree_Expanded);
 			tree.Collapsed += new EventHandler<TreeViewAdvEventArgs>(tree_Collapsed);
 
 			var tb = mainForm.TreeWindow.NodeTextBox;
@@ -139,7 +139,7 @@ namespace DormeMex.views
 			}
 		}
 
-		void tree_Expanding(object sender, TreeViewAdvEventArgs e)
+		void tree_Expanded(object sender, TreeViewAdvEventArgs e)
 		{
 			if( initialized )
 			{

@@ -70,12 +70,12 @@ namespace DormeMex.views.tree
 		/// </summary>
 		public override void OnDeleteKey()
 		{
-			int deletedRow = (int)((Node)tree.SelectedNode.Tag).Tag;
+			int deletedColumn = (int)((Node)tree.SelectedNode.Tag).Tag;
 			int strategyIndex = tree.SelectedNode.Parent.Parent.Parent.Index;
-			int symbolIndex = (int)((Node)tree.SelectedNode.Parent.Tag).Tag;
+			int symbolRow = (int)((Node)tree.SelectedNode.Parent.Tag).Tag;
 			base.OnDeleteKey();
 			//if there are no rows for this strategy then just select node and return
-			if (!env.DataMediator.SelectNextNonEmptyInfSymbol(strategyIndex, symbolIndex, deletedRow))
+			if (!env.DataMediator.SelectNextNonEmptyInfSymbol(strategyIndex, symbolRow, deletedColumn))
 				tree.SelectedNode = tree.SelectedNode.Parent;
 		}
 

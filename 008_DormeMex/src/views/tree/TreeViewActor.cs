@@ -165,7 +165,7 @@ namespace DormeMex.views.tree {
 
 		public override void Select() {
 			// Uses the first selected node only, and fails when nothing is selected.
-			env.DataMediator.SelectStrategyWithSymbols((int)tree.SelectedNodes[0].Index);
+			env.DataMediator.SelectStrategyWithSymbols(tree.SelectedNodes[0].Index);
 		}
 
 		public override bool CanBeChildOf(Node _node) {
@@ -176,7 +176,7 @@ namespace DormeMex.views.tree {
 		public override void OnEnvironmentSelectionChangeImpl(object newSelection) {
 			// Assumes strategies are the root's children in the same order as the
 			// CurrentStrategies indices, and selects the first of them.
-			tree.SelectedNode = tree.Root.Children[((ICurrentSelection<int>)env.CurrentStrategies)[0]];
+			tree.SelectedNode = tree.Root.Children[env.CurrentStrategies[0]];
 		}
 
 		public override ICurrentContext GetEnvironmentContext() {
