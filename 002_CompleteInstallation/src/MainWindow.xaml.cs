@@ -36,8 +36,8 @@ namespace CompleteInstallation
                 string UpdateManagerVer = "";
                 string PermanentDataVer = "";
                 string FilesVer = "";
-                Hashtable apphastable = new Hashtable();
-                Hashtable apphastable1 = new Hashtable();
+                Hashtable appVersions = new Hashtable();
+                Hashtable appKeys = new Hashtable();
 
                 string[] rargs = Environment.GetCommandLineArgs();
 
@@ -61,8 +61,8 @@ namespace CompleteInstallation
                         string[] arr = rargs[i].Split(':');
                         if (arr.Length > 2)
                         {
-                            apphastable[arr[0]] = arr[1];
-                            apphastable1[arr[0]]=arr[2];
+                            appVersions[arr[0]] = arr[1];
+                            appKeys[arr[0]]=arr[2];
                         }
                     }
                 }
@@ -99,26 +99,26 @@ namespace CompleteInstallation
                                 XElement aiProperty1 = aiDoc.Descendants("property").Where(e => (string)e.Attribute("key") == "APPEXE").FirstOrDefault();
                                 if (aiProperty1 != null)
                                 {
-                                    appInfoExeName = aiProperty1.LastAttribute.Value.ToString();
+                                    appInfoExeName = aiProperty1.LastAttribute.Value;
                                 }
                                 XElement aiProperty2 = aiDoc.Descendants("property").Where(e => (string)e.Attribute("key") == "APPDIR").FirstOrDefault();
                                 if (aiProperty2 != null)
                                 {
-                                    appInfoExeDir = aiProperty2.LastAttribute.Value.ToString();
+                                    appInfoExeDir = aiProperty2.LastAttribute.Value;
                                 }
                                 XElement aiProperty3 = aiDoc.Descendants("property").Where(e => (string)e.Attribute("key") == "ServiceKey").FirstOrDefault();
                                 if (aiProperty3 != null)
                                 {
-                                    appInfoServiceKey = aiProperty3.LastAttribute.Value.ToString();
+                                    appInfoServiceKey = aiProperty3.LastAttribute.Value;
                                 }
                                 XElement aiProperty4 = aiDoc.Descendants("property").Where(e => (string)e.Attribute("key") == "APPVER").FirstOrDefault();
                                 if (aiProperty4 != null)
                                 {
-                                    appInfoAppVer = aiProperty4.LastAttribute.Value.ToString().Trim();
+                                    appInfoAppVer = aiProperty4.LastAttribute.Value.Trim();
                                 }
                             
                                 //20160405 - APVER 後修正成 update_quick 用
-                                if (apphastable.ContainsKey(appFilePath))
+                                if (appVersions.ContainsKey(appFilePath))
                                 {
                                     // Only folders whose name was passed as an id are re-signed.
                                     // Every folder still gets its config settings updated below.
@@ -128,7 +128,7 @@ namespace CompleteInstallation
                                     // version argument, then the file length. For example,
                                     // "AppFiles\App1\bin\App.exe" + "1.2.3" + "20480" is
                                     // MD5-hashed and then Base64-encoded.
-                                    md5Str.Append(exePath + apphastable[appFilePath]);
+                                    md5Str.Append(exePath + appVersions[appFilePath]);
                                     // The ".\" prefix is used only to find the file. It resolves
                                     // against the current directory rather than BaseDirectory, so
                                     // the tool must be started from its own folder.
@@ -145,8 +145,8 @@ namespace CompleteInstallation
 
                                     // The RUNKEY input is the folder name followed by the key
                                     // argument. For example, "App1" + "abc" hashes "App1abc".
-                                    string md5araru = appFilePath + apphastable1[appFilePath].ToString();
-                                    string md5RunKey = Convert.ToBase64String(md5Hash.ComputeHash(Encoding.UTF8.GetBytes(md5araru.ToString())));
+                                    string runKeyInput = appFilePath + appKeys[appFilePath].ToString();
+                                    string md5RunKey = Convert.ToBase64String(md5Hash.ComputeHash(Encoding.UTF8.GetBytes(runKeyInput)));
 
                                     XmlDocument appinfoXmlDoc = new XmlDocument();
                                     // No resolver is set, so loading never fetches external DTDs
@@ -164,7 +164,7 @@ namespace CompleteInstallation
                                         {
                                             case 0:
                                                 Attribute1.Value = "APPVER";
-                                                Attribute2.Value = apphastable[appFilePath].ToString();
+                                                Attribute2.Value = appVersions[appFilePath].ToString();
                                                 break;
                                             case 1:
                                                 Attribute1.Value = "DATE";
