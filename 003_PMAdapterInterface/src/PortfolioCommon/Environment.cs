@@ -8,19 +8,19 @@ namespace PortfolioCommon {
   using CH = PMAdapterInterface.environment.ChangesHandler;
 
   class EventTranslator: IDisposable {
-    private CH h;
+    private CH subscribers;
     private readonly Environment m_env;
     private readonly CH m_handler;
     private readonly ChangesCategory m_cat;
     public event CH subsc {
       add {
         lock (this) {
-          h += value;
+          subscribers += value;
         }
       }
       remove {
         lock (this) {
-          h -= value;
+          subscribers -= value;
         }
       }
     }
@@ -32,8 +32,8 @@ namespace PortfolioCommon {
       m_env.ChangesNotifierEx.SubscribeHighPriority(m_cat, m_handler);
     }
     public void Invoke(object data) {
-      if (h != null) {
-        h(data);
+      if (subscribers != null) {
+        subscribers(data);
       }
     }
     public void Dispose() {
