@@ -178,8 +178,7 @@ namespace NewOrderBox
         private string GetGUID()
         {
             // Format "N" gives 32 hex digits with no hyphens.
-            string str = Guid.NewGuid().ToString("N");
-            return str;
+            return Guid.NewGuid().ToString("N");
         }
 
         private void NewOrder()

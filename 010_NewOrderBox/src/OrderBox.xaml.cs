@@ -224,7 +224,7 @@ namespace NewOrderBox
                 double num3 = num2 / (double)increment.Value;
                 num3 = Math.Round(num3, 0, MidpointRounding.AwayFromZero);
                 increment = this.intUpDown_qty.Increment;
-                num = (int)num3 * (int)increment.Value;
+                num = (int)num3 * increment.Value;
                 increment = this.intUpDown_qty.Increment;
                 // Any result at or below one increment, including 0 and negatives, is raised to
                 // exactly one increment. A value of 40 with an increment of 100 rounds to 0 and
@@ -252,38 +252,38 @@ namespace NewOrderBox
         {
             try
             {
-                double num = 0;
-                double.TryParse(orderData.IV.Replace("%", ""), out num);
-                num = num / 100.0;
+                double iv = 0;
+                double.TryParse(orderData.IV.Replace("%", ""), out iv);
+                iv = iv / 100.0;
                 // The implied volatility arrives as a percent string such as "25%", so 25 becomes
                 // 0.25, and dividing by the square root of 365 turns the annual figure into a
                 // one-day figure. For 0.25 that gives about 0.01309. An IV or underlying price
                 // that fails to parse becomes 0, and the method then returns 0.
-                double num1 = num / Math.Sqrt(365);
-                double num2 = 0;
-                double.TryParse(price_underlying, out num2);
+                double dailyVol = iv / Math.Sqrt(365);
+                double underlyingPrice = 0;
+                double.TryParse(price_underlying, out underlyingPrice);
                 // This is the one-day, one-standard-deviation move of the underlying price. For an
                 // underlying of 20000 it is 20000 * 0.01309, which is about 261.7.
-                double num3 = (num2) * num1;
+                double move = (underlyingPrice) * dailyVol;
                 if (orderData.Symbol.StartsWith("TC.F."))
                 {
                     // Futures use the underlying move itself. The int cast truncates toward zero,
                     // so 261.7 becomes 261.
-                    return (int)num3;
+                    return (int)move;
                 }
                 else if (orderData.Symbol.StartsWith("TC.O."))
                 {
-                    double num4 = 0;
-                    double.TryParse(orderData.Delta, out num4);
-                    num4 = Math.Abs(num4);
-                    double num5 = 0;
-                    double.TryParse(orderData.Gamma, out num5);
+                    double delta = 0;
+                    double.TryParse(orderData.Delta, out delta);
+                    delta = Math.Abs(delta);
+                    double gamma = 0;
+                    double.TryParse(orderData.Gamma, out gamma);
                     // For options the underlying move is mapped to an option price move with a
                     // delta-gamma estimate: move * |delta| + 0.5 * move^2 * gamma. With a move of
                     // 261.7, delta -0.5 and gamma 0.0002, that is 130.85 + 6.85 = 137.7, which
                     // returns 137. Delta is taken as an absolute value so that puts and calls both
                     // give a positive distance.
-                    return (int)(num3 * num4 + 0.5 * Math.Pow(num3, 2) * num5);
+                    return (int)(move * delta + 0.5 * Math.Pow(move, 2) * gamma);
                 }
                 else
                 {
@@ -312,27 +312,27 @@ namespace NewOrderBox
                     string str = Func.GetAppCommonProperty("DontShowStopLossProfitOrderAlert", "0").ToString();
                     if (str == "0")
                     {
-                        DialogWindow owner = new DialogWindow(false);
-                        owner.Width = 450.0;
-                        owner.Height = 250.0;
+                        DialogWindow dialog = new DialogWindow(false);
+                        dialog.Width = 450.0;
+                        dialog.Height = 250.0;
                         // Parent must be a Window. Otherwise the cast throws, and the click is
                         // only logged, with the numeric box already enabled.
-                        owner.Owner = (Window)this.Parent;
+                        dialog.Owner = (Window)this.Parent;
                         // The resource text holds a literal backslash-n, which is turned into real
                         // line breaks here.
-                        owner.txtBlock1.Text = Func.GetResource("NewOrderBox.k30", (object)"").ToString().Replace("\\n", "\r\n");
-                        owner.checkBox.Content = Func.GetResource("NewOrderBox.k31", (object)"Don't show this message next time").ToString();
-                        owner.checkBox.Visibility = Visibility.Visible;
-                        owner.checkBox.Margin = new Thickness(22.0, -5.0, 0.0, 20.0);
-                        owner.ShowDialog();
-                        bool? dialogResult = owner.DialogResult;
+                        dialog.txtBlock1.Text = Func.GetResource("NewOrderBox.k30", (object)"").ToString().Replace("\\n", "\r\n");
+                        dialog.checkBox.Content = Func.GetResource("NewOrderBox.k31", (object)"Don't show this message next time").ToString();
+                        dialog.checkBox.Visibility = Visibility.Visible;
+                        dialog.checkBox.Margin = new Thickness(22.0, -5.0, 0.0, 20.0);
+                        dialog.ShowDialog();
+                        bool? dialogResult = dialog.DialogResult;
                         // Only a confirmed dialog fills in the proposed distance. The "don't show"
                         // choice is saved only on confirm, so cancelling keeps the alert for next
                         // time.
                         if (dialogResult.GetValueOrDefault() & dialogResult.HasValue)
                         {
                             this.intUpDown_stopProfit.Value = GetDefaultTick();
-                            bool? isChecked1 = owner.checkBox.IsChecked;
+                            bool? isChecked1 = dialog.checkBox.IsChecked;
                             if (isChecked1.GetValueOrDefault() & isChecked1.HasValue)
                                 Func.SetAppCommonProperty("DontShowStopLossProfitOrderAlert", "1", false);
                         }
@@ -365,20 +365,20 @@ namespace NewOrderBox
                     string str = Func.GetAppCommonProperty("DontShowStopLossProfitOrderAlert", "0").ToString();
                     if (str == "0")
                     {
-                        DialogWindow owner = new DialogWindow(false);
-                        owner.Width = 450.0;
-                        owner.Height = 250.0;
-                        owner.Owner = (Window)this.Parent;
-                        owner.txtBlock1.Text = Func.GetResource("NewOrderBox.k30", (object)"").ToString().Replace("\\n", "\r\n");
-                        owner.checkBox.Content = Func.GetResource("NewOrderBox.k31", (object)"Don't show this message next time").ToString();
-                        owner.checkBox.Visibility = Visibility.Visible;
-                        owner.checkBox.Margin = new Thickness(22.0, -5.0, 0.0, 20.0);
-                        owner.ShowDialog();
-                        bool? dialogResult = owner.DialogResult;
+                        DialogWindow dialog = new DialogWindow(false);
+                        dialog.Width = 450.0;
+                        dialog.Height = 250.0;
+                        dialog.Owner = (Window)this.Parent;
+                        dialog.txtBlock1.Text = Func.GetResource("NewOrderBox.k30", (object)"").ToString().Replace("\\n", "\r\n");
+                        dialog.checkBox.Content = Func.GetResource("NewOrderBox.k31", (object)"Don't show this message next time").ToString();
+                        dialog.checkBox.Visibility = Visibility.Visible;
+                        dialog.checkBox.Margin = new Thickness(22.0, -5.0, 0.0, 20.0);
+                        dialog.ShowDialog();
+                        bool? dialogResult = dialog.DialogResult;
                         if (dialogResult.GetValueOrDefault() & dialogResult.HasValue)
                         {
                             this.intUpDown_stopLoss.Value = GetDefaultTick();
-                            bool? isChecked1 = owner.checkBox.IsChecked;
+                            bool? isChecked1 = dialog.checkBox.IsChecked;
                             if (isChecked1.GetValueOrDefault() & isChecked1.HasValue)
                                 Func.SetAppCommonProperty("DontShowStopLossProfitOrderAlert", "1", false);
                         }
@@ -484,8 +484,7 @@ namespace NewOrderBox
             {
                 // A null Value throws here and is logged, and m_tick then keeps its previous
                 // value.
-                int num = (int)this.intUpDown_tick.Value;
-                m_tick = num;
+                m_tick = (int)this.intUpDown_tick.Value;
             }
             catch (Exception e2)
             {
