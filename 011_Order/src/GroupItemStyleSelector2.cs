@@ -15,7 +15,7 @@ namespace Order
             Style style;
             CollectionViewGroup group =
                 item as CollectionViewGroup;
-            Order.abc.GetParentObject(container);
+            Order.VisualTreeHelpers.GetParentObject(container);
             // Header styles live in UserControl4's resources, so an instance is created on first
             // use if none exists yet.
             if (UserControl4.self==null)

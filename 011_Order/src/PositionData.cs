@@ -22,7 +22,7 @@ namespace Order
     public class PositionData:INotifyPropertyChanged
     {
         #region
-        private PropertyChangedEventHandler ap;
+        private PropertyChangedEventHandler propertyChanged;
         /// <summary>
         /// Subscribe and unsubscribe without a lock. Each pass reads the current delegate, builds
         /// the combined (or reduced) one, and stores it only if the field still holds what was
@@ -33,25 +33,25 @@ namespace Order
         {
             add
             {
-                PropertyChangedEventHandler eventHandler2 = this.ap;
+                PropertyChangedEventHandler eventHandler2 = this.propertyChanged;
                 PropertyChangedEventHandler eventHandler;
                 do
                 {
                     eventHandler = eventHandler2;
                     PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Combine(eventHandler, value);
-                    eventHandler2 = global::System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.ap, value2, eventHandler);
+                    eventHandler2 = global::System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChanged, value2, eventHandler);
                 }
                 while (eventHandler2 != eventHandler);
             }
             remove
             {
-                PropertyChangedEventHandler eventHandler2 = this.ap;
+                PropertyChangedEventHandler eventHandler2 = this.propertyChanged;
                 PropertyChangedEventHandler eventHandler;
                 do
                 {
                     eventHandler = eventHandler2;
                     PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Remove(eventHandler, value);
-                    eventHandler2 = global::System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.ap, value2, eventHandler);
+                    eventHandler2 = global::System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChanged, value2, eventHandler);
                 }
                 while (eventHandler2 != eventHandler);
             }
@@ -62,9 +62,9 @@ namespace Order
         /// </summary>
         protected void Notify(string propName)
         {
-            if (this.ap != null)
+            if (this.propertyChanged != null)
             {
-                this.ap(this, new PropertyChangedEventArgs(propName));
+                this.propertyChanged(this, new PropertyChangedEventArgs(propName));
             }
         }
         #endregion

@@ -90,9 +90,9 @@ namespace Order {
         /// <summary>
         /// Symbol must not be null, since it is split and tested with StartsWith here. Group must
         /// not be null before SetBtnEnable runs. Note that stopprice comes before orderprice in the
-        /// parameter list, and c8 becomes Status.
+        /// parameter list.
         /// </summary>
-        public ReportData(string date, string time, string brokerID, string account, string reportID, string product, string buysell, int positioneffect, string c8, int orderqty, int cumqty, string stopprice, string orderprice, string avgprice, string c13, string exectypetext, string trader, int ordertype, int timeinforce, string orderID, string cond, string itsodseq, int exectype, int leavesqty, string strikeprice, string callput, string symbol, string symbola, string symbolb, string group, string touchcondition, int originalqty, int errorcode, int slicedtype, string strategy, string userkey1, string spreadtype) {
+        public ReportData(string date, string time, string brokerID, string account, string reportID, string product, string buysell, int positioneffect, string status, int orderqty, int cumqty, string stopprice, string orderprice, string avgprice, string c13, string exectypetext, string trader, int ordertype, int timeinforce, string orderID, string cond, string itsodseq, int exectype, int leavesqty, string strikeprice, string callput, string symbol, string symbola, string symbolb, string group, string touchcondition, int originalqty, int errorcode, int slicedtype, string strategy, string userkey1, string spreadtype) {
             this._Date = date;
             this._Time = time;
             this._BrokerID = brokerID;
@@ -101,7 +101,7 @@ namespace Order {
             this._Product = product;
             this._BuySell = buysell;
             this._PositionEffect = positioneffect;
-            this._Status = c8;
+            this._Status = status;
             this._OrderQty = orderqty;
             this._CumQty = cumqty;
             this._OrderPrice = orderprice;
@@ -792,9 +792,7 @@ namespace Order {
         }
         public string TimeInForceString {
             get {
-                string Result = Util.GetTimeInForceText(TimeInForce);
-
-                return Result;
+                return Util.GetTimeInForceText(TimeInForce);
             }
             set { }
         }

@@ -71,9 +71,8 @@ namespace Order
 
         /// <summary>
         /// A negative NewOrder2 return code of a futures/options close order: its localized message
-        /// is logged and shown in a modal dialog together with the symbol's name. Close-all calls
-        /// this from worker threads, so the dialog is shown through the dispatcher and the worker
-        /// goes on sending the rest.
+        /// is logged and shown in a modal dialog together with the symbol's name. The dialog is
+        /// shown through the dispatcher, so close-all goes on sending the rest first.
         /// </summary>
         private void ShowNewOrderError(int nRetCode, string symbol)
         {

@@ -290,18 +290,18 @@ namespace Order
                 // Greek values arrive as fixed-point integers scaled by 10^10, and long.MinValue
                 // means no value, which is shown as "0". ImpVol 2345678901 with frac_IV 4 becomes
                 // 0.2345678901 and displays as "0.2346".
-                HV20 = greeks.HV_W4 == long.MinValue ? "0" : string.Format("{0:F" + Common.frac_IV + "}", Math.Round(greeks.HV_W4 / (decimal)10000000000, (int)Common.frac_IV));
-                IV = greeks.ImpVol == long.MinValue ? "0" : string.Format("{0:F" + Common.frac_IV + "}", Math.Round(greeks.ImpVol / (decimal)10000000000, (int)Common.frac_IV));
-                BIV = greeks.BIV == long.MinValue ? "0" : string.Format("{0:F" + Common.frac_IV + "}", Math.Round(greeks.BIV / (decimal)10000000000, (int)Common.frac_IV));
-                SIV = greeks.SIV == long.MinValue ? "0" : string.Format("{0:F" + Common.frac_IV + "}", Math.Round(greeks.SIV / (decimal)10000000000, (int)Common.frac_IV));
-                PIV = greeks.PreImpVol == long.MinValue ? "0" : string.Format("{0:F" + Common.frac_IV + "}", Math.Round(greeks.PreImpVol / (decimal)10000000000, (int)Common.frac_IV));
+                HV20 = greeks.HV_W4 == long.MinValue ? "0" : string.Format("{0:F" + Common.frac_IV + "}", Math.Round(greeks.HV_W4 / (decimal)10000000000, Common.frac_IV));
+                IV = greeks.ImpVol == long.MinValue ? "0" : string.Format("{0:F" + Common.frac_IV + "}", Math.Round(greeks.ImpVol / (decimal)10000000000, Common.frac_IV));
+                BIV = greeks.BIV == long.MinValue ? "0" : string.Format("{0:F" + Common.frac_IV + "}", Math.Round(greeks.BIV / (decimal)10000000000, Common.frac_IV));
+                SIV = greeks.SIV == long.MinValue ? "0" : string.Format("{0:F" + Common.frac_IV + "}", Math.Round(greeks.SIV / (decimal)10000000000, Common.frac_IV));
+                PIV = greeks.PreImpVol == long.MinValue ? "0" : string.Format("{0:F" + Common.frac_IV + "}", Math.Round(greeks.PreImpVol / (decimal)10000000000, Common.frac_IV));
 
                 // Delta is divided by a further 100: a raw 500000000000 gives 50, then 0.5.
-                Delta = greeks.Delta == long.MinValue ? "0" : string.Format("{0:F" + Common.frac_Delta + "}", Math.Round(greeks.Delta / (decimal)10000000000 / (decimal)100, (int)Common.frac_Delta));
-                Gamma = greeks.Gamma == long.MinValue ? "0" : string.Format("{0:F" + Common.frac_Gamma + "}", Math.Round(greeks.Gamma / (decimal)10000000000, (int)Common.frac_Gamma));
-                Theta = greeks.Theta == long.MinValue ? "0" : string.Format("{0:F" + Common.frac_Theta + "}", Math.Round(greeks.Theta / (decimal)10000000000, (int)Common.frac_Theta));
-                Vega = greeks.Vega == long.MinValue ? "0" : string.Format("{0:F" + Common.frac_Vega + "}", Math.Round(greeks.Vega / (decimal)10000000000, (int)Common.frac_Vega));
-                Rho = greeks.Rho == long.MinValue ? "0" : string.Format("{0:F" + Common.frac_Rho + "}", Math.Round(greeks.Rho / (decimal)10000000000, (int)Common.frac_Rho));
+                Delta = greeks.Delta == long.MinValue ? "0" : string.Format("{0:F" + Common.frac_Delta + "}", Math.Round(greeks.Delta / (decimal)10000000000 / (decimal)100, Common.frac_Delta));
+                Gamma = greeks.Gamma == long.MinValue ? "0" : string.Format("{0:F" + Common.frac_Gamma + "}", Math.Round(greeks.Gamma / (decimal)10000000000, Common.frac_Gamma));
+                Theta = greeks.Theta == long.MinValue ? "0" : string.Format("{0:F" + Common.frac_Theta + "}", Math.Round(greeks.Theta / (decimal)10000000000, Common.frac_Theta));
+                Vega = greeks.Vega == long.MinValue ? "0" : string.Format("{0:F" + Common.frac_Vega + "}", Math.Round(greeks.Vega / (decimal)10000000000, Common.frac_Vega));
+                Rho = greeks.Rho == long.MinValue ? "0" : string.Format("{0:F" + Common.frac_Rho + "}", Math.Round(greeks.Rho / (decimal)10000000000, Common.frac_Rho));
                 // A missing theoretical value leaves Theory empty, so the column is cleared rather
                 // than showing "0".
                 Theory_Original = greeks.TheoVal == long.MinValue ? "" : ((decimal)greeks.TheoVal / (decimal)10000000000).ToString();
@@ -528,7 +528,7 @@ namespace Order
                     reloadTimer.Dispose();
                     reloadTimer = null;
                 }
-                ShowQueryFaileMessageWindow(8);
+                ShowQueryFaileMessageWindow((int)PositionResult.QUERY_TIMEOUT);
             }
             catch (Exception er)
             {
@@ -567,7 +567,7 @@ namespace Order
             {
                 if (SetGroupWindow.self == null)
                 {
-                    new SetGroupWindow(2) { Owner = Prop.MainWindow, parent_position2 = this }.ShowDialog();
+                    new SetGroupWindow((int)WindowType.PositionReport) { Owner = Prop.MainWindow, parent_position2 = this }.ShowDialog();
                 }
                 else
                 {
@@ -667,15 +667,15 @@ namespace Order
                     // If none is present, a dialog names the symbol and nothing is closed.
                     if (orderTypeMatrix.Contains("MARKET"))
                     {
-                        new_price_type = 0;
+                        new_price_type = (int)DealPriceType.Market;
                     }
                     else if (orderTypeMatrix.Contains("5LVLMKT"))
                     {
-                        new_price_type = 3;
+                        new_price_type = (int)DealPriceType.FiveLevelMarket;
                     }
                     else if (orderTypeMatrix.Contains("BST"))
                     {
-                        new_price_type = 4;
+                        new_price_type = (int)DealPriceType.BST;
                     }
                     else
                     {

@@ -1194,7 +1194,7 @@ namespace Order
                     // contain "MARKET".
                     if (tradingSupport.Contains("MARKET"))
                     {
-                        limitPriceType = 0;/* 市價 */
+                        limitPriceType = (int)DealPriceType.Market;/* 市價 */
                     }
                     else if (tradingSupport.Contains("5LVLMKT"))
                     {

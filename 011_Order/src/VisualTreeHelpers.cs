@@ -1,10 +1,10 @@
-// Order.abc: visual-tree helper of the group style selectors.
+// Order.VisualTreeHelpers: visual-tree helper of the group style selectors.
 using System.Windows;
 using System.Windows.Media;
 
 namespace Order
 {
-    public static class abc
+    public static class VisualTreeHelpers
     {
         /// <summary>The element's parent: its visual parent, else its logical parent; null at the
         /// root or for null.</summary>
