@@ -483,14 +483,14 @@ namespace Quote
                 return;
             }
 
-            new Thread(bj).Start();
+            new Thread(ConnectQuoteAPI).Start();
         }
 
         /// <summary>
         /// Connect's thread body: the same join as TQuoteUC (connection status and quotes), plus the
         /// symbol-lookup updates that turn on SymbolCheck. The connected message subscribes m_symbol.
         /// </summary>
-        private void bj()
+        private void ConnectQuoteAPI()
         {
             try
             {
@@ -525,7 +525,8 @@ namespace Quote
                 {
                     // The target writes its own values into the shared drag data so the source can
                     // pick them up after the drop. Entering the source tile's own children writes
-                    // its own symbol, which the inequality check at 480 then ignores.
+                    // its own symbol, which the inequality check after the drag in
+                    // UserControl7_MouseMove then ignores.
                     e.Data.SetData("b_symbol", m_symbol);
                     e.Data.SetData("b_name", m_name);
                     e.Data.SetData("b_num", this.numberBox.Value);
@@ -721,8 +722,8 @@ namespace Quote
             }
 
             // Deferred to ContextIdle. An empty symbol records an empty slot. Otherwise the tile
-            // subscribes at once if connected, or starts a connection; the connect message at 803
-            // then subscribes m_symbol.
+            // subscribes at once if connected, or starts a connection; the connect message in
+            // QuoteAPI_OnCommandMsg then subscribes m_symbol.
             this.Dispatcher.BeginInvoke(DispatcherPriority.ContextIdle, new ThreadStart(() => {
 
                 if (symbol == "")
