@@ -395,7 +395,7 @@ namespace TQuote
             // Ratio is BarValue / MaxBarValue, forced to 0 while the maximum is 0 to avoid a
             // division by zero. For example, 30 over 120 gives 0.25. It is not clamped, so a bar
             // above the maximum gives more than 1.
-            if (_MaxBarValue == 0) BarValueRatio = 0; else BarValueRatio = (double)_BarValue / (double)_MaxBarValue; }
+            if (_MaxBarValue == 0) BarValueRatio = 0; else BarValueRatio = _BarValue / _MaxBarValue; }
         }
 
         public double MaxBarValue
@@ -408,7 +408,7 @@ namespace TQuote
                 if (_MaxBarValue == value) return;
                 _MaxBarValue = value;
                 Notify("MaxBarValue");
-                if (_MaxBarValue == 0) BarValueRatio = 0; else BarValueRatio = (double)_BarValue / (double)_MaxBarValue;
+                if (_MaxBarValue == 0) BarValueRatio = 0; else BarValueRatio = _BarValue / _MaxBarValue;
             }
         }
 

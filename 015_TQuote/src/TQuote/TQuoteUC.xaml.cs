@@ -88,7 +88,7 @@ namespace TQuote
 
             this.dataGrid_Call.MouseLeftButtonUp += new MouseButtonEventHandler(dataGrid_Call_MouseLeftButtonUp);
             this.dataGrid_Put.MouseLeftButtonUp += new MouseButtonEventHandler(dataGrid_Put_MouseLeftButtonUp);
-            this.dataGrid_Price.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(dataGrid_Price_MouseLeftButtonUp);
+            this.dataGrid_Price.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(dataGrid_Price_PreviewMouseLeftButtonDown);
             
             this.dataGrid_Put.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(dataGrid_Put_PreviewMouseLeftButtonDown);
             this.dataGrid_Call.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(dataGrid_Call_PreviewMouseLeftButtonDown);
@@ -411,10 +411,10 @@ namespace TQuote
         }
 
         /// <summary>
-        /// Wired to PreviewMouseLeftButtonDown despite its name. Only a press on the header at
-        /// DisplayIndex 0, the strike column, recenters on the at-the-money row.
+        /// Only a press on the header at DisplayIndex 0, the strike column, recenters on the
+        /// at-the-money row.
         /// </summary>
-        private void dataGrid_Price_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        private void dataGrid_Price_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             DependencyObject dep = (DependencyObject)e.OriginalSource;
             while ((dep != null) &&
