@@ -8,8 +8,8 @@ using I4Framework;
 namespace NewOrderBox
 {
     /// <summary>
-    /// The element fields of the layout that InitializeComponent (orderbox.7) builds in code, and
-    /// the quote-subscription, button-state and symbol-lookup helpers the other parts call.
+    /// The element fields of the layout that InitializeComponent (OrderBox.Layout.xaml.cs) builds in
+    /// code, and the quote-subscription, button-state and symbol-lookup helpers the other parts call.
     /// </summary>
     public partial class OrderBox
     {
