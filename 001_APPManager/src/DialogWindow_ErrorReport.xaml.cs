@@ -938,8 +938,8 @@ namespace APPManager
                     Func.SystemLogger(Define.LogStatus.INFO, this, new string[] { "[UploadFile] upload failed msg=" + result });
                     result = ((string)Func.GetResource("APPM.k706", "Submit fail")).ToString() + Environment.NewLine + result;
                     // upload_result_ok is shared by the .txt and .7z uploads and reset before the
-                    // pair and before each retry. So if the .txt upload fails, the first .7z dialog reports
-                    // failure with the .txt error even when the archive succeeds.
+                    // pair and before each retry. So if the .txt upload fails, the first .7z dialog
+                    // reports failure with the .txt error even when the archive succeeds.
                     upload_result_ok = false;
                     upload_error_msg = result;
                 }
