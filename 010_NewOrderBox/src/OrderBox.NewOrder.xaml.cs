@@ -192,23 +192,23 @@ namespace NewOrderBox
                 // nothing is sent.
                 int qty = this.intUpDown_qty.Value.Value;
                 ComboBoxItem selectedItem = this.combobox_PositionEffect.SelectedItem as ComboBoxItem;
-                int num2 = int.Parse(selectedItem.Tag.ToString());
+                int positionEffect = int.Parse(selectedItem.Tag.ToString());
                 int orderType = this.m_orderType;
-                int num4 = 0;
-                int num5 = 0;
+                int slicedType = 0;
+                int discloseQty = 0;
                 int timeInForce = 0;
-                string str = "";
-                int num7 = this.intUpDown_tick.Value.Value;
-                ComboBoxItem item = this.combobox_TimeInForce.SelectedItem as ComboBoxItem;
-                str = item.Tag.ToString();
+                string timeInForceTag = "";
+                int tick = this.intUpDown_tick.Value.Value;
+                ComboBoxItem timeInForceItem = this.combobox_TimeInForce.SelectedItem as ComboBoxItem;
+                timeInForceTag = timeInForceItem.Tag.ToString();
                 // orderType 0 means the ticket's own type and time-in-force combos are used.
                 // orderType 1 means a market button, whose time-in-force comes from the broker's
                 // order-type matrix instead. An unknown time-in-force tag leaves timeInForce at 0.
                 if (orderType == 0)
                 {
-                    ComboBoxItem item2 = this.combobox_OrderType.SelectedItem as ComboBoxItem;
-                    orderType = int.Parse(item2.Tag.ToString());
-                    switch (str)
+                    ComboBoxItem orderTypeItem = this.combobox_OrderType.SelectedItem as ComboBoxItem;
+                    orderType = int.Parse(orderTypeItem.Tag.ToString());
+                    switch (timeInForceTag)
                     {
                         case "ROD":
                             timeInForce = 1;
@@ -242,8 +242,8 @@ namespace NewOrderBox
                         // after this branch sets these values again.
                         case "Iceberg":
                             timeInForce = 1;
-                            num4 = 1;
-                            num5 = this.intUpDown_disclose.Value.Value;
+                            slicedType = 1;
+                            discloseQty = this.intUpDown_disclose.Value.Value;
                             break;
                     }
                 }
@@ -324,17 +324,17 @@ namespace NewOrderBox
                 // This runs after both branches, so an Iceberg time-in-force also overrides orders
                 // from the market buttons. The k64 label selects mode 4, and any other Iceberg
                 // label selects mode 1. timeInForce is forced back to ROD (1).
-                if (str == "Iceberg")
+                if (timeInForceTag == "Iceberg")
                 {
-                    if (item.Content.ToString() == Func.GetResource("NewOrderBox.k64", "拆单").ToString())
+                    if (timeInForceItem.Content.ToString() == Func.GetResource("NewOrderBox.k64", "拆单").ToString())
                     {
-                        num4 = 4;
+                        slicedType = 4;
                     }
                     else
                     {
-                        num4 = 1;
+                        slicedType = 1;
                     }
-                    num5 = this.intUpDown_disclose.Value.Value;
+                    discloseQty = this.intUpDown_disclose.Value.Value;
                     timeInForce = 1;
                 }
                 // A quantity of zero or less sends nothing. Only TC.S., TC.F. and TC.O. symbols
@@ -344,11 +344,11 @@ namespace NewOrderBox
                 {
                     if (this.orderData.Symbol.StartsWith("TC.S."))
                     {
-                        this.NewOrderStock(qty, this.m_side, orderType, timeInForce, num7);
+                        this.NewOrderStock(qty, this.m_side, orderType, timeInForce, tick);
                     }
                     else if (this.orderData.Symbol.StartsWith("TC.F.") || this.orderData.Symbol.StartsWith("TC.O."))
                     {
-                        this.NewOrderFutureOption(qty, this.m_side, num2, orderType, timeInForce, num7, num4, num5);
+                        this.NewOrderFutureOption(qty, this.m_side, positionEffect, orderType, timeInForce, tick, slicedType, discloseQty);
                     }
                 }
             }
