@@ -89,9 +89,9 @@ namespace IxteTo.ActiveObject
 			}
 		}
 		/// <summary>
-		/// Activated/deactivated state.
+		/// Activated/deactivated state: started and neither stopped nor disposed.
 		/// </summary>
-		public override bool IsActive { get { return ( m_transport != null ); } }
+		public override bool IsActive { get { return ( m_transport != null && m_transport.IsStarted ); } }
 		/// <summary>
 		/// Reaction to added task - simply transfer message onto itself.
 		/// </summary>
@@ -180,6 +180,10 @@ namespace IxteTo.ActiveObject
 					// можна тут зачекати сигнал того, що контрол буде створений, але навіщо ?
 				}
 			}
+			/// <summary>
+			/// True while the window that executes the tasks exists (between start and stop).
+			/// </summary>
+			public bool IsStarted { get { lock( this ) return null != m_wnd; } }
 			/// <summary>
 			/// Stop/detach message loop.
 			/// </summary>

@@ -119,5 +119,19 @@ namespace IxteToActiveObject.Tests
                 Assert.Equal("ui", Assert.IsType<InvalidOperationException>(failure).Message);
             }
         }
+
+        [Fact]
+        public void StoppedObjectIsInactiveAndRefusesTasksUntilStartedAgain()
+        {
+            using (var ao = new ActiveObjectOnWindowMessages(true))
+            {
+                ao.Stop();
+                Assert.False(ao.IsActive);
+                Assert.Throws<InvalidOperationException>(() => ao.DoAsync(delegate { }));
+                ao.Start();
+                Assert.True(ao.IsActive);
+                Assert.Equal(2, ao.DoSync(delegate { return 2; }));
+            }
+        }
     }
 }
