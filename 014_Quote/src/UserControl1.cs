@@ -300,6 +300,9 @@ namespace Quote
 
             o.Qty = "1";
             o.Side = "2";
+            o.CallPut = item.CallPut;
+            o.StrikePrice = item.StrikePrice;
+            o.Month = item.Month;
             I4Framework.Func.SendMessage(this, I4Framework.Define.MessageType.Request, o, "OrderBox_PlaceOrder");
         }
 
