@@ -39,7 +39,7 @@ namespace Quote
         System.Windows.Point startPoint;
         bool isDragging = false;
 
-        private static string ClassName = "";
+        private string ClassName = "";
 
         public static readonly DependencyProperty DraggedItemProperty = DependencyProperty.Register("DraggedItem", typeof(Data), typeof(UIElement));
         public Data DraggedItem
@@ -703,13 +703,13 @@ namespace Quote
             int selindex = myDataGrid.SelectedIndex;
             if (selindex >= 0)
             {
-                // This relies on the row index and the custom_list index referring to the same
-                // product. The file is then rewritten in the grid's current row order as
-                // "symbol:name".
+                // custom_list keeps the file's order while a sort reorders the rows, so the
+                // product is found there by its symbol. The file is then rewritten in the grid's
+                // current row order as "symbol:name".
                 Data item = data[selindex];
                 TCoreAPI.Quote.UnSubSymbol(QuoteAPI, 1, item.Symbol);
                 data.RemoveAt(selindex);
-                custom_list.RemoveAt(selindex);
+                custom_list.RemoveAll(p => p.Symbol == item.Symbol);
 
                 List<string> symbol_name_list = new List<string>();
                 foreach (Data subdata in data)
@@ -768,7 +768,7 @@ namespace Quote
 
             for (int n = 0; n < ssym.Count(); ++n)
             {
-                if (ssym[n].Length > 5 && UserControl1.ClassName == "HOT")
+                if (ssym[n].Length > 5 && ClassName == "HOT")
                 {
                     ssym[n] = "HOT";
                 }
@@ -810,7 +810,7 @@ namespace Quote
                             str += ssym[n];
                         else if (n == ssym.Count() - 1)
                         {
-                            if (ssym[n].Length > 5 && UserControl1.ClassName == "HOT")
+                            if (ssym[n].Length > 5 && ClassName == "HOT")
                             {
                                 str += " HOT";
                             }
@@ -1369,7 +1369,7 @@ namespace Quote
             RestoreColumnSetting();
 
             if (!string.IsNullOrWhiteSpace(classname))
-                UserControl1.ClassName = classname;
+                ClassName = classname;
 
             Dispatcher.BeginInvoke(DispatcherPriority.Normal,
                 (ThreadStart)delegate()
@@ -1456,7 +1456,7 @@ namespace Quote
                              string startmonth = QuoteAPI.GetInstrumentInfo("HotMonth", symbol);
                             // A row gets " *" in C11 when the panel class is HOT or when the
                             // symbol equals the HotMonth value the API returns for it.
-                            if (UserControl1.ClassName == "HOT" || symbol == startmonth)
+                            if (ClassName == "HOT" || symbol == startmonth)
                             {
                                 datatemp.C1 = datatemp.C1;
                                 datatemp.C11 = " *";
