@@ -355,11 +355,11 @@ namespace TQuote
             TQ.strPercent = option.ChangePercent;
             TQ.strPrice = option.TradingPrice;
             TQ.strTime = option.UpdateTime;
-            // The name is the second comma field of the first SymbolLookup result. The lookup must
-            // return at least one entry containing a comma, or this handler throws.
+            // The name is the second comma field of the first SymbolLookup result; with no entry,
+            // or no comma in it, the name is left empty.
             List<string> list = QuoteAPI.SymbolLookup(0, option.Symbol, false);
-            string[] pLinefeed = list[0].Split(',');
-            TQ.strName = pLinefeed[1];
+            string[] pLinefeed = list.Count > 0 ? list[0].Split(',') : new string[0];
+            TQ.strName = pLinefeed.Length > 1 ? pLinefeed[1] : "";
             TQ.strSymbol = option.Symbol;
         }
 
@@ -405,8 +405,8 @@ namespace TQuote
             TQ.strPrice = option.TradingPrice;
             TQ.strTime = option.UpdateTime;
             List<string> list = QuoteAPI.SymbolLookup(0, option.Symbol, false);
-            string[] pLinefeed = list[0].Split(',');
-            TQ.strName = pLinefeed[1];
+            string[] pLinefeed = list.Count > 0 ? list[0].Split(',') : new string[0];
+            TQ.strName = pLinefeed.Length > 1 ? pLinefeed[1] : "";
             TQ.strSymbol = option.Symbol;
         }
 
