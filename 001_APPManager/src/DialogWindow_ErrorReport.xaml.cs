@@ -1170,8 +1170,9 @@ namespace APPManager
                 CredentialCache cache = new CredentialCache();
 
                 // Credentials are registered for the base URL without the query string; the cache
-                // matches them to the request URI by prefix.
-                cache.Add(new Uri(url), "Basic", new NetworkCredential("servlet", "<password>"));
+                // matches them to the request URI by prefix. The password is the shell's global
+                // setting ReceiveFilePassword, next to the AppManagerServer address it belongs to.
+                cache.Add(new Uri(url), "Basic", new NetworkCredential("servlet", Func.GetAppGlobalPermanentData("ReceiveFilePassword", "", false)));
 
                 webrequest.Credentials = cache;
 
