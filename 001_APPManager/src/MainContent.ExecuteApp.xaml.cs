@@ -847,7 +847,11 @@ namespace APPManager
                                                 //restore Window Size Position
                                                 MyProcess2 p = new MyProcess2();
                                                 hwnd = p.FindWindowsHandle(eprocess.Id);
-                                                while (hwnd == IntPtr.Zero)
+                                                // A program that shows no window in this time, such
+                                                // as a tray or background tool, is left running
+                                                // and the wait ends.
+                                                DateTime waitUntil = DateTime.Now.AddSeconds(30);
+                                                while (hwnd == IntPtr.Zero && DateTime.Now < waitUntil)
                                                 {
                                                     try
                                                     {//EX:csv檔案無法百分之百保證會有主視窗被EXCEL程式開啟
