@@ -49,6 +49,10 @@ namespace APPManager.Download
         /// constructor, which also clears a cancel made in another dialog.
         /// </summary>
         public static bool cancelDownload;
+        /// <summary>
+        /// This dialog's own cancel, which a later dialog's reset of cancelDownload leaves set.
+        /// </summary>
+        private bool cancelled;
 
         /// <summary>
         /// Passed through to the binary download to decide whether the package is extracted.
@@ -182,6 +186,7 @@ namespace APPManager.Download
                 // The flag is set before the requests are aborted. Failure handlers triggered by
                 // the abort then see it and skip the restore from backup.
                 cancelDownload = true;
+                cancelled = true;
 
                 // Other components listening for CancelUpdateAll are told to stop as well.
                 Func.SendMessage(this, Define.MessageType.SYSTEM, null, "CancelUpdateAll");
@@ -286,7 +291,7 @@ namespace APPManager.Download
                 {
                     // appBinaryEncoding is set only in StartDownload, when the installed
                     // AppInfo.xml map was read. An app without that map gets no backup here.
-                    if (appBinaryEncoding != null && cancelDownload == false)
+                    if (appBinaryEncoding != null && cancelDownload == false && !cancelled)
                     {
                         // The backup sits beside the app folder, not inside it. For example,
                         // "...\abc\" gives "...\abc.bak.zip". A backup that already exists is kept
@@ -305,7 +310,7 @@ namespace APPManager.Download
 
                     // Checked again because compressing the backup can take a while, and a cancel
                     // may arrive meanwhile.
-                    if (cancelDownload == false)
+                    if (cancelDownload == false && !cancelled)
                     {
                         // The binary stage runs on its own STA thread, so the handler returns
                         // while the download proceeds.
@@ -338,7 +343,7 @@ namespace APPManager.Download
                                     Func.SystemLogger(Define.LogStatus.ERROR, this, binaryException.Message + Environment.NewLine + binaryException.StackTrace);
                                     // A cancelled update is left as it is. Only a failure that was
                                     // not cancelled triggers the restore.
-                                    if (cancelDownload == false)
+                                    if (cancelDownload == false && !cancelled)
                                     {
                                         //20191023 有下到data和app檔案就代表已被改動，所以要用bak還原
                                         System.IO.FileInfo f2 = new System.IO.FileInfo(appInstallPath.TrimEnd('\\') + ".bak.zip");
@@ -465,7 +470,7 @@ namespace APPManager.Download
                         System.IO.FileInfo f2 = new System.IO.FileInfo(appInstallPath.TrimEnd('\\') + ".bak.zip");
                         // cancelDownload is tested first, so a cancelled update never touches the
                         // file system here.
-                        if (cancelDownload == false && System.IO.File.Exists(appInstallPath.TrimEnd('\\') + ".bak.zip") && f2.Length > 0)
+                        if (cancelDownload == false && !cancelled && System.IO.File.Exists(appInstallPath.TrimEnd('\\') + ".bak.zip") && f2.Length > 0)
                         {
                             this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(() =>
                             {
@@ -553,7 +558,7 @@ namespace APPManager.Download
         {
             try
             {
-                if (cancelDownload == false)
+                if (cancelDownload == false && !cancelled)
                 {
                     //20191023 有下到data和app檔案就代表已被改動，所以要用bak還原
                     System.IO.FileInfo f2 = new System.IO.FileInfo(appInstallPath.TrimEnd('\\') + ".bak.zip");
