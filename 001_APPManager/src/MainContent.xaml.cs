@@ -51,7 +51,7 @@ namespace APPManager
                         // The file name must be "<controller>_<version>.zip". For example,
                         // "Foo_1.2.zip" gives controller "Foo" and version "1.2". Any part after a
                         // second underscore is ignored.
-                        string name = file.Name.Substring(0, file.Name.IndexOf(".zip"));
+                        string name = file.Name.Substring(0, file.Name.IndexOf(".zip", StringComparison.OrdinalIgnoreCase));
                         string[] s = name.Split('_');
                         string controllerName = s[0];
                         // A name with no underscore makes s[1] throw. The throw lands in the outer
@@ -859,12 +859,16 @@ namespace APPManager
                         FrameworkElement l_eventSource = Prop.MainWindow.FindName("I4F_MainWindowTitleBar") as FrameworkElement;
                         if (l_eventSource != null)
                         {
+                            // Loaded runs again each time the control re-enters the tree, so the
+                            // handlers are taken off before they are added, leaving one of each.
+                            l_eventSource.MouseLeftButtonDown -= borderGrid_MouseLeftButtonDown;
                             l_eventSource.MouseLeftButtonDown += new System.Windows.Input.MouseButtonEventHandler(borderGrid_MouseLeftButtonDown);
                         }
 
                         Button btn_closeSystem = Prop.MainWindow.FindName("btn_closeSystem") as Button;
                         if (btn_closeSystem != null)
                         {
+                            btn_closeSystem.Click -= btn_closeSystem_Click;
                             btn_closeSystem.Click += new RoutedEventHandler(btn_closeSystem_Click);
                         }
                     }
