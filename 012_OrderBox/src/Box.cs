@@ -1627,7 +1627,7 @@ namespace OrderBox
                 {
                     NOPStock Order = new NOPStock();
                     // With no selected account this dereference throws, nothing is sent, and the
-                    // catch logs it.
+                    // catch logs it and shows the failure.
                     ADIAccount account = (combobox_account.SelectedItem as ComboBoxItem).Tag as ADIAccount;
                     Order.BrokerID = account.BrokerID;
                     Order.Account = account.Account;
@@ -1755,7 +1755,9 @@ namespace OrderBox
                             Order.OrderType == ((Int32)TCTradeWrapperAPILib.OrderType.StopLimit))
                             Order.ExtCommands = "StopLocal";
                     }
-                    TradeAPI.NewOrder2(8, Order);
+                    int ret = TradeAPI.NewOrder2(8, Order);
+                    if (ret < 0)
+                        throw new InvalidOperationException(TCoreAPI.Util.GetNewOrderErrorMsg(ret));
                 }
                 else if (m_symbol.StartsWith("TC.F.") || m_symbol.StartsWith("TC.O."))
                 {
@@ -1916,12 +1918,14 @@ namespace OrderBox
                             Order.OrderType == ((Int32)TCTradeWrapperAPILib.OrderType.StopLimit))
                             Order.ExtCommands = "StopLocal";
                     }
-                    TradeAPI.NewOrder2(9, Order);
+                    int ret = TradeAPI.NewOrder2(9, Order);
+                    if (ret < 0)
+                        throw new InvalidOperationException(TCoreAPI.Util.GetNewOrderErrorMsg(ret));
                 }
 
                 // A pop-up box is single-use. After the send it unsubscribes, drops its
                 // registrations and hides the shared PopWindow. This also runs when the symbol
-                // prefix matched no order form, but not after an exception.
+                // prefix matched no order form, but not after an exception or a refused order.
                 if (m_isPopBox)
                 {
                     if (object.ReferenceEquals(null, PopWindow.self) == false)
@@ -1938,6 +1942,7 @@ namespace OrderBox
             catch (Exception error)
             {
                 Func.SystemLogger(LogStatus.ERROR, this, error.StackTrace);
+                new TCoreAPI.DialogWindow(false) { Owner = Window.GetWindow(this), txtBlock1 = { Text = error.Message }, btn_no = { Visibility = Visibility.Collapsed } }.ShowDialog();
             }
         }
         #endregion

@@ -824,7 +824,9 @@ namespace OrderBox
                         }
                     }
 
-                    TradeAPI.NewOrder2((int)EnumCTUAPICommandType.TRADE_NEW_ORDER_STOCK, order); //大台9攤開為8
+                    int ret = TradeAPI.NewOrder2((int)EnumCTUAPICommandType.TRADE_NEW_ORDER_STOCK, order); //大台9攤開為8
+                    if (ret < 0)
+                        throw new InvalidOperationException(TCoreAPI.Util.GetNewOrderErrorMsg(ret));
                 }
                 else if (m_symbol.StartsWith("TC.F.") || m_symbol.StartsWith("TC.O."))
                 {
@@ -919,11 +921,14 @@ namespace OrderBox
                         }
                     }
 
-                    TradeAPI.NewOrder2((int)EnumCTUAPICommandType.TRADE_NEW_ORDER, order); //大台9攤開為8
+                    int ret = TradeAPI.NewOrder2((int)EnumCTUAPICommandType.TRADE_NEW_ORDER, order); //大台9攤開為8
+                    if (ret < 0)
+                        throw new InvalidOperationException(TCoreAPI.Util.GetNewOrderErrorMsg(ret));
                 }
 
                 // Inside the try, so a pop box is closed only when building and sending the order
-                // raised no exception. On failure it stays open with the user's input.
+                // raised no exception and the trade API took it. On failure it stays open with the
+                // user's input, and the failure is shown.
                 if (m_isPopBox && PopWindow.self != null)
                 {
                     Func.UnRegisterMessage(this, "ChangeAccount");
@@ -939,6 +944,7 @@ namespace OrderBox
             catch (Exception e)
             {
                 Func.SystemLogger(Define.LogStatus.ERR, this, e.StackTrace);
+                new TCoreAPI.DialogWindow(false) { Owner = Window.GetWindow(this), txtBlock1 = { Text = e.Message }, btn_no = { Visibility = Visibility.Collapsed } }.ShowDialog();
             }
         }
     }
